@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace IceShell
+{
+    /// <summary>
+    /// Bool to Visibility converter
+    /// </summary>
+    public class BoolToVisibilityConverter : BoolToValueConverter<Visibility>
+    {}
+}
