@@ -3,7 +3,6 @@ namespace Ice
     using System.Data.SqlClient;
     using Brironix.Assemblies;
     using Ice.Lib;
-    using Ice.Lib.Framework;
     using Ice.Tableset;
 	
     /// <summary>

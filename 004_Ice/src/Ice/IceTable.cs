@@ -117,7 +117,7 @@ namespace Ice
 			// allowed.
 			if (row.Table != null && row.Table != this)
 			{
-				throw new ArgumentException(Resources.Strings.RowBelongsToAnotherTable);
+				throw new ArgumentException(Brironix.ServiceModel.Resources.Strings.RowBelongsToAnotherTable);
 			}
 
 			row.Table = this;

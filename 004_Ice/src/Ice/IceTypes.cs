@@ -4,8 +4,6 @@ namespace Ice
     using System.Data;
     using System.Data.SqlClient;
     using Ice.Lib;
-    using Ice.Lib.Framework;
-    using Ice.Lib.Searching;
     using Ice.Tableset;
     using Brironix.ServiceModel.Utilities;
 

@@ -75,7 +75,7 @@ namespace Ice
 
 			if (!this.HasGetter)
 			{
-				throw new InvalidOperationException(Resources.Strings.RowPropertyHasNoGetter);
+				throw new InvalidOperationException(Brironix.ServiceModel.Resources.Strings.RowPropertyHasNoGetter);
 			}
 
 			// The row must be the declaring type or a subclass of it, which the TypeAs conversion
@@ -103,7 +103,7 @@ namespace Ice
 
 			if (!this.HasSetter)
 			{
-				throw new InvalidOperationException(Resources.Strings.RowPropertyHasNoSetter);
+				throw new InvalidOperationException(Brironix.ServiceModel.Resources.Strings.RowPropertyHasNoSetter);
 			}
 
 			this.ThrowIfInvalidRowType(row);
@@ -174,7 +174,7 @@ namespace Ice
 		{
 			if (row.GetType() != this.rowType && !row.GetType().IsSubclassOf(this.rowType))
 			{
-				throw new InvalidCastException(Resources.Strings.InvalidRowTypeForIceColumn);
+				throw new InvalidCastException(Brironix.ServiceModel.Resources.Strings.InvalidRowTypeForIceColumn);
 			}
 		}
 	}

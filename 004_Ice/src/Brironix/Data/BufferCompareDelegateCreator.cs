@@ -6,9 +6,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime;
-using Ice.Contracts;
 using Ice.Lib;
-using Ice.Lib.EntityTypes;
 
 namespace Brironix.Data
 {

@@ -65,7 +65,7 @@ namespace Brironix.Linq
                     methodName = "OrderByDescending";
             }
 
-            if (type.Name == "System.String")
+            if (type == typeof(string))
             {
                 return (IOrderedQueryable<T>)typeof(Queryable).GetMethods().Single(method => method.Name == methodName && method.IsGenericMethodDefinition && method.GetGenericArguments().Length == 2 && method.GetParameters().Length == 3)
                                                           .MakeGenericMethod(typeof(T), type)

@@ -11,8 +11,8 @@ namespace Erp.License
 		/// Every field here is assigned once, in declaration order, when the type is initialised,
 		/// and the name and identifier are handed to AddLicense at that moment. The class has no
 		/// static constructor, so that initialisation is only certain to have run by the time one
-		/// of its fields is first read. Code that looks modules up by identifier before touching
-		/// this class may therefore find none of them added yet.
+		/// of its fields is first read or an instance is created (the LicensableModules
+		/// constructor runs it), which is when ModuleList holds these modules.
 		/// </summary>
 		public static readonly Guid AccountsPayable                         = AddLicense("AccountsPayable",                         "00000003-57A3-4A49-81F5-1D2E33C385A2");
 		/// <summary>

@@ -64,8 +64,8 @@ namespace Ice.Bpm
         public void RecalcDisplayMode()
         {
             // Two or more messages switch to the long display mode. Zero or one keeps the default.
-            itemDisplayMode = (this.messageItems.Count > 1 ? InfoMessageDisplayMode.msgDspLong :
-                                                             InfoMessageDisplayMode.msgDspDefault);
+            itemDisplayMode = (this.messageItems.Count > 1 ? InfoMessageDisplayMode.Grid :
+                                                             InfoMessageDisplayMode.Individual);
         }
 
         public override string ToString()

@@ -8,7 +8,6 @@ namespace Ice.Common
     using System.ServiceModel;
     using System.Text;
     using System.Data.SqlClient;
-    using Brironix.ServiceModel.Dependency;
 
     /// <summary>
     /// Extension functions used to translate exceptions.
@@ -71,7 +70,7 @@ namespace Ice.Common
         /// <param name="ex">The ex.</param>
         /// <param name="dataSets">The data sets.</param>
         /// <returns>An exception translated from the detail.</returns>
-        internal static Exception GetExceptionFromFault(BrironixFaultDetail faultDetail, Exception ex, DataSet[] dataSets)
+        internal static Exception GetExceptionFromFault(this BrironixFaultDetail faultDetail, Exception ex, DataSet[] dataSets)
         {
             // Business-object errors are written into every supplied dataset before the exception
             // is translated; an empty array skips this step.

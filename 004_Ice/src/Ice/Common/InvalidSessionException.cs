@@ -1,7 +1,6 @@
 namespace Ice.Common
 {
     using System;
-    using Brironix.ServiceModel.Dependency;
     using Brironix.ServiceModel.Resources;
 
     /// <summary>

@@ -52,7 +52,7 @@ namespace Ice.Common
         /// <param name="table">Table Name</param>
         /// <param name="field">Field Name</param>
         public RecordNotFoundException(String table, String field)
-            : base(defaultMessage, table, field)
+            : base(defaultMessage, table, field, Guid.Empty, null)
         {
             Init();
         }
@@ -63,7 +63,7 @@ namespace Ice.Common
         /// <param name="table">Table Name</param>
         /// <param name="field">Field Name</param>
         public RecordNotFoundException(String message, String table, String field)
-            : base(message, table, field)
+            : base(message, table, field, Guid.Empty, null)
         {
             Init();
         }

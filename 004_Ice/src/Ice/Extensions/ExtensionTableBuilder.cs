@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Brironix.Ice.Server.Interfaces;
 
 namespace Ice.Extensions
 {

@@ -886,7 +886,7 @@ namespace Ice.Extensions
             // if no value was found, or the SysRowId is null for an inserted row,
             // then remove it
             if (!_peerTables[index].ValueFound 
-                || (rowState == IceRowState.New && _peerTables[index].CurrentRow["SysRowID"] == null))
+                || (rowState == IceRowState.Added && _peerTables[index].CurrentRow["SysRowID"] == null))
             {
                 // for peer rows, the current row can only be removed, not deleted, as the from the database it is not required to exist
                 return true;

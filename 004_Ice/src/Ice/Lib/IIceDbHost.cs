@@ -4,7 +4,6 @@ namespace Ice.Lib
     using System.Data.Common;
     using System.Data.SqlClient;
     using Ice.ExtendedData;
-	using Brironix.Schemas.Ice.Data;
 
 	/// <summary>
     /// Interface to access some DatabaseHost methods in Ice.Core.

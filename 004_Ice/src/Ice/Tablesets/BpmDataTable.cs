@@ -4,7 +4,7 @@ namespace Ice.Tablesets
 
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("ServiceGenerator", "3.1.1.0")]
     [global::System.Runtime.Serialization.CollectionDataContractAttribute()]
-    public class BpmDataTable : Ice.Lib.Framework.IceTable<Ice.Tablesets.BpmDataRow>
+    public class BpmDataTable : Ice.IceTable<Ice.Tablesets.BpmDataRow>
     {
 
         public BpmDataTable() : 
@@ -16,7 +16,7 @@ namespace Ice.Tablesets
         /// Parent tableset is kept only through this constructor; the public constructor leaves
         /// Tableset null.
         /// </summary>
-        internal BpmDataTable(Ice.Tablesets.IceTableset parentTableset)
+        internal BpmDataTable(Ice.IceTableset parentTableset)
         {
             this._parentTableset = parentTableset;
         }
@@ -54,17 +54,17 @@ namespace Ice.Tablesets
             }
         }
         
-        public override Ice.Lib.Framework.FindByPKDelegate DataRowExistsInTable
+        public override Ice.FindByPKDelegate DataRowExistsInTable
         {
             get
             {
                 // Row existence is tested by the SysRowID column only; a DataRow without that
                 // column or with a non-Guid value throws.
-                return ((Ice.Lib.Framework.FindByPKDelegate)((Ice.Lib.Framework.IIceTable xTable, global::System.Data.DataRow dr) => ((BpmDataTable)xTable).Where(rr => rr.SysRowID == (System.Guid) dr["SysRowID"]).Any()));
+                return ((Ice.FindByPKDelegate)((Ice.IIceTable xTable, global::System.Data.DataRow dr) => ((BpmDataTable)xTable).Where(rr => rr.SysRowID == (System.Guid) dr["SysRowID"]).Any()));
             }
         }
         
-        public override Ice.Tablesets.IceTableset Tableset
+        public override Ice.IceTableset Tableset
         {
             get
             {

@@ -6,7 +6,7 @@ namespace Ice.Tablesets
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("ServiceGenerator", "3.1.1.0")]
     [global::System.Runtime.Serialization.DataContractAttribute()]
-    public class ContextTableset : Ice.Tablesets.IceTableset
+    public class ContextTableset : Ice.IceTableset
     {
         
         [global::System.Runtime.Serialization.DataMemberAttribute()]
@@ -94,7 +94,7 @@ namespace Ice.Tablesets
         {
         }
         
-        private System.Collections.Generic.List<Ice.Lib.Framework.IIceTable> _tables;
+        private System.Collections.Generic.List<Ice.IIceTable> _tables;
         
         public override string Name
         {
@@ -104,7 +104,7 @@ namespace Ice.Tablesets
             }
         }
         
-        public override System.Collections.Generic.List<Ice.Lib.Framework.IIceTable> Tables
+        public override System.Collections.Generic.List<Ice.IIceTable> Tables
         {
             get
             {
@@ -112,7 +112,7 @@ namespace Ice.Tablesets
                 // this list is the order in which they are enumerated.
                 if ((this._tables == null))
                 {
-                    this._tables = new System.Collections.Generic.List<Ice.Lib.Framework.IIceTable>();
+                    this._tables = new System.Collections.Generic.List<Ice.IIceTable>();
                     this._tables.Add(this.BpmData);
                     this._tables.Add(this.CallStack);
                     this._tables.Add(this.CallState);

@@ -9,17 +9,11 @@ namespace Ice.Tablesets
     using System.IO;
     using System.Runtime.Serialization;
     using System.ServiceModel.Channels;
-    using Ice.Data;
     using Ice.Lib;
-    using Ice.Lib.Searching;
-    using Ice.Lib.Framework;
-    using Ice.Lib.ExtendedProps;
     using Ice.Tablesets;
     using Ice.Tableset;
-    using Ice.BO;
     using System.Linq; 
     using System.Linq.Expressions;
-    using Ice.Core;
     
     
     /// <summary>

@@ -801,7 +801,7 @@ namespace Brironix.ServiceModel.Channels
                                 OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.Trace.CallerTrace>(header.Name, header.Namespace));
                             break;
                         case "urn:epic:headers:License":
-                            ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Hosting.License>(header.Name, header.Namespace));
+                            ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.License>(header.Name, header.Namespace));
                             break;
                         case "urn:epic:headers:SessionInfo":
                             ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.SessionInfo>(header.Name, header.Namespace));

@@ -6,7 +6,6 @@ using System.ServiceModel.Security;
 
 using Brironix.Hosting;
 using Brironix.ServiceModel.Headers;
-using Brironix.ServiceModel.Utilities.Principal;
 
 using Ice.Shared.Wcf.Channels;
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Collections.Generic;
-using SysMisc = Ice.Lib.Framework.SysMisc;
 using Ice.Diagnostics;
 using System.Globalization;
 

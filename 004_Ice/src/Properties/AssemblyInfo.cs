@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The unit tests reach the internal serializers and helpers.
+[assembly: InternalsVisibleTo("Brironix.ServiceModel.Tests")]
