@@ -11,10 +11,10 @@ namespace Ice.Lib
 		#region - Static methods -
 
 		/// <summary>
-		///     Deletes the given <see cref="FileInfo"/> object, after making it writable as necessary.
+		///     Deletes the given file or folder (<see cref="FileSystemInfo"/>), after making it writable as necessary.
 		/// </summary>
-		/// <param name="fileInfo"><see cref="FileInfo"/></param>
-		public static void DeleteFile(FileInfo fileInfo)
+		/// <param name="fileInfo"><see cref="FileSystemInfo"/></param>
+		public static void DeleteFile(FileSystemInfo fileInfo)
 		{
 			if( fileInfo == null )
 			{
@@ -25,8 +25,8 @@ namespace Ice.Lib
 			// harmless.
 			if( fileInfo.Exists == true )
 			{
-				// The read-only flag is cleared first because FileInfo.Delete refuses to delete a
-				// read-only file.
+				// The read-only flag is cleared first because Delete refuses to delete a read-only
+				// file.
 				MakeWritable(fileInfo);
 				fileInfo.Delete();
 			}

@@ -101,7 +101,7 @@ namespace Ice.Lib.Actions
 
         void LaunchBrironixExe()
         {
-            string brironixPath = Path.Combine(Program.WorkingPath, "brironix.exe");
+            string brironixPath = Path.Combine(Program.WorkingPath, "Brironix.exe");
             Process.Start(brironixPath, this.BuildRestartCommandArguments());
         }
         /// <summary>
@@ -131,7 +131,7 @@ namespace Ice.Lib.Actions
             NativeMethods.MoveFileEx(Path.Combine(this.settings.RunningPath, "ICSharpCode.SharpZipLib.dll"), null, NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT); //MH1605675
             NativeMethods.MoveFileEx(this.settings.RunningPath, null, NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);// Delet entire AutoUpdate directory AT2222982
 
-            string processToLaunch = Path.Combine(Program.WorkingPath, "brironix.exe");
+            string processToLaunch = Path.Combine(Program.WorkingPath, "Brironix.exe");
             Process.Start(processToLaunch, this.settings.CommandArguments.RunOnSuccess);
         }
 
@@ -374,7 +374,7 @@ namespace Ice.Lib.Actions
                 {
                     CreateShortcutAction action = new CreateShortcutAction(
                     Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory), "newBrironix.lnk"),
-                    Path.Combine(this.settings.CommandArguments.NewClientFolder, "brironix.exe"),
+                    Path.Combine(this.settings.CommandArguments.NewClientFolder, "Brironix.exe"),
                     this.BuildRestartCommandArguments());
 
                     RunInnerAction(action, AfterCreateNewClientShortCut);

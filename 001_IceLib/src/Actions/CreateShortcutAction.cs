@@ -20,7 +20,14 @@ namespace Ice.Lib.Actions
 
         protected override void InnerRun()
         {
-            CreateShortcut();
+            try
+            {
+                CreateShortcut();
+            }
+            catch (Exception ex)
+            {
+                this.FailureException = ex;
+            }
             OnComplete(EventArgs.Empty);
         }
 

@@ -1,3 +1,4 @@
+extern alias ServiceModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,6 +7,7 @@ using System.IO;
 using Ice.Lib.Deployment;
 using Ice.Lib.Properties;
 using Ice.Lib.Transfer;
+using FileNameBasedAssemblyRetriever = ServiceModel::Ice.Lib.Deployment.FileNameBasedAssemblyRetriever;
 
 namespace Ice.Lib.Actions
 {
