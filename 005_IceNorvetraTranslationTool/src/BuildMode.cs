@@ -7,6 +7,8 @@ namespace Ice.Norvetra.TranslationTool
     {
         Debug,
         Production,
-        Standard
+        Standard,
+        AnalyzeRulesFile,
+        DevDebug
     }
 }

@@ -98,7 +98,7 @@ namespace Ice.Norvetra.TranslationTool
 
 		ArrayList memberStructs = new ArrayList();
 
-        public object yieldBreakStatement;
+        public ContextInstructions yieldBreakStatement;
 
         
         /// <summary>
@@ -978,7 +978,7 @@ namespace Ice.Norvetra.TranslationTool
 	/// dialog that needs to be load for the overall translation as part of the
 	/// framework libraries.
 	/// </summary>
-	public struct ContextInstructions
+	public class ContextInstructions
 	{
 		/// <summary>
 		/// Expected values are "BeforeReturnStat" and "BeforeCurrentStatement".

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace Ice.Norvetra.TranslationTool
@@ -171,8 +172,8 @@ namespace Ice.Norvetra.TranslationTool
 			return retVal;
 		}
         
-        public ArrayList GetImplList(string typeStr) {
-            ArrayList retVal = new ArrayList();
+        public List<string> GetImplList(string typeStr) {
+            List<string> retVal = new List<string>();
             Type t = GetTypeByString(typeStr, false);
             if (t != null) {
                 foreach (Type inType in t.GetInterfaces()) {
@@ -234,7 +235,7 @@ namespace Ice.Norvetra.TranslationTool
 			return retVal.ToString();
 		}
 		
-		public Type GetTypeByString(string typeName, bool typeByRef){
+		public Type GetTypeByString(string typeName, bool typeByRef = false){
 			Type retVal = null;
 			
 			if (typeName != null) {

@@ -1,4 +1,3 @@
-using Ice.Norvetra.TranslationTool.Source_Mining_Files;
 using System;
 using System.Collections;
 using System.Collections.Generic;

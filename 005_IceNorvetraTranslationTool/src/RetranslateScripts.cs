@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Reflection;
-using Ice.Norvetra.Shared;
 namespace Ice.Norvetra.TranslationTool
 {
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DDW;
-using Brironix.Norvetra;
-using Brironix.Norvetra.Utils;
 using System.Text.RegularExpressions;
 
 namespace Ice.Norvetra.TranslationTool

@@ -11,18 +11,8 @@ using DDW.Collections;
 
 namespace Ice.Norvetra.TranslationTool
 {
-	internal class ToJavascriptVisitor : DDW.AbstractVisitor 
+	internal partial class ToJavascriptVisitor : DDW.AbstractVisitor 
 	{
-		private ContextManager context;
-		private RulesManager rules;
-		private ReferencesManager refMgr;
-        private TypeItVisitor typeItVisitor;
-		private int indent;
-        private ArrayList VarRankList;
-		private string tabChar;
-
-        private bool IsStatement;
-
 		#region Invocations
 
 		public override object VisitInvocationExpression(InvocationExpression invocationExpression, object data)

@@ -3,19 +3,11 @@ using System.Text;
 using System.Collections;
 using System.Data;
 
-using Ice.Norvetra.Shared;
 using Tools;
 using DDW;
 
 namespace Ice.Norvetra.TranslationTool {
-	internal class ToJavascriptVisitor : AbstractVisitor {	
-		ContextManager context;		
-		RulesManager rules;
-		ReferencesManager refMgr;
-		TypeItVisitor typeItVisitor;      
-
-		int indent = 0;
-
+	internal partial class ToJavascriptVisitor : AbstractVisitor {	
 		#region Translation
 
 		public override object VisitMemberAccessExpression (MemberAccessExpression memberAccessExpression, object data) {

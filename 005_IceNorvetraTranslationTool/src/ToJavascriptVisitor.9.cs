@@ -1,5 +1,4 @@
 using CMicroParser;
-using Ice.Norvetra.Shared;
 using DDW;
 using System;
 using System.Collections;

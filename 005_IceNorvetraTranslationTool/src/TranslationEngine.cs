@@ -15,7 +15,6 @@ using DDW.Collections;
 
 using Ice.Norvetra;
 
-using Ice.Norvetra.VisualTranslators;
 using Ice.Tool;
 using Ice.Lib.Framework;
 
@@ -1123,7 +1122,7 @@ namespace Ice.Norvetra.TranslationTool
 								methodStrings += "\"Map" + attachmentMapCount + "\":" + attachmentFullString;
 
 								//Add internal table 'new' method to the MethodRefHash table so that it would be ranked lower.
-								rfn = refMgr.VisitMethod(classNameWithNS, "GetNew" + tableName, true);
+								refMgr.VisitMethod(classNameWithNS, "GetNew" + tableName, true);
 							}
 						}
 					}
