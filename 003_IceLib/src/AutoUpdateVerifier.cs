@@ -123,8 +123,8 @@ namespace Ice.Lib
          if (!editingAccessNeeded)
          {
             runningAsAdmin = true;
-            RtlAwareMessageBox.Show(Resources.NeedElevatedPrivilages + "\r\n\r\n" + Brironix.InstallPathDirectory,
-                Resources.LaunchInfo, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            RtlAwareMessageBox.Show(Properties.Resources.NeedElevatedPrivilages + "\r\n\r\n" + Brironix.InstallPathDirectory,
+                Properties.Resources.LaunchInfo, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
          }
 
          WriteAutoUpdateLog("\r\nAutoUpdate is running under " + ((runningAsAdmin) ? "as Admin." : "current user."));

@@ -26,7 +26,7 @@ namespace Ice.Lib
                 if (customizations.Any())
                 {
                     string customizationNames = string.Join(", ", customizations.Select(customization => customization.Name));
-                    string message = string.Format(Resources.CoreDeployMustBeAutoIfCustomIsAuto, customizationNames);
+                    string message = string.Format(Properties.Resources.CoreDeployMustBeAutoIfCustomIsAuto, customizationNames);
                     showMessage.Invoke(message);
                     return false;
                 }

@@ -63,7 +63,7 @@ namespace Ice.Lib
          Exception exception;
          if (!tryCopyStream(sourceUri, destFileName, out exception))
          {
-            string message = string.Format(Resources.CouldNotFindAutoUpdateComponent, coreComponent);
+            string message = string.Format(Properties.Resources.CouldNotFindAutoUpdateComponent, coreComponent);
             if (exception != null)
             {
                message = message + Environment.NewLine + Environment.NewLine + exception.ToString();

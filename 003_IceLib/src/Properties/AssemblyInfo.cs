@@ -1,0 +1,7 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+[assembly: AssemblyTitle("Brironix")]
+[assembly: AssemblyCompany("Brironix")]
+[assembly: AssemblyProduct("Brironix")]
+[assembly: InternalsVisibleTo("Brironix.Tests")]
