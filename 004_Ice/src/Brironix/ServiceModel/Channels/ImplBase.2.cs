@@ -790,30 +790,31 @@ namespace Brironix.ServiceModel.Channels
             // Response headers are rebuilt for every call; only the namespaces listed here are
             // kept, and others are ignored.
             ResponseHeaders.Clear();
-            if (OperationContext.Current != null)
+            var incoming = Ice.Shared.Wcf.WcfHelper.GetIncomingMessageHeaders();
+            if (incoming != null)
             {
-                foreach (var header in OperationContext.Current.IncomingMessageHeaders)
+                foreach (var header in incoming)
                 {
                     switch (header.Namespace)
                     {
                         case "urn:epic:headers:CallerTrace":
                             ResponseHeaders.Add(
-                                OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.Trace.CallerTrace>(header.Name, header.Namespace));
+                                incoming.GetHeader<Brironix.Hosting.Trace.CallerTrace>(header.Name, header.Namespace));
                             break;
                         case "urn:epic:headers:License":
-                            ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.License>(header.Name, header.Namespace));
+                            ResponseHeaders.Add(incoming.GetHeader<Brironix.Hosting.License>(header.Name, header.Namespace));
                             break;
                         case "urn:epic:headers:SessionInfo":
-                            ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Brironix.Hosting.SessionInfo>(header.Name, header.Namespace));
+                            ResponseHeaders.Add(incoming.GetHeader<Brironix.Hosting.SessionInfo>(header.Name, header.Namespace));
                             break;
                         case "urn:epic:headers:ContextHeader":
                             // The returned context header is stored so SetHeaders sends it on the
                             // next call.
-                            this.BpmContextHeader = OperationContext.Current.IncomingMessageHeaders.GetHeader<ContextHeader>(header.Name, header.Namespace);
+                            this.BpmContextHeader = incoming.GetHeader<ContextHeader>(header.Name, header.Namespace);
                             this.ResponseHeaders.Add(this.BpmContextHeader);
                             break;
                         case "urn:epic:headers:Telemetry":
-                            this.ResponseHeaders.Add(OperationContext.Current.IncomingMessageHeaders.GetHeader<Telemetry.TelemetryHeader>(header.Name, header.Namespace));
+                            this.ResponseHeaders.Add(incoming.GetHeader<Telemetry.TelemetryHeader>(header.Name, header.Namespace));
                             break;
                     }
                 }
