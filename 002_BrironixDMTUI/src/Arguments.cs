@@ -194,7 +194,7 @@ namespace Brironix.DMT.UI
             // Examples: 
             // -param1 value1 --param2 /param3:"Test-:-work" 
             //   /param4=happy -param5 '--=nice=--'
-            Regex Spliter = new Regex(@"^-{1,2}|^/|=",
+            Regex Spliter = new Regex(@"^-{1,2}|^/|=|:",
                     RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             // Strips at most one single or double quote from each end and keeps the text between

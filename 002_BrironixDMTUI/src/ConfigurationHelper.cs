@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Xml;
 
@@ -181,10 +182,20 @@ namespace Brironix.DMT.UI
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Error: Failed to read config file\n " + filepath + "\n" + ex.Message, "Installation Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowReadError(filepath, ex);
             }
 
             return configValues;
+        }
+
+        /// <summary>
+        /// Kept out of GetConfigValues so the WPF message box is loaded only when a file fails to
+        /// read.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShowReadError(string filepath, Exception ex)
+        {
+            MessageBox.Show("Error: Failed to read config file\n " + filepath + "\n" + ex.Message, "Installation Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>

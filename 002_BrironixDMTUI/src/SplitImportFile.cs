@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Windows;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 
 namespace Brironix.DMT.UI
@@ -24,8 +25,17 @@ namespace Brironix.DMT.UI
             }
             else
             {
-                MessageBox.Show(ErrorMsg, "DMT Import File Split");
+                ShowError(ErrorMsg);
             }
+        }
+
+        /// <summary>
+        /// Kept out of DoSplit so the WPF message box is loaded only when the arguments are wrong.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShowError(string ErrorMsg)
+        {
+            MessageBox.Show(ErrorMsg, "DMT Import File Split");
         }
 
         /// <summary>

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Brironix.DMT.UI
+{
+    /// <summary>
+    /// The WPF application; its resources create the DMTBootstrapper.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
