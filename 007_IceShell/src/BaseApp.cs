@@ -58,7 +58,7 @@ namespace IceShell
         public virtual bool NoUI => false;
         public virtual bool IsWinApp => false;
         public virtual bool HasChangeCompanyLink => true;
-        public virtual Ice.Core.Menu FormInfo => null;
+        public virtual Menu FormInfo => null;
         public Shell ShellApp { get; set; }
         public ShellCurrentAppBarTile CurrentBarTile { get; set; }
         public RenderTargetBitmap OverlayImage { get; set; }

@@ -6,8 +6,6 @@ using Ice.Lib.Framework;
 using Ice.Lib.Searches;
 using Ice.Lib.Shell;
 using Ice.UI.Toolbox;
-using IceShell.Houston.Shell;
-using IceShell.Pages.Search;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -233,7 +233,7 @@ namespace IceShell
             {
                 var menuItems = new List<Menu>();
 
-                foreach (var favItmRow in favoritesManager.GetFavItemsForFolderSeq(this.FolderSeq))
+                foreach (FavoriteDataSet.FavItemsRow favItmRow in favoritesManager.GetFavItemsForFolderSeq(this.FolderSeq))
                 {
                     // Only "MfgSysProgram" items whose ItemName matches a menu ID are listed;
                     // other items are skipped. A new list is built on every read.

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Drawing.Imaging;
 using System.IO;
 using Ice.Lib;
-using Ice.Lib.FileStore;
+using static Ice.Lib.FileStore;
 using Microsoft.Win32;
 
 namespace IceShell

@@ -2,7 +2,7 @@ using Brironix.ServiceModel;
 using Ice.BO;
 using Ice.BO.WrapperHelpers;
 using Ice.Lib.ExtendedProps;
-using Ice.Lib.UI.SessionData;
+using static Ice.Lib.UI.SessionData;
 using IceShell.Apps.Controls;
 using IceShell.Apps.Layout;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using Ice.Lib.Framework;
 using Ice.Lib.Searches;
 using IceShell.Apps.Controls.Touch;
-using IceShell.Pages.Launcher;
 using Infragistics.Windows;
 using System;
 using System.Collections.Generic;

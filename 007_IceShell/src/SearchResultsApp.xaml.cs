@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using IceShell.Apps;
 using IceShell.Apps.Controls;
 using IceShell.Apps.Home;
 using IceShell.Apps.MainMenu.Dialogs;

@@ -1,6 +1,5 @@
 using IceShell.Apps.Controls;
 using IceShell.Apps.Controls.Touch;
-using IceShell.Lib;
 using Ice.Lib;
 using System.Collections.Generic;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Ice.Lib.Framework;
 using System.Windows;
-using Ice.Lib.Session;
 using Ice.Menu.Main;
 using Ice.Lib.UI;
 using System.Diagnostics.CodeAnalysis;

@@ -3,7 +3,7 @@ using Ice.Common;
 using Ice.Core;
 using Ice.Lib;
 using Ice.Lib.Framework;
-using Ice.Lib.Startup;
+using static Ice.Lib.Startup;
 using IceShell;
 using IceShell.Resources;
 using System;

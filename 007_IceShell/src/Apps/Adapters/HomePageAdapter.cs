@@ -419,7 +419,7 @@ namespace IceShell.Apps.Adapters
             groupRow.IsFaveDefault = true;
             defSize = new TileSize(1, 1);
             maxSize = new TileSize(2, 3);
-            FavoriteFolder[] faveOfolders = BaseApp.SessionMgr.MenuDataManager.GetFavoriteFolders();
+            List<FavoriteFolder> faveOfolders = BaseApp.SessionMgr.MenuDataManager.GetFavoriteFolders();
             foreach (FavoriteFolder folder in faveOfolders)
             {
                 AddFavoritesTile(groupRow.GroupID, folder.Description, "FaveColor5", defSize, maxSize, folder.FolderSeq);

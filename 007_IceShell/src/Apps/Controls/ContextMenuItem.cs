@@ -14,15 +14,15 @@ namespace IceShell.Apps.Controls
         /// Constructor for Context Menu Items
         /// </summary>
         /// <param name="key">The key of each context menu</param>
-        /// <param name="imgStr">The img filename</param>
-        /// <param name="titleStr">The title of the element</param>
-        public ContextMenuItem(string key, string imgStr, string titleStr)
+        /// <param name="image">The img filename</param>
+        /// <param name="header">The title of the element</param>
+        public ContextMenuItem(string key, string image, string header)
         {
             this.Tag = key;
-            this.Header = titleStr;
+            this.Header = header;
             this.Icon = new Image()
             {
-                Source = new BitmapImage(new Uri(UIHelper.IMG_PATH + imgStr)),
+                Source = new BitmapImage(new Uri(UIHelper.IMG_PATH + image)),
                 Height = 18,
                 Width = 18
             };

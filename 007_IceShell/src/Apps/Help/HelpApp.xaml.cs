@@ -67,7 +67,7 @@ namespace IceShell.Apps.Help
         /// </summary>
         public override string Title
         {
-            get { return Resources.Strings.App_Common_Help; }
+            get { return IceShell.Resources.Strings.App_Common_Help; }
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace IceShell.Apps.Help
                     Ice.Lib.Help.SetUpLinks(BaseApp.SessionMgr.SessionCache.CurrentSession);
                     if (string.IsNullOrEmpty(Ice.Lib.Help.LearningCenterUrl))
                     {
-                        LormevexMessageBox.Show(Resources.Strings.App_Help_ELC_NotConfigured, Resources.Strings.App_Help_Error,
+                        LormevexMessageBox.Show(IceShell.Resources.Strings.App_Help_ELC_NotConfigured, IceShell.Resources.Strings.App_Help_Error,
                             System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         break;
                     }

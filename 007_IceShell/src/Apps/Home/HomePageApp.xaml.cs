@@ -872,7 +872,7 @@ namespace IceShell.Apps.Home
 
                 case "homeshell.launchWinForm":
                     LaunchWinFormArgs winFormArgs = (LaunchWinFormArgs)clientAction.args;
-                    WinFormsManager.LaunchWinFormHostApp(this, winFormArgs.MenuRow, true, winFormArgs.CompanyId, winFormArgs.AppserverUrl, plantId: winFormArgs.PlantId, launchOptions:winFormArgs.LaunchOptions);
+                    WinFormsManager.LaunchWinFormHostApp(this, winFormArgs.MenuRow, true, winFormArgs.CompanyId, winFormArgs.AppserverUrl, plantID: winFormArgs.PlantId, launchFormOptions:winFormArgs.LaunchOptions);
                     break;
             }
         }

@@ -16,6 +16,7 @@ using Ice.Lib.Framework.Bridge.ClientBehavior;
 using Ice.Lib.UI;
 using Ice.Config;
 using Ice.Lib;
+using IceShell.Apps.DataDiscovery;
 using IceShell.Apps.Help;
 
 namespace IceShell.Apps.Home
@@ -494,6 +495,28 @@ namespace IceShell.Apps.Home
 
 		public void AddFormLinkTile(int groupID, string groupTitle, string color, string title, string path, string appServer, string company, string plant, Guid imageRowId)
 		{
+		}
+
+		object HomePageWeb.IWebHomePage.PostMessageToHomePage(string action, string args)
+		{
+			PostMessageToHomePage(action, args);
+			return null;
+		}
+
+		void HomePageWeb.IWebHomePage.RegisterJavascriptFunction(string jsFunctionName, EO.WebBrowser.JSExtInvokeHandler handler)
+		{
+			eoWebView.RegisterJSExtensionFunction(jsFunctionName, handler);
+		}
+
+		void HomePageWeb.IWebHomePage.RegisterJavascriptFunction(string jsFunctionName, Func<object, object[], object> handler)
+		{
+			eoWebView.RegisterJSExtensionFunction(jsFunctionName, (sender, jsExtInvokeArgs) =>
+				jsExtInvokeArgs.ReturnValue = handler(sender, (object[])jsExtInvokeArgs.Arguments));
+		}
+
+		object HomePageWeb.IWebHomePage.EvaluateJavascript(string code)
+		{
+			return eoWebView.EvalScript(code);
 		}
 
 		public void RequestGroups(Action<Dictionary<int, string>, int?> callback)

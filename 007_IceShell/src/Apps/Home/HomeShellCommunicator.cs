@@ -8,7 +8,7 @@ using Ice.Lib.Framework;
 using Ice.Lib.Framework.Bridge;
 using Ice.Lib.Framework.Bridge.Launch;
 using Ice.Lib.Framework.Bridge.TokenAndContext;
-using Ice.Lib.Framework.FormFunctions;
+using static Ice.Lib.Framework.FormFunctions;
 using Ice.Lib.HelpOverlay;
 using Ice.Lib.ObjExecer;
 using Ice.Lib.Social;
@@ -17,13 +17,10 @@ using Ice.Lib.UI;
 using Ice.UI.Adapters;
 using Ice.UI.FormFunctions;
 using Ice.UI.MenuUtility;
-using IceShell.Adapters;
 using IceShell.Apps;
 using IceShell.Apps.DataDiscovery;
 using IceShell.Apps.Help;
-using IceShell.Apps.HomePageHtml;
 using IceShell.Apps.HomePageWeb;
-using IceShell.Apps.MenuWindow;
 using IceShell.Resources;
 using Newtonsoft.Json;
 using System;
@@ -856,7 +853,7 @@ namespace IceShell.Apps.Home
         /// </summary>
         private void HistoryItemsChanged(object sender, HistoryChangeEventArgs e)
         {
-            if (e.Action == HistoryAction.Remove)
+            if (e.Action == HistoryAction.Clear)
             {
                 webHomePage.PostMessageToHomePage("clearRecents", "{}");
             }

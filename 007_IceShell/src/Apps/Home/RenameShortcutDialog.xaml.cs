@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using Ice.Core.Session;
+using static Ice.Core.Session;
 
 using Infragistics.Controls.Editors;
 

@@ -1,4 +1,4 @@
-using Ice.Core.Session;
+using static Ice.Core.Session;
 using Ice.Lib;
 using IceShell.Apps.Home;
 using System;

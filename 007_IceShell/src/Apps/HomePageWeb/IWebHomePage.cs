@@ -14,5 +14,9 @@ namespace IceShell.Apps.HomePageWeb
 		void NotifyFavoritesChanged();
 		void AddFormLinkTile(int groupID, string groupTitle, string color, string title, string path, string appServer, string company, string plant, Guid imageRowId);
 		void RequestGroups(Action<Dictionary<int, string>, int?> callback);
+		object PostMessageToHomePage(string action, string args);
+		void RegisterJavascriptFunction(string jsFunctionName, EO.WebBrowser.JSExtInvokeHandler handler);
+		void RegisterJavascriptFunction(string jsFunctionName, Func<object, object[], object> handler);
+		object EvaluateJavascript(string code);
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ice.Lib;
 using IceShell.Apps.Adapters;
-using IceShell.Apps.Shell;
 using IceShell.Resources;
 using System.Data;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Ice.Core;
 using Ice.Lib;
 using IceShell.Apps.Adapters;
-using IceShell.Apps.Shell;
 using IceShell.Resources;
 
 namespace IceShell.Apps.Layout

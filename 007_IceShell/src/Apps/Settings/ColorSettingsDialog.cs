@@ -6,6 +6,7 @@ namespace IceShell.Apps.Settings
     using System.Windows.Input;
     using System.Windows.Media;
     using IceShell.Apps.Controls;
+    using static IceShell.Resources.Strings;
 
     /// <summary>
     /// Logic for ColorSettingsDialog.xaml

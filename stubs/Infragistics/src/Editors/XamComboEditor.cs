@@ -43,9 +43,35 @@ namespace Infragistics.Controls.Editors
         /// <summary>
         /// One <see cref="ComboEditorItem"/> per item, its Data being the item itself.
         /// </summary>
-        public new ReadOnlyCollection<ComboEditorItem> Items
+        public new ComboEditorItemCollection Items
         {
-            get { return new ReadOnlyCollection<ComboEditorItem>(base.Items.Cast<object>().Select(data => new ComboEditorItem(this, data)).ToList()); }
+            get { return new ComboEditorItemCollection(this, base.Items.Cast<object>().Select(data => new ComboEditorItem(this, data)).ToList()); }
+        }
+
+        /// <summary>
+        /// The wrapped items; Clear empties the combo (unbinding its ItemsSource when bound).
+        /// </summary>
+        public class ComboEditorItemCollection : ReadOnlyCollection<ComboEditorItem>
+        {
+            private readonly XamComboEditor owner;
+
+            internal ComboEditorItemCollection(XamComboEditor owner, System.Collections.Generic.IList<ComboEditorItem> items)
+                : base(items)
+            {
+                this.owner = owner;
+            }
+
+            public void Clear()
+            {
+                if (owner.ItemsSource != null)
+                {
+                    owner.ItemsSource = null;
+                }
+                else
+                {
+                    ((ComboBox)owner).Items.Clear();
+                }
+            }
         }
 
         /// <summary>

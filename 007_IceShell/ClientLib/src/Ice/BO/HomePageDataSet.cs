@@ -186,11 +186,6 @@ namespace Ice.BO
 				return this.IsNull("Title");
 			}
 
-			public void SetTitleNull()
-			{
-				this["Title"] = DBNull.Value;
-			}
-
 			public string Title
 			{
 				get { return this.Get<string>("Title"); }
@@ -202,11 +197,6 @@ namespace Ice.BO
 				return this.IsNull("Path");
 			}
 
-			public void SetPathNull()
-			{
-				this["Path"] = DBNull.Value;
-			}
-
 			public string Path
 			{
 				get { return this.Get<string>("Path"); }
@@ -216,11 +206,6 @@ namespace Ice.BO
 			public bool IsDisplayPathNull()
 			{
 				return this.IsNull("DisplayPath");
-			}
-
-			public void SetDisplayPathNull()
-			{
-				this["DisplayPath"] = DBNull.Value;
 			}
 
 			public string DisplayPath
@@ -240,11 +225,6 @@ namespace Ice.BO
 				return this.IsNull("LinkType");
 			}
 
-			public void SetLinkTypeNull()
-			{
-				this["LinkType"] = DBNull.Value;
-			}
-
 			public string LinkType
 			{
 				get { return this.Get<string>("LinkType"); }
@@ -254,11 +234,6 @@ namespace Ice.BO
 			public bool IsLinePathNull()
 			{
 				return this.IsNull("LinePath");
-			}
-
-			public void SetLinePathNull()
-			{
-				this["LinePath"] = DBNull.Value;
 			}
 
 			public string LinePath
@@ -272,11 +247,6 @@ namespace Ice.BO
 				return this.IsNull("LineLinkType");
 			}
 
-			public void SetLineLinkTypeNull()
-			{
-				this["LineLinkType"] = DBNull.Value;
-			}
-
 			public string LineLinkType
 			{
 				get { return this.Get<string>("LineLinkType"); }
@@ -286,11 +256,6 @@ namespace Ice.BO
 			public bool IsColorNull()
 			{
 				return this.IsNull("Color");
-			}
-
-			public void SetColorNull()
-			{
-				this["Color"] = DBNull.Value;
 			}
 
 			public string Color
@@ -308,11 +273,6 @@ namespace Ice.BO
 			public bool IsPlantNull()
 			{
 				return this.IsNull("Plant");
-			}
-
-			public void SetPlantNull()
-			{
-				this["Plant"] = DBNull.Value;
 			}
 
 			public string Plant
@@ -374,11 +334,6 @@ namespace Ice.BO
 				return this.IsNull("BaqId");
 			}
 
-			public void SetBaqIdNull()
-			{
-				this["BaqId"] = DBNull.Value;
-			}
-
 			public string BaqId
 			{
 				get { return this.Get<string>("BaqId"); }
@@ -438,11 +393,6 @@ namespace Ice.BO
 				return this.IsNull("FavoriteFolderSeq");
 			}
 
-			public void SetFavoriteFolderSeqNull()
-			{
-				this["FavoriteFolderSeq"] = DBNull.Value;
-			}
-
 			public int FavoriteFolderSeq
 			{
 				get { return this.Get<int>("FavoriteFolderSeq"); }
@@ -452,11 +402,6 @@ namespace Ice.BO
 			public bool IsImageBlobNull()
 			{
 				return this.IsNull("ImageBlob");
-			}
-
-			public void SetImageBlobNull()
-			{
-				this["ImageBlob"] = DBNull.Value;
 			}
 
 			public byte[] ImageBlob

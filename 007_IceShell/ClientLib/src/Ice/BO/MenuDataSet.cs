@@ -44,11 +44,6 @@ namespace Ice.BO
 				this.Rows.Add(row);
 			}
 
-			public MenuRow FindByCompanyMenuID(string company, string menuID)
-			{
-				return this.FindByKey(company, menuID);
-			}
-
 			public MenuRow FindByMenuID(string menuID)
 			{
 				var rows = this.Select("MenuID = '" + (menuID ?? string.Empty).Replace("'", "''") + "'");

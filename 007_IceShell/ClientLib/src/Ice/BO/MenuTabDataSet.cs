@@ -30,21 +30,6 @@ namespace Ice.BO
 				this.Key("UserID", "TabSeq");
 			}
 
-			public MenuTabRow NewMenuTabRow()
-			{
-				return (MenuTabRow)this.NewRow();
-			}
-
-			public void AddMenuTabRow(MenuTabRow row)
-			{
-				this.Rows.Add(row);
-			}
-
-			public MenuTabRow FindByUserIDTabSeq(string userID, int tabSeq)
-			{
-				return this.FindByKey(userID, tabSeq);
-			}
-
 		}
 
 		public partial class MenuTabRow : TypedRow

@@ -27,21 +27,6 @@ namespace Ice.BO
 				this.Key("SecCode");
 			}
 
-			public SecurityListRow NewSecurityListRow()
-			{
-				return (SecurityListRow)this.NewRow();
-			}
-
-			public void AddSecurityListRow(SecurityListRow row)
-			{
-				this.Rows.Add(row);
-			}
-
-			public SecurityListRow FindBySecCode(string secCode)
-			{
-				return this.FindByKey(secCode);
-			}
-
 		}
 
 		public partial class SecurityListRow : TypedRow

@@ -34,16 +34,6 @@ namespace Ice.BO
 			this.Rows.Add(row);
 		}
 
-		public void RemoveRow(TRow row)
-		{
-			this.Rows.Remove(row);
-		}
-
-		public TRow NewTypedRow()
-		{
-			return (TRow)this.NewRow();
-		}
-
 		public IEnumerator<TRow> GetEnumerator()
 		{
 			return this.Rows.Cast<TRow>().GetEnumerator();

@@ -357,11 +357,6 @@ namespace Ice.BO
 				this.Rows.Add(row);
 			}
 
-			public UserCompRow FindByUserIDCompany(string userID, string company)
-			{
-				return this.FindByKey(userID, company);
-			}
-
 		}
 
 		public partial class UserCompRow : TypedRow
@@ -417,16 +412,6 @@ namespace Ice.BO
 				this.Column<string>("ExtCompID");
 				this.Column<string>("CurPlant");
 				this.Key("UserID", "Company", "ExtCompID");
-			}
-
-			public UserCompExtRow NewUserCompExtRow()
-			{
-				return (UserCompExtRow)this.NewRow();
-			}
-
-			public void AddUserCompExtRow(UserCompExtRow row)
-			{
-				this.Rows.Add(row);
 			}
 
 			public UserCompExtRow FindByUserIDCompanyExtCompID(string userID, string company, string extCompID)

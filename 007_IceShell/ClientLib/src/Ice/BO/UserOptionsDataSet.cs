@@ -76,11 +76,6 @@ namespace Ice.BO
 				return this.IsNull("AppLogoFile");
 			}
 
-			public void SetAppLogoFileNull()
-			{
-				this["AppLogoFile"] = DBNull.Value;
-			}
-
 			public string AppLogoFile
 			{
 				get { return this.Get<string>("AppLogoFile"); }
@@ -121,16 +116,6 @@ namespace Ice.BO
 			{
 				get { return this.Get<string>("ThemeFontWeight"); }
 				set { this.Set("ThemeFontWeight", value); }
-			}
-
-			public bool IsThemeFontSizeNull()
-			{
-				return this.IsNull("ThemeFontSize");
-			}
-
-			public void SetThemeFontSizeNull()
-			{
-				this["ThemeFontSize"] = DBNull.Value;
 			}
 
 			public decimal ThemeFontSize

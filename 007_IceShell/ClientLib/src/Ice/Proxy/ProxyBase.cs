@@ -28,6 +28,20 @@ namespace Ice.Proxy
 		/// </summary>
 		protected TResult Call<TResult>(string methodName, Func<TContract, TResult> call)
 		{
+			return this.Call(methodName, typeof(TResult).FullName, call);
+		}
+
+		protected void Call(string methodName, Action<TContract> call)
+		{
+			this.Call(methodName, "System.Void", service =>
+			{
+				call(service);
+				return true;
+			});
+		}
+
+		private TResult Call<TResult>(string methodName, string returnTypeStr, Func<TContract, TResult> call)
+		{
 			this.HandleContractInitCall(true);
 			this.RetryCount = this.OperationRetryCount;
 
@@ -54,21 +68,12 @@ namespace Ice.Proxy
 				}
 				finally
 				{
-					this.HandleContractFinally(methodName, typeof(TResult).FullName, true);
+					this.HandleContractFinally(methodName, returnTypeStr, true);
 				}
 			}
 			while (again);
 
 			return result;
-		}
-
-		protected void Call(string methodName, Action<TContract> call)
-		{
-			this.Call(methodName, service =>
-			{
-				call(service);
-				return true;
-			});
 		}
 
 		/// <summary>

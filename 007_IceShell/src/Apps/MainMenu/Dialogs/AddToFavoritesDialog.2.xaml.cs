@@ -1,5 +1,4 @@
 using IceShell.Apps.Adapters;
-using IceShell.Apps.MainMenu.Models;
 using Ice.BO;
 using System.Windows;
 using System.Windows.Controls;

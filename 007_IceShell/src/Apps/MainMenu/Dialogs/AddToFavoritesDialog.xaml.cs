@@ -1,5 +1,4 @@
 using System.Windows;
-using ShellLib;
 using IceShell.Resources;
 
 namespace IceShell.Apps.MainMenu.Dialogs

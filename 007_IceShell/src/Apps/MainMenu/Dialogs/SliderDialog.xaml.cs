@@ -1,6 +1,5 @@
 namespace IceShell.Apps.MainMenu.Dialogs
 {
-    using ShellLib;
 
     /// <summary>
     /// ZoomLevel

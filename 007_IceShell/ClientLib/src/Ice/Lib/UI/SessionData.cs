@@ -125,11 +125,6 @@ namespace Ice.Lib.UI
 				this.Rows.Add(row);
 			}
 
-			public PlantRow FindByAppServerURLCompanyIDPlantID(string appServerURL, string companyID, string plantID)
-			{
-				return this.FindByKey(appServerURL, companyID, plantID);
-			}
-
 			public PlantRow AddPlantRow(string appServerURL, string companyID, string plantID, string name)
 			{
 				var row = this.NewPlantRow();
