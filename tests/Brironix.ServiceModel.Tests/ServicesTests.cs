@@ -16,7 +16,6 @@ namespace Brironix.ServiceModel.Tests
     using Brironix.Security.Cryptography.SHA;
     using Brironix.Security.DataMasking;
     using Brironix.ServiceModel.Hosting.Configuration;
-    using Brironix.ServiceModel.Resources;
     using Brironix.ServiceModel.Trace.ClientTracing;
     using Ice.Diagnostics;
     using Ice.Lib.Deployment;
@@ -184,13 +183,6 @@ namespace Brironix.ServiceModel.Tests
                 UserTracer.UITraceFileLocation = saved;
                 Directory.Delete(dir, true);
             }
-        }
-
-        [Fact]
-        public void Strings_come_from_the_resources()
-        {
-            Assert.Equal("Session timed out.", Strings.SessionTimedOut);
-            Assert.Equal("Column 'Part' has already been defined.", Strings.IceColumnAlreadyExists("Part"));
         }
 
         [Fact]

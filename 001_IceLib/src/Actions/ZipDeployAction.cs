@@ -24,11 +24,6 @@ namespace Ice.Lib.Actions
             this.zipLocation = zipLocation;
         }
 
-        public System.Uri ZipLocation
-        {
-            get { return this.zipLocation; }
-        }
-
         string ZipFileName
         {
             get

@@ -137,8 +137,28 @@ namespace Ice.Bpm.Context
 			}
 		}
 
+		/// <summary> A row of one of the tables; reading a column that holds DBNull throws a StrongTypingException. </summary>
+		public abstract class ContextRow : DataRow
+		{
+			internal ContextRow(DataRowBuilder builder)
+				: base(builder)
+			{
+			}
+
+			protected object GetValue(string columnName)
+			{
+				var value = this[columnName];
+				if (value == DBNull.Value)
+				{
+					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
+				}
+
+				return value;
+			}
+		}
+
 		/// <summary> A row of the BpmData table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class BpmDataRow : DataRow
+		public partial class BpmDataRow : ContextRow
 		{
 			internal BpmDataRow(DataRowBuilder builder)
 				: base(builder)
@@ -588,17 +608,6 @@ namespace Ice.Bpm.Context
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
 			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
-			}
 		}
 
 		/// <summary> The CallStack table. </summary>
@@ -635,7 +644,7 @@ namespace Ice.Bpm.Context
 		}
 
 		/// <summary> A row of the CallStack table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class CallStackRow : DataRow
+		public partial class CallStackRow : ContextRow
 		{
 			internal CallStackRow(DataRowBuilder builder)
 				: base(builder)
@@ -664,17 +673,6 @@ namespace Ice.Bpm.Context
 			{
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
-			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
 			}
 		}
 
@@ -713,7 +711,7 @@ namespace Ice.Bpm.Context
 		}
 
 		/// <summary> A row of the CallState table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class CallStateRow : DataRow
+		public partial class CallStateRow : ContextRow
 		{
 			internal CallStateRow(DataRowBuilder builder)
 				: base(builder)
@@ -742,17 +740,6 @@ namespace Ice.Bpm.Context
 			{
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
-			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
 			}
 		}
 
@@ -796,7 +783,7 @@ namespace Ice.Bpm.Context
 		}
 
 		/// <summary> A row of the Client table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class ClientRow : DataRow
+		public partial class ClientRow : ContextRow
 		{
 			internal ClientRow(DataRowBuilder builder)
 				: base(builder)
@@ -862,17 +849,6 @@ namespace Ice.Bpm.Context
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
 			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
-			}
 		}
 
 		/// <summary> The ClientHandler table. </summary>
@@ -919,7 +895,7 @@ namespace Ice.Bpm.Context
 		}
 
 		/// <summary> A row of the ClientHandler table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class ClientHandlerRow : DataRow
+		public partial class ClientHandlerRow : ContextRow
 		{
 			internal ClientHandlerRow(DataRowBuilder builder)
 				: base(builder)
@@ -954,17 +930,6 @@ namespace Ice.Bpm.Context
 			{
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
-			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
 			}
 		}
 
@@ -1009,7 +974,7 @@ namespace Ice.Bpm.Context
 		}
 
 		/// <summary> A row of the InfoMessage table; reading a column that holds DBNull throws a StrongTypingException. </summary>
-		public partial class InfoMessageRow : DataRow
+		public partial class InfoMessageRow : ContextRow
 		{
 			internal InfoMessageRow(DataRowBuilder builder)
 				: base(builder)
@@ -1080,17 +1045,6 @@ namespace Ice.Bpm.Context
 			{
 				get { return (string)this.GetValue("RowMod"); }
 				set { this["RowMod"] = value; }
-			}
-
-			private object GetValue(string columnName)
-			{
-				var value = this[columnName];
-				if (value == DBNull.Value)
-				{
-					throw new StrongTypingException("The value for column '" + columnName + "' in table '" + this.Table.TableName + "' is DBNull.", null);
-				}
-
-				return value;
 			}
 		}
 
