@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 
 using Ice.Shared.Wcf;
 using Ice.Shared.Wcf.Channels;
@@ -49,6 +50,13 @@ namespace AppServer
 
 		public void Open()
 		{
+			// Mono's HTTP channel keeps one pool thread waiting for requests per endpoint; the pool
+			// must start with more threads than that, or each call waits while the pool grows.
+			int endpoints = Services.Sum(t => t.GetInterfaces().Count(i => i.IsDefined(typeof(ServiceContractAttribute), false)));
+			int workers, ports;
+			ThreadPool.GetMinThreads(out workers, out ports);
+			ThreadPool.SetMinThreads(Math.Max(workers, 2 * endpoints + 8), Math.Max(ports, 2 * endpoints + 8));
+
 			foreach (var serviceType in Services)
 			{
 				var service = Activator.CreateInstance(serviceType, this.State);
