@@ -240,7 +240,15 @@ namespace Ice.Lib
          }
 
          object launch = Activator.CreateInstance(menuAssembly.GetType(launchClassName, true));
-         launch.GetType().GetMethod(LaunchMethodName, Type.EmptyTypes).Invoke(launch, null);
+         try
+         {
+            launch.GetType().GetMethod(LaunchMethodName, Type.EmptyTypes).Invoke(launch, null);
+         }
+         catch (TargetInvocationException e) when (e.InnerException != null)
+         {
+            // the menu's own failure is what the user is told, not the reflection wrapper
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+         }
       }
 
       private static void StartAutoUpdate(CommandArguments commandArguments, Configuration configuration)

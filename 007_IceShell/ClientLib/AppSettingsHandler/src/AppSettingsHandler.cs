@@ -85,7 +85,7 @@ namespace Ice.Lib
 		/// <summary>
 		/// A value of any element of the sysconfig (userSettings first).
 		/// </summary>
-		internal static string GetValueOfElement(string elementName, string key, string defaultValue)
+		public static string GetValueOfElement(string elementName, string key, string defaultValue)
 		{
 			lock (sync)
 			{
