@@ -37,11 +37,13 @@ namespace ClientLib.Tests
 				Assert.Equal(LicensableUserCounts.DefaultUser, session.LicenseTypeID);
 
 				var cache = new SessionCache((url, company, plant, reuse) => null);
-				Session changed = null;
+				Session changed = null, currentWhenInitialSet = null;
 				cache.CurrentSessionChanged += (sender, e) => changed = e.NewSession;
+				cache.InitialSessionChanged += (sender, e) => currentWhenInitialSet = cache.CurrentSession;
 				cache.CurrentSession = session;
 				Assert.Same(session, cache.InitialSession);
 				Assert.Same(session, changed);
+				Assert.Same(session, currentWhenInitialSet);
 
 				session.CompanyID = "EPIC07";
 				Assert.Equal("Epic Second Company", session.CompanyName);

@@ -778,7 +778,7 @@ namespace IceShell
 
             if (sessionMgr.SessionCache.CurrentSession == null)
             {
-                var logon = new LoginWindow((Session)null);
+                var logon = new LoginWindow(AppSettingsHandler.GetValue(AppSettingsSections.General, "AppServerURL"), sessionMgr.MenuLauncher.InitialLicenseType, string.Empty, false);
                 bool? result = logon.Show(sessionMgr.AutoLogOnInformation.SessionTokenType != SessionTokenType.NoToken);
                 Session newSession = result == true ? logon.NewSession : null;
                 logon.Cleanup();
@@ -788,7 +788,7 @@ namespace IceShell
                     return;
                 }
 
-                sessionMgr.SessionCache.InitialSession = newSession;
+                // The first current session is the initial one too.
                 sessionMgr.SessionCache.CurrentSession = newSession;
             }
             else if (sessionMgr.SessionCache.InitialSession == null)

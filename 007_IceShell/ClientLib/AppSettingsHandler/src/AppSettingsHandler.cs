@@ -67,9 +67,12 @@ namespace Ice.Lib
 			return GetValue(AppSettingsSections.General, key, defaultValue);
 		}
 
+		/// <summary>
+		/// The value of key in section; null when the sysconfig has no such setting.
+		/// </summary>
 		public static string GetValue(AppSettingsSections section, string key)
 		{
-			return GetValue(section, key, string.Empty);
+			return GetValue(section, key, null);
 		}
 
 		public static string GetValue(AppSettingsSections section, string key, string defaultValue)

@@ -39,18 +39,19 @@ namespace Ice.Lib.UI
 
 			set
 			{
-				if (this.initialSession == null && value != null)
-				{
-					this.InitialSession = value;
-				}
-
 				if (ReferenceEquals(this.currentSession, value))
 				{
 					return;
 				}
 
+				// Stored first: the handlers of the initial session read the current one.
 				var old = this.currentSession;
 				this.currentSession = value;
+				if (this.initialSession == null && value != null)
+				{
+					this.InitialSession = value;
+				}
+
 				this.CurrentSessionChanged?.Invoke(this, new SessionChangedEventArgs(old, value));
 			}
 		}
