@@ -8,6 +8,7 @@ using Ice.Lib.Framework.Bridge.Launch;
 using Ice.Lib.Framework.Bridge.TokenAndContext;
 
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Ice.Lib.Framework.Bridge
 {
@@ -179,7 +180,7 @@ namespace Ice.Lib.Framework.Bridge
 			}
 
 			var envelope = JsonConvert.DeserializeObject<BridgeEnvelope>(text);
-			var message = new ActionMessage { action = envelope.action, args = envelope.args, source = envelope.source };
+			var message = new ActionMessage { action = envelope.action, args = ToArguments(envelope.action, envelope.args), source = envelope.source };
 			if (envelope.global && !this.receiveGlobalMessages)
 			{
 				return null;
@@ -188,6 +189,29 @@ namespace Ice.Lib.Framework.Bridge
 			var answer = this.behaviorProvider.Receive(message, envelope.global, envelope.request);
 			return envelope.request ? JsonConvert.SerializeObject(answer) : null;
 		}
+
+		/// <summary>
+		/// The arguments as the handlers cast them: the action's argument type where it has one,
+		/// else the plain value.
+		/// </summary>
+		private static object ToArguments(string action, object args)
+		{
+			Type type;
+			if (args is JToken token && argumentTypes.TryGetValue(action ?? string.Empty, out type))
+			{
+				return token.ToObject(type);
+			}
+
+			return args is JValue value ? value.Value : args;
+		}
+
+		private static readonly Dictionary<string, Type> argumentTypes = new Dictionary<string, Type>
+		{
+			{ "homeshell.ChangeSession", typeof(ChangeSessionArgs) },
+			{ "homeshell.ChangeWorkstation", typeof(ChangeWorkstationArgs) },
+			{ "homeshell.ChangeSpecificUser", typeof(ChangeSpecificUserArgs) },
+			{ "homeshell.LoadWpfApp", typeof(LoadWpfAppArgs) },
+		};
 
 		private class BridgeEnvelope
 		{
