@@ -34,7 +34,6 @@ namespace Brironix.DMT.UI
         {
             this.Name = name;
             this.Description = description;
-            this.MenuItem = menuItem;
             this._tabs = tabs;
             this._properties = properties;
             this._arguments = arguments;
@@ -55,8 +54,6 @@ namespace Brironix.DMT.UI
         public string Name { get; private set; }
 
         public string Description { get; private set; }
-
-        public ImportMenuItem MenuItem { get; private set; }
 
         /// <summary>
         /// The tab's header: the name, with the percentage done while the import runs, e.g.

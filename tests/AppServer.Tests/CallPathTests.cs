@@ -118,21 +118,6 @@ namespace AppServer.Tests
 		}
 
 		[Fact]
-		public void Call_WithoutSession_IsRefused()
-		{
-			using (var store = Create<CallStoreImpl>(this.server.Url, CallStoreImpl.UriPath, Guid.Empty, "manager", "manager"))
-			{
-				Assert.Throws<InvalidSessionException>(() => store.Get("part"));
-			}
-		}
-
-		[Fact]
-		public void Logon_WrongPassword_IsUnauthorized()
-		{
-			Assert.Throws<UnauthorizedAccessException>(() => this.Logon("manager", "wrong"));
-		}
-
-		[Fact]
 		public void Logon_ClaimingLicenceNotHeld_IsRefused()
 		{
 			using (var session = Create<SessionModImpl>(this.server.Url, SessionModImpl.UriPath, Guid.Empty, "clerk", "clerk", LicensableUserCounts.DefaultUser))

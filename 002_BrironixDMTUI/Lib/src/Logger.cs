@@ -1,4 +1,3 @@
-using System;
 using log4net;
 using log4net.Config;
 
@@ -9,8 +8,6 @@ namespace Brironix.DMT.Lib
     /// </summary>
     public static class Logger
     {
-        private static readonly ILog log = LogManager.GetLogger(typeof(Logger));
-
         /// <summary>
         /// Reads the log4net section of the program's .config file; without one, nothing is
         /// logged.

@@ -14,13 +14,5 @@ namespace IceShell.Apps.Controls
         {
             return (Color)ColorConverter.ConvertFromString(hex);
         }
-
-        /// <summary>
-        /// The "#AARRGGBB" text of a colour.
-        /// </summary>
-        public static string GetHexFromColor(Color color)
-        {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.A, color.R, color.G, color.B);
-        }
     }
 }

@@ -126,8 +126,6 @@ namespace AppServer
 	/// </summary>
 	public class ReceivedCall
 	{
-		public string Service { get; set; }
-
 		public string Operation { get; set; }
 
 		public Guid SessionID { get; set; }

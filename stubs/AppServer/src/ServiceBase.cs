@@ -36,7 +36,6 @@ namespace AppServer
 
 			var call = new ReceivedCall
 			{
-				Service = this.GetType().Name,
 				Operation = operation,
 				SessionID = sessionInfo == null ? Guid.Empty : sessionInfo.SessionID,
 				ClaimedLicense = license == null ? null : license.Claimedlicense,

@@ -823,14 +823,10 @@ namespace AppServer
 
 		public TokenServiceDataSet GetAccessToken(Guid clientID, string clientSecret, string scope)
 		{
-			var session = this.Open(nameof(GetAccessToken));
+			this.Open(nameof(GetAccessToken));
 
-			// A token names the session it was given for; the stand-in keeps it for an hour.
+			// A new random token for each call; it is said to last an hour.
 			var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray());
-			lock (this.Data)
-			{
-				this.Data.Tokens[token] = session.SessionID;
-			}
 
 			var result = new TokenServiceDataSet();
 			var row = result.TokenService.NewTokenServiceRow();
@@ -1179,8 +1175,6 @@ namespace AppServer
 		public Dictionary<string, PersonalLayout> Personal { get; } = new Dictionary<string, PersonalLayout>();
 
 		public Dictionary<string, PublishedLayout> Published { get; } = new Dictionary<string, PublishedLayout>();
-
-		public Dictionary<string, Guid> Tokens { get; } = new Dictionary<string, Guid>();
 
 		public Dictionary<Guid, byte[]> Files { get; } = new Dictionary<Guid, byte[]>();
 
