@@ -24,6 +24,19 @@ namespace CMicroParser.Tests.Sample
                     text += name;
                 }
             }
+            for (int i = 0; i < count; i++)
+            {
+                text += i;
+            }
+            switch (count)
+            {
+                case 1:
+                    text += "one";
+                    break;
+            }
+            var longNames = names.Where(n => n.Length > 3);
+            var query = from n in names where n.Length > 1 select n;
+            var copy = new List<string> { text };
             return text;
         }
     }
@@ -34,6 +47,7 @@ namespace CMicroParser.Tests
     public class TypeItVisitorTests
     {
         private const string CounterSource = @"using System.Collections.Generic;
+using System.Linq;
 
 namespace CMicroParser.Tests.Sample
 {
@@ -52,6 +66,19 @@ namespace CMicroParser.Tests.Sample
                     text += name;
                 }
             }
+            for (int i = 0; i < count; i++)
+            {
+                text += i;
+            }
+            switch (count)
+            {
+                case 1:
+                    text += ""one"";
+                    break;
+            }
+            var longNames = names.Where(n => n.Length > 3);
+            var query = from n in names where n.Length > 1 select n;
+            var copy = new List<string> { text };
             return text;
         }
     }
@@ -83,6 +110,19 @@ namespace CMicroParser.Tests.Sample
             Assert.Equal("System.String", length.Left.TypeInfo.TypeName);
             Assert.Equal("System.Int32", length.TypeInfo.TypeName);
             Assert.True(length.TypeInfo.IsProperty);
+
+            Assert.IsType<ForStatement>(describe.StatementBlock.Statements[2]);
+            Assert.IsType<SwitchStatement>(describe.StatementBlock.Statements[3]);
+            Assert.Contains("=>", source(describe.StatementBlock.Statements[4]));
+            Assert.Contains("from n in names", source(describe.StatementBlock.Statements[5]));
+            Assert.Contains("new List<string>", source(describe.StatementBlock.Statements[6]));
+        }
+
+        private static string source(BaseNode node)
+        {
+            var sb = new System.Text.StringBuilder();
+            node.ToSource(sb);
+            return sb.ToString();
         }
     }
 }
