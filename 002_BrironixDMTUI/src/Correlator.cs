@@ -390,8 +390,9 @@ namespace Brironix.DMT.UI
                 this.EstDuration = time.Days.ToString("00") + "." + time.Hours.ToString("00") + ":" + time.Minutes.ToString("00") + ":" + time.Seconds.ToString("00");
 
                 // Records per minute from the average milliseconds per record. For example, 2500
-                // ms gives 60 / 2.5 = 24.
-                int rpm = Convert.ToInt32((60.0 / (average / 1000.0)));
+                // ms gives 60 / 2.5 = 24. Records faster than the clock's tick count as 1 ms, as a
+                // zero average would overflow and lose this report.
+                int rpm = Convert.ToInt32((60.0 / (Math.Max(average, 1.0) / 1000.0)));
                 this.RPM = rpm.ToString();
 
                 TimeSpan durTime = System.DateTime.Now - this._startTime;

@@ -108,6 +108,21 @@ namespace DMT.Tests
             }
         }
         [Fact]
+        public void RowsFailingWithinOneMillisecondAreStillCountedAndLogged()
+        {
+            using (var server = new DMTServer())
+            {
+                // Rows of a company without a DMT licence fail on the client, each well under a millisecond.
+                string source = Path.Combine(DMTServer.NewFolder(), "ud01.csv");
+                File.WriteAllText(source, "Company,Key1\r\n" + string.Concat(Enumerable.Range(1, 500).Select(i => "OTHER,R" + i + "\r\n")));
+
+                DMTServer.RunNoUI("DMT.exe", "-NoUI", "-Import=UD01", "-Source=" + source, "-Add", "-NoErrorLog", "-NoErrorInput", "-User=manager", "-Pass=manager");
+
+                Assert.Contains("Errors:\t\t500", File.ReadAllText(source + ".CompleteLog.txt"));
+            }
+        }
+
+        [Fact]
         public void PausedImportHoldsBeforeTheNextRowUntilResumed()
         {
             using (var server = new DMTServer())
