@@ -102,7 +102,7 @@ namespace AutoUpdate.Tests
 
                 Assert.Null(SampleInstall.Run(action));
 
-                for (int i = 0; i < 100 && !File.Exists(launched); i++)
+                for (int i = 0; i < 100 && !(File.Exists(launched) && new FileInfo(launched).Length > 0); i++)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
