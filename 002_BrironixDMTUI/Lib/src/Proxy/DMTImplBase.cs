@@ -21,43 +21,12 @@ namespace Brironix.DMT.Lib.Proxy
 
         protected TResult Call<TResult>(string methodName, string returnType, Func<TContract, TResult> operation)
         {
-            this.HandleContractInitCall();
-            this.RetryCount = this.OperationRetryCount;
-
-            TResult result = default(TResult);
-            bool again;
-            do
-            {
-                again = false;
-                try
-                {
-                    TContract service = this.HandleContractBeforeCall();
-                    result = operation(service);
-                    this.HandleContractAfterCall();
-                }
-                catch (Exception ex)
-                {
-                    if (this.ShouldRethrowNonRetryableException(ex))
-                    {
-                        throw;
-                    }
-
-                    this.HandlePrepareForRetry();
-                    again = true;
-                }
-                finally
-                {
-                    this.HandleContractFinally(methodName, returnType);
-                }
-            }
-            while (again);
-
-            return result;
+            return this.CallOperation(methodName, returnType, false, operation);
         }
 
         protected void Call(string methodName, Action<TContract> operation)
         {
-            this.Call<object>(methodName, "System.Void", service =>
+            this.CallOperation<object>(methodName, "System.Void", false, service =>
             {
                 operation(service);
                 return null;

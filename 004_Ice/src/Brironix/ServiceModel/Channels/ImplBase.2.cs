@@ -627,6 +627,47 @@ namespace Brironix.ServiceModel.Channels
             }
         }
 
+        /// <summary>
+        /// One service operation through the steps above: init, channel and headers, the call,
+        /// return headers (with includeBpm, the BPM context handlers, calling again while they ask
+        /// for one more step), retry of a retryable failure, fault translation and the trace packet.
+        /// </summary>
+        protected TResult CallOperation<TResult>(string methodName, string returnTypeStr, bool includeBpm, Func<TContract, TResult> operation)
+        {
+            this.HandleContractInitCall(includeBpm);
+            this.RetryCount = this.OperationRetryCount;
+
+            TResult result = default(TResult);
+            bool again;
+            do
+            {
+                again = false;
+                try
+                {
+                    TContract service = this.HandleContractBeforeCall();
+                    result = operation(service);
+                    again = !this.HandleContractAfterCall(includeBpm);
+                }
+                catch (Exception ex)
+                {
+                    if (this.ShouldRethrowNonRetryableException(ex))
+                    {
+                        throw;
+                    }
+
+                    this.HandlePrepareForRetry();
+                    again = true;
+                }
+                finally
+                {
+                    this.HandleContractFinally(methodName, returnTypeStr, includeBpm);
+                }
+            }
+            while (again);
+
+            return result;
+        }
+
         internal override string AppServerUri
         {
             get

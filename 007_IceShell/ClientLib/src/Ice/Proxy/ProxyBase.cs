@@ -28,52 +28,16 @@ namespace Ice.Proxy
 		/// </summary>
 		protected TResult Call<TResult>(string methodName, Func<TContract, TResult> call)
 		{
-			return this.Call(methodName, typeof(TResult).FullName, call);
+			return this.CallOperation(methodName, typeof(TResult).FullName, true, call);
 		}
 
 		protected void Call(string methodName, Action<TContract> call)
 		{
-			this.Call(methodName, "System.Void", service =>
+			this.CallOperation(methodName, "System.Void", true, service =>
 			{
 				call(service);
 				return true;
 			});
-		}
-
-		private TResult Call<TResult>(string methodName, string returnTypeStr, Func<TContract, TResult> call)
-		{
-			this.HandleContractInitCall(true);
-			this.RetryCount = this.OperationRetryCount;
-
-			TResult result = default(TResult);
-			bool again;
-			do
-			{
-				again = false;
-				try
-				{
-					var service = this.HandleContractBeforeCall();
-					result = call(service);
-					again = !this.HandleContractAfterCall(true);
-				}
-				catch (Exception ex)
-				{
-					if (this.ShouldRethrowNonRetryableException(ex))
-					{
-						throw;
-					}
-
-					this.HandlePrepareForRetry();
-					again = true;
-				}
-				finally
-				{
-					this.HandleContractFinally(methodName, returnTypeStr, true);
-				}
-			}
-			while (again);
-
-			return result;
 		}
 
 		/// <summary>
