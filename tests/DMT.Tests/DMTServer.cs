@@ -1,11 +1,9 @@
-extern alias appserver;
-
 using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using appserver::AppServer;
+using AppServer;
 using Brironix.DMT.Lib;
 using Brironix.DMT.UI;
 using Xunit;

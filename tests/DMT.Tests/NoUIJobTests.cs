@@ -1,11 +1,9 @@
-extern alias appserver;
-
 using System;
 using System.IO;
 using System.Linq;
+using Brironix.DMT.Lib.Contracts;
 using Brironix.DMT.UI;
 using Xunit;
-using UD01Row = appserver::Brironix.DMT.Lib.Contracts.UD01Row;
 
 namespace DMT.Tests
 {

@@ -2,7 +2,7 @@
 // user's security manager flag and menu rights, BAQ results, and the user-defined table UD01
 // that the DMT's UD01 import writes to. The rows, rights and flags live in memory per server
 // state; a BAQ named like a table ("UD01") returns that table's rows of the session's company.
-// The contracts are the server's copy of those in Brironix.DMT.Lib (same names and namespaces).
+// The contracts are those of Brironix.DMT.Lib.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -203,67 +203,5 @@ namespace AppServer
 		public HashSet<string> SecurityManagers { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
 		public Dictionary<string, HashSet<string>> MenusWithoutAccess { get; } = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
-	}
-}
-
-namespace Brironix.DMT.Lib.Contracts
-{
-	// The server's copy of the DMT's service contracts.
-
-	[ServiceContract(Name = "DMTSvcContract", Namespace = "urn:brironix:dmt")]
-	public interface DMTSvcContract
-	{
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		bool IsSecurityManager();
-
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		string[] GetMenusWithoutAccess(string[] menuIDs);
-
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		BAQResultPage ExecuteBAQ(string queryID, int pageSize, int absolutePage);
-	}
-
-	[DataContract(Name = "BAQResultPage", Namespace = "urn:brironix:dmt")]
-	public class BAQResultPage
-	{
-		[DataMember] public string[] FieldNames { get; set; }
-		[DataMember] public string[] FieldLabels { get; set; }
-		[DataMember] public string[][] Rows { get; set; }
-		[DataMember] public bool HasMorePage { get; set; }
-	}
-
-	[ServiceContract(Name = "UD01SvcContract", Namespace = "urn:brironix:dmt")]
-	public interface UD01SvcContract
-	{
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		UD01Row GetByID(string company, string key1, string key2, string key3, string key4, string key5);
-
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		void Update(UD01Row row);
-
-		[OperationContract]
-		[FaultContract(typeof(BrironixFaultDetail))]
-		void DeleteByID(string company, string key1, string key2, string key3, string key4, string key5);
-	}
-
-	[DataContract(Name = "UD01Row", Namespace = "urn:brironix:dmt")]
-	public class UD01Row
-	{
-		[DataMember] public string Company { get; set; }
-		[DataMember] public string Key1 { get; set; }
-		[DataMember] public string Key2 { get; set; }
-		[DataMember] public string Key3 { get; set; }
-		[DataMember] public string Key4 { get; set; }
-		[DataMember] public string Key5 { get; set; }
-		[DataMember] public string Character01 { get; set; }
-		[DataMember] public decimal Number01 { get; set; }
-		[DataMember] public DateTime? Date01 { get; set; }
-		[DataMember] public bool CheckBox01 { get; set; }
-		[DataMember] public string RowMod { get; set; }
 	}
 }
