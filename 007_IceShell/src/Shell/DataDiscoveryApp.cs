@@ -25,7 +25,8 @@ namespace IceShell.Apps.DataDiscovery
         public DataDiscoveryApp(string url)
         {
             this.url = url ?? BaseApp.SessionMgr.CurrentEddUrl;
-            key = KEY + Shell.KeySeparator + url;
+            // The key Shell.Load looks an open app up by: the URL asked for, if any, after the name.
+            key = string.IsNullOrEmpty(url) ? KEY : KEY + Shell.KeySeparator + url;
 
             var grid = new Grid();
             contentPanel.Children.Add(new WindowsFormsHost { Child = browser });
