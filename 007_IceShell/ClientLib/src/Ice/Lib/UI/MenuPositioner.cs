@@ -62,7 +62,13 @@ namespace Ice.Lib.UI
 			{
 				var parts = Convert.ToString(settings[BoundsSetting]).Split(',');
 				int[] values = new int[4];
-				if (parts.Length == 4 && Array.TrueForAll(parts, p => int.TryParse(p, NumberStyles.Integer, CultureInfo.InvariantCulture, out values[Array.IndexOf(parts, p)])))
+				bool parsed = parts.Length == 4;
+				for (int i = 0; parsed && i < 4; i++)
+				{
+					parsed = int.TryParse(parts[i], NumberStyles.Integer, CultureInfo.InvariantCulture, out values[i]);
+				}
+
+				if (parsed)
 				{
 					var saved = new Rectangle(values[0], values[1], values[2], values[3]);
 					if (saved.Width > 0 && saved.Height > 0 && Array.Exists(Screen.AllScreens, s => s.WorkingArea.IntersectsWith(saved)))
