@@ -145,7 +145,7 @@ namespace Ice
 					continue;
 				}
 
-				if (ValuesEqual(GetDynamicValue(fromItem, columnName), GetDynamicValue(toItem, columnName)))
+				if (BufferCompare.TwoObjectsEquals(GetDynamicValue(fromItem, columnName), GetDynamicValue(toItem, columnName), StringComparer.CurrentCultureIgnoreCase))
 				{
 					continue;
 				}
@@ -178,7 +178,7 @@ namespace Ice
 
 				var fromValue = GetDynamicValue(fromItem, columnName);
 				var toValue = GetDynamicValue(toItem, columnName);
-				if (ValuesEqual(fromValue, toValue))
+				if (BufferCompare.TwoObjectsEquals(fromValue, toValue, StringComparer.CurrentCultureIgnoreCase))
 				{
 					continue;
 				}
@@ -215,40 +215,6 @@ namespace Ice
 		{
 			var values = (item as IDynamicColumnValues)?.DynamicColumnValues;
 			return values?.GetValue(columnName);
-		}
-
-		/// <summary>
-		/// Same rules as the typed comparison: null and DBNull are equal, strings compare with the
-		/// current culture ignoring case, byte arrays by content.
-		/// </summary>
-		private static bool ValuesEqual(object left, object right)
-		{
-			if (left == DBNull.Value)
-			{
-				left = null;
-			}
-
-			if (right == DBNull.Value)
-			{
-				right = null;
-			}
-
-			if (left == null || right == null)
-			{
-				return left == null && right == null;
-			}
-
-			if (left is string leftString && right is string rightString)
-			{
-				return StringComparer.CurrentCultureIgnoreCase.Equals(leftString, rightString);
-			}
-
-			if (left is byte[] leftBytes && right is byte[] rightBytes)
-			{
-				return leftBytes.SequenceEqual(rightBytes);
-			}
-
-			return left.Equals(right);
 		}
 
 		private static IceColumn GetTypedColumn(TempRowBase row, string columnName)

@@ -77,12 +77,7 @@ namespace Ice.Lib
 
 		public static string GetValue(AppSettingsSections section, string key, string defaultValue)
 		{
-			lock (sync)
-			{
-				var root = Load().DocumentElement;
-				var value = Find(root, UserSettings, key) ?? Find(root, SectionElement(section), key);
-				return value ?? defaultValue;
-			}
+			return GetValueOfElement(SectionElement(section), key, defaultValue);
 		}
 
 		/// <summary>

@@ -29,11 +29,6 @@ namespace Ice.BO
 			get { return (TRow)this.Rows[index]; }
 		}
 
-		public void AddRow(TRow row)
-		{
-			this.Rows.Add(row);
-		}
-
 		public IEnumerator<TRow> GetEnumerator()
 		{
 			return this.Rows.Cast<TRow>().GetEnumerator();

@@ -97,7 +97,7 @@ namespace Ice.Core
 		/// </summary>
 		public static string BindingName
 		{
-			get { return AppSettingsHandler.GetValue("EndpointBinding", "HttpsOffloadBinaryUserNameChannel"); }
+			get { return AppSettingsHandler.GetValue("EndpointBinding", Ice.Shared.Wcf.StandardBindings.BindingName.HttpsOffloadBinaryUserNameChannel); }
 		}
 
 		public string AppServer { get; private set; }
@@ -286,7 +286,7 @@ namespace Ice.Core
 
 			// The new user is logged on first, so a refused logon leaves the session as it was.
 			this.LogOn(userID, password);
-			using (var impl = ImplFactory.CreateImpl<SessionModImpl>(ImplBase<SessionModSvcContract>.UriPath, this.AppServer, null, BindingName, oldSessionID, oldUserID, oldPassword, 0, false, null, Guid.Empty))
+			using (var impl = this.CreateSessionImpl(oldSessionID, oldUserID, oldPassword, Guid.Empty))
 			{
 				impl.Logout();
 			}
@@ -356,7 +356,7 @@ namespace Ice.Core
 
 		private void LogOn(string userID, string password)
 		{
-			using (var impl = ImplFactory.CreateImpl<SessionModImpl>(ImplBase<SessionModSvcContract>.UriPath, this.AppServer, null, BindingName, Guid.Empty, userID, password, 0, false, null, ClaimedLicense(this.License)))
+			using (var impl = this.CreateSessionImpl(Guid.Empty, userID, password, ClaimedLicense(this.License)))
 			{
 				this.SessionID = impl.Login();
 			}
@@ -391,7 +391,12 @@ namespace Ice.Core
 
 		private SessionModImpl CreateSessionImpl()
 		{
-			return ImplFactory.CreateImpl<SessionModImpl>(ImplBase<SessionModSvcContract>.UriPath, this.AppServer, null, BindingName, this.SessionID, this.UserID, this.password, 0, false, null, Guid.Empty);
+			return this.CreateSessionImpl(this.SessionID, this.UserID, this.password, Guid.Empty);
+		}
+
+		private SessionModImpl CreateSessionImpl(Guid sessionID, string userID, string password, Guid license)
+		{
+			return ImplFactory.CreateImpl<SessionModImpl>(ImplBase<SessionModSvcContract>.UriPath, this.AppServer, null, BindingName, sessionID, userID, password, 0, false, null, license);
 		}
 
 		/// <summary>

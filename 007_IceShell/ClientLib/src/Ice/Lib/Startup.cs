@@ -65,7 +65,7 @@ namespace Ice.Lib
 			var menu = session.MenuData;
 			foreach (var menuID in StartupActiveFormsManager.GetSavedForms(session))
 			{
-				var row = menu == null ? null : MenuDSUtility.FindMenuID(menu, menuID);
+				var row = MenuDSUtility.FindMenuID(menu, menuID);
 				if (row != null)
 				{
 					LaunchUIApp(row, session);

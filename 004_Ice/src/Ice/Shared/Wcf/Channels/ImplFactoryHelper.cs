@@ -119,12 +119,7 @@ namespace Ice.Shared.Wcf.Channels
 			var standardName = BindingName.Find(bindingName);
 			if (standardName == null)
 			{
-				if (ResolveCustomBindingFunc != null)
-				{
-					return ResolveCustomBindingFunc();
-				}
-
-				throw new ArgumentException("Unknown binding name: " + bindingName, nameof(bindingName));
+				return ResolveNonStandardBinding(bindingName);
 			}
 
 			var key = string.Join("|", serverUri.Scheme, standardName, closeTimeout, openTimeout);
@@ -139,15 +134,23 @@ namespace Ice.Shared.Wcf.Channels
 			var standardName = BindingName.Find(bindingName);
 			if (standardName == null)
 			{
-				if (ResolveCustomBindingFunc != null)
-				{
-					return ResolveCustomBindingFunc();
-				}
-
-				throw new ArgumentException("Unknown binding name: " + bindingName, nameof(bindingName));
+				return ResolveNonStandardBinding(bindingName);
 			}
 
 			return BuildBinding(new Uri(appServerUrl).Scheme, standardName, closeTimeout, null);
+		}
+
+		/// <summary>
+		/// A binding name that is none of the standard ones: the resolver's binding when one is set.
+		/// </summary>
+		private static CustomBinding ResolveNonStandardBinding(string bindingName)
+		{
+			if (ResolveCustomBindingFunc != null)
+			{
+				return ResolveCustomBindingFunc();
+			}
+
+			throw new ArgumentException("Unknown binding name: " + bindingName, nameof(bindingName));
 		}
 
 		/// <summary>

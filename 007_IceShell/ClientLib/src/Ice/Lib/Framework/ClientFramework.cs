@@ -45,8 +45,7 @@ namespace Ice.Lib.Framework
 	{
 		public static void LaunchShortcutXml(Session session, ShortcutInformation shortcut, ref Form uiForm)
 		{
-			var menu = session.MenuData;
-			var row = menu == null ? null : MenuDSUtility.FindMenuID(menu, shortcut.UIAppName);
+			var row = MenuDSUtility.FindMenuID(session.MenuData, shortcut.UIAppName);
 			if (row == null)
 			{
 				LormevexMessageBox.ShowLocale("ThemeMenuNotFound", shortcut.UIAppName);

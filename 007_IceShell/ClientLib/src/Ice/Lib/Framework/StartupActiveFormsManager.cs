@@ -91,7 +91,7 @@ namespace Ice.Lib.Framework
 		private static string FilePath(Session session)
 		{
 			string name = string.Join("_", session.UserID, new Uri(session.AppServer).Host, session.CompanyID).Replace(Path.DirectorySeparatorChar, '_');
-			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lormevex", "ActiveForms", name + ".txt");
+			return Path.Combine(FileExtensionMapProvider.Current.GetPath(session, "ActiveForms", true, false), name + ".txt");
 		}
 	}
 }

@@ -49,8 +49,7 @@ namespace Ice.Lib.Framework.Bridge.Launch
 
 		public void LaunchApp(LaunchAppArgs args)
 		{
-			var menu = this.session.MenuData;
-			var row = menu == null ? null : MenuDSUtility.FindMenuID(menu, args.menuId);
+			var row = MenuDSUtility.FindMenuID(this.session.MenuData, args.menuId);
 			if (row == null)
 			{
 				LormevexMessageBox.ShowLocale("ThemeMenuNotFound", args.menuId);
