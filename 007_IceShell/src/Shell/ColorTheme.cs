@@ -118,7 +118,7 @@ namespace IceShell.Apps.Controls
         {
             Dictionary<string, ColorItem> copied = ColorPaletteBuilder.DeserializePalette(ColorPaletteBuilder.SerializePalette(colors))
                 ?? new Dictionary<string, ColorItem>();
-            var font = FontSettings == null ? null : new FontData
+            var font = new FontData
             {
                 CurrentFontFamily = FontSettings.CurrentFontFamily,
                 CurrentFontWeight = FontSettings.CurrentFontWeight,
@@ -142,9 +142,9 @@ namespace IceShell.Apps.Controls
             EnsureColumn(row.Table, EddThemeColumn, typeof(string));
             row[ThemeNameColumn] = DefaultPalette ?? string.Empty;
             row[ThemeColorsColumn] = ColorPaletteBuilder.SerializePalette(colors);
-            row[FontFamilyColumn] = FontSettings != null && FontSettings.CurrentFontFamily != null ? FontSettings.CurrentFontFamily.Source : string.Empty;
-            row[FontWeightColumn] = FontSettings != null && FontSettings.CurrentFontWeight.HasValue ? FontSettings.CurrentFontWeight.Value.ToString() : string.Empty;
-            row[FontSizeColumn] = FontSettings != null ? (decimal)FontSettings.CurrentFontSize : 0m;
+            row[FontFamilyColumn] = FontSettings.CurrentFontFamily != null ? FontSettings.CurrentFontFamily.Source : string.Empty;
+            row[FontWeightColumn] = FontSettings.CurrentFontWeight.HasValue ? FontSettings.CurrentFontWeight.Value.ToString() : string.Empty;
+            row[FontSizeColumn] = (decimal)FontSettings.CurrentFontSize;
             row[EddThemeColumn] = EddTheme.ToString();
         }
 

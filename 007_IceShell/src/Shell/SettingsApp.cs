@@ -32,7 +32,6 @@ namespace IceShell
             LayoutRoot.RowDefinitions.Add(new RowDefinition());
 
             var page = new StackPanel { Margin = new Thickness(44, 8, 25, 8) };
-            Grid.SetRow(page, 1);
             var scroller = new ScrollViewer { Content = page, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             Grid.SetRow(scroller, 1);
             LayoutRoot.Children.Add(scroller);

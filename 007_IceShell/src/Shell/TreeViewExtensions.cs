@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 
 namespace IceShell.Apps.MainMenu.TreeView
@@ -9,9 +10,7 @@ namespace IceShell.Apps.MainMenu.TreeView
     {
         public static ScrollViewer GetScrollViewer(this System.Windows.Controls.TreeView treeView)
         {
-            return UIHelper.FindVisualChildren<ScrollViewer>(treeView, true).Count > 0
-                ? UIHelper.FindVisualChildren<ScrollViewer>(treeView, true)[0]
-                : null;
+            return UIHelper.FindVisualChildren<ScrollViewer>(treeView, true).FirstOrDefault();
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Ice.Lib.Framework;
 using IceShell.Apps.Controls;
+using IceShell.Apps.Home;
 using Form = System.Windows.Forms.Form;
 using FormWindowState = System.Windows.Forms.FormWindowState;
 
@@ -32,7 +33,6 @@ namespace IceShell
             baseKey = key;
             FormData = formData;
             CallingApp = callingApp;
-            LaunchFormOptions = formData.LaunchFormOptions;
             title = formData.MenuRow != null ? formData.MenuRow.MenuDesc : string.Empty;
             callingCulture = Thread.CurrentThread.CurrentCulture;
             callingUICulture = Thread.CurrentThread.CurrentUICulture;
@@ -109,7 +109,10 @@ namespace IceShell
 
         public BaseApp CallingApp { get; }
 
-        public object LaunchFormOptions { get; }
+        public object LaunchFormOptions
+        {
+            get { return FormData.LaunchFormOptions; }
+        }
 
         /// <summary>
         /// Window state the form had when it was sent to the background by shell navigation.
@@ -227,7 +230,7 @@ namespace IceShell
             switch (key)
             {
                 case ShellNavigationBar.HomeButtonKey:
-                    ShellApp.Load(BaseApp.SessionMgr.WebHomePageMode ? WebHomePageToggler.WebHomePageKey : "home", null, true);
+                    ShellApp.Load(BaseApp.SessionMgr.WebHomePageMode ? WebHomePageToggler.WebHomePageKey : HomePageApp.KEY, null, true);
                     return true;
                 case ShellNavigationBar.PrevButtonKey:
                     ShellApp.CurrentBar.SelectPreviousTile(Key);
