@@ -317,17 +317,10 @@ namespace Brironix.DMT.UI
         /// </summary>
         public void ProcessAfterLoad()
         {
-            try
+            if (this._tryLoadData())
             {
-                this.LoadData();
+                this.Process(true);
             }
-            catch (Exception ex)
-            {
-                this._showError(Brironix.DMT.UI.Resources.Strings.ErrorMessage_ErrorReadingFile + ex.Message);
-                return;
-            }
-
-            this.Process(true);
         }
 
         /// <summary>
@@ -377,13 +370,23 @@ namespace Brironix.DMT.UI
 
         public void Reload()
         {
+            this._tryLoadData();
+        }
+
+        /// <summary>
+        /// Loads the source file; false, with the error shown, when it cannot be read.
+        /// </summary>
+        private bool _tryLoadData()
+        {
             try
             {
                 this.LoadData();
+                return true;
             }
             catch (Exception ex)
             {
                 this._showError(Brironix.DMT.UI.Resources.Strings.ErrorMessage_ErrorReadingFile + ex.Message);
+                return false;
             }
         }
 

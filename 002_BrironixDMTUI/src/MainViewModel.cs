@@ -96,7 +96,7 @@ namespace Brironix.DMT.UI
 
         public void ShowPlayLists()
         {
-            this._windowManager.ShowWindow(new PlayListsViewModel(this._windowManager, this.MenuManager.AllImports, this._properties, this._arguments, this.Tabs, null));
+            this.ShowPlayLists(null);
         }
 
         public void ShowPlayLists(string playListPath)

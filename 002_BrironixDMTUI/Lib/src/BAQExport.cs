@@ -14,6 +14,9 @@ namespace Brironix.DMT.Lib
     {
         private const int DefaultPageSize = 10000;
 
+        /// <summary>A value holding any of these is written in quotes.</summary>
+        private static readonly char[] QuotedChars = { ',', '"', '\r', '\n' };
+
         /// <summary>
         /// Writes the BAQ's fields as the header (their labels, or their names with
         /// useFieldNames) and one line per row. pageSize is the rows read per call (10000 when
@@ -78,7 +81,7 @@ namespace Brironix.DMT.Lib
                 }
 
                 string value = values[i] ?? string.Empty;
-                if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+                if (value.IndexOfAny(QuotedChars) >= 0)
                 {
                     value = "\"" + value.Replace("\"", "\"\"") + "\"";
                 }

@@ -13,9 +13,15 @@ namespace Brironix.DMT.Lib
     {
         public const string AssemblyFileName = "Brironix.DMT.Historical.dll";
 
-        public static bool AssemblyLoaded { get; private set; }
+        public static bool AssemblyLoaded
+        {
+            get { return HistoricalData.ExtensionAssembly != null; }
+        }
 
-        public static bool AssemblyLoadFailed { get; private set; }
+        public static bool AssemblyLoadFailed
+        {
+            get { return AssemblyLoadFailure != null; }
+        }
 
         public static Exception AssemblyLoadFailure { get; private set; }
 
@@ -32,13 +38,10 @@ namespace Brironix.DMT.Lib
             try
             {
                 HistoricalData.ExtensionAssembly = Assembly.LoadFile(Path.Combine(Path.GetFullPath(brironixClientDirectory), AssemblyFileName));
-                AssemblyLoaded = true;
-                AssemblyLoadFailed = false;
                 AssemblyLoadFailure = null;
             }
             catch (Exception ex)
             {
-                AssemblyLoadFailed = true;
                 AssemblyLoadFailure = ex;
             }
         }
