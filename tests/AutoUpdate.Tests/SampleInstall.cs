@@ -73,7 +73,7 @@ namespace AutoUpdate.Tests
         {
             Environment.CurrentDirectory = Client;
             typeof(Program).GetField("optimizer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(Program).GetField("settingsPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Program.SettingsPath = null;
             Program.Settings = new ProgramSettings();
             Program.Settings.CommandArguments = new AutoUpdateCommandArguments(args, string.Join(" ", args));
             Program.Settings.RunningPath = Client;

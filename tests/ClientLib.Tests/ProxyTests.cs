@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 
+using AppServer.Tests;
 using Ice.BO;
 using Ice.Core;
 using Ice.Lib.Framework;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 
+using AppServer.Tests;
 using Ice.Common;
 using Ice.Core;
 using Ice.License;

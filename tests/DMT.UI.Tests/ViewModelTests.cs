@@ -28,13 +28,6 @@ namespace DMT.UI.Tests
             SettingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Brironix DMT", "DMT.ConfigAppSettings");
         }
 
-        private static string NewFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "dmt-ui-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         private static MenuManager NewMenu(params string[] imports)
         {
             var menuManager = new MenuManager(new DMTSession(), new Arguments(new string[0]));

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 
-using ClientLib.Tests;
+using AppServer.Tests;
 using Ice.BO;
 using Ice.Core;
 using IceShell.Apps.Adapters;

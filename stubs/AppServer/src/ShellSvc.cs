@@ -1065,7 +1065,7 @@ namespace AppServer
 		private static DataRow[] Select(DataTable table, string whereClause)
 		{
 			var parts = SplitWhere(whereClause);
-			var sort = SplitWhere(whereClause).Item2;
+			var sort = parts.Item2;
 			try
 			{
 				return table.Select(parts.Item1, sort);

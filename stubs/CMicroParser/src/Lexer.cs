@@ -36,13 +36,12 @@ namespace DDW
                 {
                     break;
                 }
-                FileLinePositionSpan pos = t.GetLocation().GetLineSpan();
-                TokenID id = SyntaxConverter.TokenIdOf(t.Kind());
-                if (id == TokenID.StringLiteral)
+                Token token = SyntaxConverter.TokenOf(t);
+                if (token.ID == TokenID.StringLiteral)
                 {
                     stringLiterals.Add(t.ValueText);
                 }
-                tokens.Add(new Token(id, t.Text, pos.StartLinePosition.Line + 1, pos.StartLinePosition.Character + 1));
+                tokens.Add(token);
             }
             return tokens;
         }

@@ -35,9 +35,7 @@ namespace CMicroParser
         #region tokens
         internal static Token TokenOf(SyntaxNode syntax)
         {
-            SyntaxToken first = syntax.GetFirstToken();
-            FileLinePositionSpan pos = first.GetLocation().GetLineSpan();
-            return new Token(TokenIdOf(first.Kind()), first.Text, pos.StartLinePosition.Line + 1, pos.StartLinePosition.Character + 1);
+            return TokenOf(syntax.GetFirstToken());
         }
 
         internal static Token TokenOf(SyntaxToken token)

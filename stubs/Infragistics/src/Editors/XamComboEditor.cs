@@ -1,7 +1,7 @@
 // Stand-in for Infragistics' XamComboEditor (Infragistics.Controls.Editors), built on the plain
 // WPF ComboBox: ItemsSource, DisplayMemberPath, SelectedItem/SelectedIndex, IsEditable and
-// SelectionChanged come from ComboBox; AutoComplete, DropDownOpening, the wrapped Items and the
-// inner TextEditor are what the shell adds to it.
+// SelectionChanged come from ComboBox; AutoComplete, DropDownOpening and the wrapped Items are
+// what the shell adds to it.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -72,14 +72,6 @@ namespace Infragistics.Controls.Editors
                     ((ComboBox)owner).Items.Clear();
                 }
             }
-        }
-
-        /// <summary>
-        /// The text box the editable combo types into (null until the template is applied).
-        /// </summary>
-        private TextBox TextEditor
-        {
-            get { return GetTemplateChild("PART_EditableTextBox") as TextBox; }
         }
 
         protected override void OnDropDownOpened(EventArgs e)
