@@ -3,10 +3,13 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 using Ice.Lib;
 using Ice.Lib.Actions;
 using Ice.Lib.Deployment;
+using Ice.Lib.Forms;
 using Ice.Lib.Utilities;
 using Xunit;
 
@@ -84,6 +87,23 @@ namespace AutoUpdate.Tests
                 // Core Auto with a Zip customization: the customization writes its own manifest.
                 Assert.Equal("custom", File.ReadAllText(install.ClientFile("Cust1.txt")));
                 Assert.Contains("CUST1.TXT", new AutoDeployManifest(install.Client, "Cust1").DeployedFiles);
+            }
+        }
+
+        [Fact]
+        public void ProgressWindowShowsTheByteCountWhenTheSizeIsUnknown()
+        {
+            // Auto deployment hands the window a running byte count with no total (-1).
+            using (var form = new ProgressForm(null, () => new ProgressInformation("Copying", 512, -1)))
+            {
+                form.Show();
+                for (int i = 0; i < 40 && !form.Controls.OfType<Label>().Any(label => label.Text.Contains("512")); i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+
+                Assert.Contains(form.Controls.OfType<Label>(), label => label.Visible && label.Text.Contains("512"));
             }
         }
 

@@ -137,7 +137,7 @@ namespace Ice.Lib.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downloading File {0:d} KB of {1:d} KB..
+        ///   Looks up a localized string similar to Downloading File, {0} bytes..
         /// </summary>
         internal static string ByteProgress {
             get {
