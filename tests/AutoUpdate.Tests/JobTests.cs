@@ -50,6 +50,23 @@ namespace AutoUpdate.Tests
         }
 
         [Fact]
+        public void UpdateLeavesALocalConfigurationTheServerHasNoCopyOf()
+        {
+            using (var install = new SampleInstall("XCopy"))
+            {
+                string serverConfig = Path.Combine(install.Deploy, "Client", "config");
+                File.Copy(Path.Combine(serverConfig, "test.sysconfig"), Path.Combine(serverConfig, "default.sysconfig"));
+                string other = install.ClientFile("config", "other.sysconfig");
+                File.WriteAllText(other, SampleInstall.Sysconfig("1.0", "XCopy", "/srv/other", "Never", "", "Shell"));
+                AutoUpdateAction action = install.Prepare("test.sysconfig", "InstallPath=" + install.Client);
+
+                Assert.Null(SampleInstall.Run(action));
+
+                Assert.Equal("/srv/other", ReadConfig(other, "//deploymentSettings/deploymentServer/@uri"));
+            }
+        }
+
+        [Fact]
         public void UpdateByZipExtractsThePackage()
         {
             using (var install = new SampleInstall("Zip"))

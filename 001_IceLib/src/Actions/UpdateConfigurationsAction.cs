@@ -92,7 +92,8 @@ namespace Ice.Lib.Actions
 
         /// <summary>
         /// Reads the server copy of every local configuration file into memory, found the way the
-        /// server configuration itself is found; files the server lacks are skipped.
+        /// server configuration itself is found; files the server lacks under their own name are
+        /// skipped rather than replaced by the server's default.sysconfig.
         /// </summary>
         private static IList<ConfigurationUpdate> RetrieveServerConfigurations()
         {
@@ -105,8 +106,10 @@ namespace Ice.Lib.Actions
 
                 Stream serverStream;
                 string serverFileName;
-                if (retriever.GetServerConfigurationStream(out serverStream, out serverFileName) != ServerConfigurationStreamRetriever.RetrieveState.RetrievedConfig)
+                if (retriever.GetServerConfigurationStream(out serverStream, out serverFileName) != ServerConfigurationStreamRetriever.RetrieveState.RetrievedConfig
+                    || !Path.GetFileName(serverFileName).Equals(configurationFile.Name, StringComparison.OrdinalIgnoreCase))
                 {
+                    serverStream?.Dispose();
                     continue;
                 }
 
