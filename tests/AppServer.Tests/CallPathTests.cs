@@ -26,6 +26,7 @@ namespace AppServer.Tests
 		public CallPathTests(ServerFixture server)
 		{
 			this.server = server;
+			this.server.GrantLicense("manager", LicensableUserCounts.DefaultUser);
 		}
 
 		private static TImpl Create<TImpl>(string url, string uriPath, Guid sessionId, string user, string password, Guid licenseTypeId = default(Guid))

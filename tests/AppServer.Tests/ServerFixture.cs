@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 
@@ -7,7 +8,7 @@ namespace AppServer.Tests
 {
 	/// <summary>
 	/// The application-server stand-in started in-process on a free loopback port, seeded from
-	/// its users.xml.
+	/// its users.xml, which holds no licence.
 	/// </summary>
 	public sealed class ServerFixture : IDisposable
 	{
@@ -23,6 +24,22 @@ namespace AppServer.Tests
 		public string Url { get; }
 
 		public AppServerHost Host { get; }
+
+		/// <summary>
+		/// Hands the user a licence of that type (no expiry, no record limit) for the user's
+		/// companies: the test's own call, which nothing outside the tests can make.
+		/// </summary>
+		public void GrantLicense(string userID, Guid licenseTypeID)
+		{
+			var user = this.Host.State.Users[userID];
+			if (!user.Licenses.Contains(licenseTypeID))
+			{
+				var license = new ServerLicense { LicenseTypeID = licenseTypeID };
+				license.Companies.AddRange(user.Companies.Select(c => c.CompanyID));
+				this.Host.State.Licenses[licenseTypeID] = license;
+				user.Licenses.Add(licenseTypeID);
+			}
+		}
 
 		public static ServerState NewState()
 		{

@@ -26,6 +26,7 @@ namespace ClientLib.Tests
 
 		public ProxyTests(ServerFixture server)
 		{
+			server.GrantLicense("manager", Ice.License.LicensableUserCounts.DefaultUser);
 			this.session = new Session("manager", "manager", server.Url, Session.LicenseType.Normal);
 		}
 

@@ -21,6 +21,7 @@ namespace ClientLib.Tests
 		public SessionTests(ServerFixture server, ITestOutputHelper output)
 		{
 			this.server = server;
+			this.server.GrantLicense("manager", LicensableUserCounts.DefaultUser);
 			this.output = output;
 		}
 
@@ -56,6 +57,12 @@ namespace ClientLib.Tests
 		[Fact]
 		public void LicenceAndModules_TheServerDoesNotGrant_StayRefused()
 		{
+			// The stand-in as shipped grants no licence: the shell's logon claim is refused.
+			using (var shipped = new ServerFixture())
+			{
+				Assert.Throws<LicenseAccessException>(() => LogOn.CreateSession("manager", "manager", shipped.Url, Session.LicenseType.Normal, SessionTokenType.None, null));
+			}
+
 			Assert.Throws<LicenseAccessException>(() => new Session("clerk", "clerk", this.server.Url, Session.LicenseType.Normal));
 
 			using (var session = new Session("manager", "manager", this.server.Url, Session.LicenseType.Normal))

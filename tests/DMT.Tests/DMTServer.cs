@@ -11,8 +11,8 @@ using Xunit;
 namespace DMT.Tests
 {
     /// <summary>
-    /// The application-server stand-in started in-process on a free loopback port, holding one
-    /// DMT licence for user "manager" in company EPIC06, and the client folder's
+    /// The application-server stand-in started in-process on a free loopback port, the test handing
+    /// user "manager" one DMT licence in company EPIC06 (none when not licensed), and the client folder's
     /// Config\default.sysconfig pointing at it.
     /// </summary>
     internal sealed class DMTServer : IDisposable
@@ -22,12 +22,16 @@ namespace DMT.Tests
 
         public static readonly string ClientDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
 
-        public DMTServer(int recordLimit = 0)
+        public DMTServer(int recordLimit = 0, bool licensed = true)
         {
             var license = new ServerLicense { LicenseTypeID = new Guid(LicenseID), RecordLimit = recordLimit };
             license.Companies.Add("EPIC06");
             var user = new ServerUser { UserID = "manager", Name = "Manager", Password = "manager", LanguageID = "enu" };
-            user.Licenses.Add(license.LicenseTypeID);
+            if (licensed)
+            {
+                user.Licenses.Add(license.LicenseTypeID);
+            }
+
             user.Companies.Add(new ServerCompany { CompanyID = "EPIC06", Name = "Epic Demo Company", PlantID = "MfgSys", PlantName = "Main Site" });
             this.State = new ServerState(new[] { license }, new[] { user });
 

@@ -91,6 +91,22 @@ namespace DMT.Tests
         }
 
         [Fact]
+        public void ImportIsRefusedForASessionWithoutALicence()
+        {
+            using (var server = new DMTServer(licensed: false))
+            {
+                string source = Path.Combine(DMTServer.NewFolder(), "ud01.csv");
+                File.WriteAllText(source, "Key1\r\nR1\r\n");
+
+                // The bootstrapper turns this into its no-UI log line and exit code 3.
+                var importer = new NoUiImporter(new Arguments(new[] { "DMT.exe", "-NoUI", "-Import=UD01", "-Source=" + source, "-Add", "-User=manager", "-Pass=manager" }), new DMTAppPropertiesDocument(), DMTServer.NewSession());
+                var refused = Assert.Throws<UnauthorizedAccessException>(() => importer.Run());
+                Assert.Equal("User manager holds no licence for DMT.", refused.Message);
+                Assert.Empty(server.Data.UD01);
+            }
+        }
+
+        [Fact]
         public void ImportStopsAtTheLicencesRecordLimit()
         {
             using (var server = new DMTServer(recordLimit: 3))

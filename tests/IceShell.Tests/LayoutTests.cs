@@ -28,6 +28,7 @@ namespace IceShell.Tests
 
 		public LayoutTests(ServerFixture server)
 		{
+			server.GrantLicense("manager", Ice.License.LicensableUserCounts.DefaultUser);
 			this.session = new Session("manager", "manager", server.Url, Session.LicenseType.Normal);
 			this.layoutBO = new ShellLayoutBOWrapper(() => this.session);
 		}

@@ -1,10 +1,10 @@
 // Stand-in for the application server (not available here): the state the server keeps in
-// memory — the users and licences it was seeded with, the open sessions, the values sent to
+// memory — the users it was seeded with, the licences a test hands it in-process (the seed file
+// carries none, so as shipped it grants none), the open sessions, the values sent to
 // the generic call service and a record of the calls received with their headers.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -29,22 +29,12 @@ namespace AppServer
 		public ConcurrentQueue<ReceivedCall> Calls { get; } = new ConcurrentQueue<ReceivedCall>();
 
 		/// <summary>
-		/// Reads the seed file: &lt;appServer&gt;&lt;licenses&gt;&lt;license id expiry recordLimit edition&gt;&lt;company/&gt;...
-		/// and &lt;users&gt;&lt;user id name password language licenses="id;id"&gt;&lt;company id name plant plantName/&gt;...
+		/// Reads the seed file: &lt;appServer&gt;&lt;users&gt;&lt;user id name password language&gt;&lt;company id name plant plantName/&gt;...
+		/// The users it reads hold no licence.
 		/// </summary>
 		public static ServerState Load(string seedFile)
 		{
 			var root = XDocument.Load(seedFile).Root;
-
-			var licenses = root.Elements("licenses").Elements("license").Select(l => new ServerLicense
-			{
-				LicenseTypeID = new Guid((string)l.Attribute("id")),
-				Expiry = string.IsNullOrEmpty((string)l.Attribute("expiry")) ? (DateTime?)null : DateTime.ParseExact((string)l.Attribute("expiry"), "yyyy-MM-dd", CultureInfo.InvariantCulture),
-				RecordLimit = (int?)l.Attribute("recordLimit") ?? 0,
-				EditionID = string.IsNullOrEmpty((string)l.Attribute("edition")) ? Guid.Empty : new Guid((string)l.Attribute("edition")),
-				Companies = l.Elements("company").Select(c => c.Value.Trim()).ToList(),
-				Modules = l.Elements("module").Select(m => new Guid(m.Value.Trim())).ToList(),
-			}).ToList();
 
 			var users = root.Elements("users").Elements("user").Select(u => new ServerUser
 			{
@@ -52,7 +42,6 @@ namespace AppServer
 				Name = (string)u.Attribute("name"),
 				Password = (string)u.Attribute("password") ?? string.Empty,
 				LanguageID = (string)u.Attribute("language"),
-				Licenses = ((string)u.Attribute("licenses") ?? string.Empty).Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => new Guid(s.Trim())).ToList(),
 				Companies = u.Elements("company").Select(c => new ServerCompany
 				{
 					CompanyID = (string)c.Attribute("id"),
@@ -62,7 +51,7 @@ namespace AppServer
 				}).ToList(),
 			}).ToList();
 
-			return new ServerState(licenses, users);
+			return new ServerState(Enumerable.Empty<ServerLicense>(), users);
 		}
 	}
 
@@ -91,6 +80,9 @@ namespace AppServer
 
 		public string LanguageID { get; set; }
 
+		/// <summary>
+		/// The licences handed to the user in-process (by a test's own call); none from the seed file.
+		/// </summary>
 		public List<Guid> Licenses { get; set; } = new List<Guid>();
 
 		public List<ServerCompany> Companies { get; set; } = new List<ServerCompany>();

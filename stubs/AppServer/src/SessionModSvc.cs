@@ -1,6 +1,7 @@
 // Stand-in for the application server (not available here): its session service. It logs on
-// the users it was seeded with, keeps the sessions in memory and gives a session only a licence
-// the seed lists for its user.
+// the users it was seeded with and keeps the sessions in memory. It holds no licence: a session
+// gets only one a test handed its user in-process, so as shipped a claimed licence is refused and
+// a logon that claims none gets a session without one.
 using System;
 using System.Linq;
 using System.ServiceModel;
@@ -33,7 +34,7 @@ namespace AppServer
 				throw Fault(new UnauthorizedAccessException("Incorrect user name or password."));
 			}
 
-			// A claimed licence must be one the user holds; without a claim the session gets the
+			// A claimed licence must be one the user was handed; without a claim the session gets the
 			// user's first licence, or none.
 			ServerLicense license = null;
 			if (!string.IsNullOrEmpty(call.ClaimedLicense))
