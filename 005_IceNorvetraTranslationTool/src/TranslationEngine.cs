@@ -1027,7 +1027,7 @@ namespace Ice.Norvetra.TranslationTool
 			foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
 			{
 				// Compared case-insensitively; only the first matching reference is checked.
-				if (reference.Name.ToLower() == "ice.lib.epiclientlib")
+				if (reference.Name.ToLower() == "ice.lib.lormevexclientlib")
 				{
 					ezTo = reference.Version.ToString();
 					if (MyToolFrameworkVersion != ezTo)
@@ -1508,7 +1508,7 @@ namespace Ice.Norvetra.TranslationTool
                     Assembly myAssembly = Assembly.GetExecutingAssembly();
                     foreach (AssemblyName reference in myAssembly.GetReferencedAssemblies())
                     {
-                        if (reference.Name.ToLower() == "ice.lib.epiclientlib")
+                        if (reference.Name.ToLower() == "ice.lib.lormevexclientlib")
                         {
                             TranslationEngine._myToolFrameworkVersion = reference.Version.ToString();
                             break;
