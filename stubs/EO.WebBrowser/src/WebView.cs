@@ -22,14 +22,7 @@ namespace EO.WebBrowser
 
         private readonly Dictionary<string, JSExtInvokeHandler> extensionFunctions = new Dictionary<string, JSExtInvokeHandler>();
         private string requestedUrl = string.Empty;
-
-        public WebView()
-        {
-            Browser = new System.Windows.Forms.WebBrowser { ScriptErrorsSuppressed = true };
-            Browser.ObjectForScripting = new ScriptBridge(this);
-            Browser.DocumentCompleted += Browser_DocumentCompleted;
-            Browser.NewWindow += Browser_NewWindow;
-        }
+        private System.Windows.Forms.WebBrowser browser;
 
         public event EventHandler<LoadCompletedEventArgs> LoadCompleted;
 
@@ -48,9 +41,24 @@ namespace EO.WebBrowser
         }
 
         /// <summary>
-        /// The control that shows the page; the WebControls host it.
+        /// The control that shows the page; the WebControls host it. It is made on first use, on
+        /// the thread that shows it: the view itself can be made on any thread.
         /// </summary>
-        internal System.Windows.Forms.WebBrowser Browser { get; }
+        internal System.Windows.Forms.WebBrowser Browser
+        {
+            get
+            {
+                if (browser == null)
+                {
+                    browser = new System.Windows.Forms.WebBrowser { ScriptErrorsSuppressed = true };
+                    browser.ObjectForScripting = new ScriptBridge(this);
+                    browser.DocumentCompleted += Browser_DocumentCompleted;
+                    browser.NewWindow += Browser_NewWindow;
+                }
+
+                return browser;
+            }
+        }
 
         /// <summary>
         /// Starts loading the address; LoadCompleted or LoadFailed tells the outcome.
@@ -94,7 +102,7 @@ namespace EO.WebBrowser
         /// </summary>
         public void Destroy()
         {
-            Browser.Dispose();
+            browser?.Dispose();
         }
 
         private void Browser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
