@@ -137,7 +137,7 @@ namespace Ice.Lib.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Downloading File, {0} bytes..
+        ///   Looks up a localized string similar to {0} bytes downloaded..
         /// </summary>
         internal static string ByteProgress {
             get {
