@@ -190,11 +190,11 @@ namespace Brironix.DMT.UI
             Parameters = new StringDictionary();
 
             // Valid parameters forms:
-            // {-,/,--}param{ ,=,:}((",')value(",'))
+            // {-,/,--}param{ ,=}((",')value(",'))
             // Examples: 
-            // -param1 value1 --param2 /param3:"Test-:-work" 
+            // -param1 value1 --param2 /param3="Test-:-work" 
             //   /param4=happy -param5 '--=nice=--'
-            Regex Spliter = new Regex(@"^-{1,2}|^/|=|:",
+            Regex Spliter = new Regex(@"^-{1,2}|^/|=",
                     RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             // Strips at most one single or double quote from each end and keeps the text between
@@ -206,14 +206,14 @@ namespace Brironix.DMT.UI
             string[] Parts;
 
             // Valid parameters forms:
-            // {-,/,--}param{ ,=,:}((",')value(",'))
+            // {-,/,--}param{ ,=}((",')value(",'))
             // Examples: 
-            // -param1 value1 --param2 /param3:"Test-:-work" 
+            // -param1 value1 --param2 /param3="Test-:-work" 
             //   /param4=happy -param5 '--=nice=--'
             foreach (string Txt in Args)
             {
                 // Look for new parameters (-,/ or --) and a
-                // possible enclosed value (=,:)
+                // possible enclosed value (=)
                 Parts = Spliter.Split(Txt, 3);
 
                 // Split is capped at 3 parts, and a leading dash or slash yields an empty first

@@ -14,9 +14,9 @@ namespace DMT.Tests
     public class RuleTests
     {
         [Fact]
-        public void ArgumentsTakeDashSlashEqualsAndColonForms()
+        public void ArgumentsTakeDashSlashEqualsAndSpaceForms()
         {
-            var arguments = new Arguments(new[] { "DMT.exe", "-NoUI", "--User", "bob", "/Pass=secret", "-Source:C:\\data\\parts.csv", "--Files=3", "/Input:'in.csv'", "-Trace" });
+            var arguments = new Arguments(new[] { "DMT.exe", "-NoUI", "--User", "bob", "/Pass=secret", "-Source", "C:\\data\\parts.csv", "--Files=3", "/Input='in.csv'", "-Trace" });
 
             Assert.True(arguments.NoUI);
             Assert.Equal("bob", arguments.UserName);
