@@ -30,6 +30,25 @@ namespace DMT.Tests
         }
 
         [Fact]
+        public void MacroEnabledWorkbookIsReadAsAWorkbook()
+        {
+            string source = Path.Combine(DMTServer.NewFolder(), "ud01.xlsm");
+            var workbook = new NPOI.XSSF.UserModel.XSSFWorkbook(NPOI.XSSF.UserModel.XSSFWorkbookType.XLSM);
+            var sheet = workbook.CreateSheet("UD01");
+            sheet.CreateRow(0).CreateCell(0).SetCellValue("Key1");
+            sheet.CreateRow(1).CreateCell(0).SetCellValue("R1");
+            using (var stream = File.Create(source))
+            {
+                workbook.Write(stream);
+            }
+
+            var table = DataProvider.ProcessFile(source, ',');
+
+            Assert.Equal("Key1", table.Columns[0].ColumnName);
+            Assert.Equal("R1", table.Rows.Cast<System.Data.DataRow>().Single()[0]);
+        }
+
+        [Fact]
         public void EnvironmentsAreReadFromTheSysconfigFilesAndTheCommandLineOverridesThem()
         {
             string client = DMTServer.NewFolder();

@@ -14,7 +14,7 @@ namespace Brironix.DMT.Lib
     /// <summary>
     /// Reads an import source into a DataTable whose columns are named by the file's first line:
     /// delimited text (.csv with the given delimiter, .txt/.tab/.tsv with tabs) or an Excel
-    /// workbook's first sheet (.xls/.xlsx), read directly or, with LoadViaODBC, through the Excel
+    /// workbook's first sheet (.xls/.xlsx/.xlsm), read directly or, with LoadViaODBC, through the Excel
     /// ODBC driver.
     /// </summary>
     public static class DataProvider
@@ -46,6 +46,7 @@ namespace Brironix.DMT.Lib
             {
                 case ".xls":
                 case ".xlsx":
+                case ".xlsm":
                     table = LoadViaODBC ? ReadExcelViaOdbc(filename) : ReadExcel(filename);
                     break;
                 case ".txt":
