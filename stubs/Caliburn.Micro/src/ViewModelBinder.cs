@@ -29,9 +29,13 @@ namespace Caliburn.Micro
     /// </summary>
     public static class ViewModelBinder
     {
+        private static readonly DependencyProperty ConventionsAppliedProperty = DependencyProperty.RegisterAttached(
+            "ConventionsApplied", typeof(bool), typeof(ViewModelBinder), new PropertyMetadata(false));
+
         /// <summary>
         /// Makes the model the view's DataContext, applies the naming conventions to the view's
-        /// named elements and attaches the view to the model.
+        /// named elements and attaches the view to the model. A view shown again (the view locator
+        /// hands back the model's own view) keeps the conventions it got the first time.
         /// </summary>
         public static void Bind(object viewModel, DependencyObject view)
         {
@@ -42,8 +46,9 @@ namespace Caliburn.Micro
             }
 
             var element = View.GetFirstNonGeneratedView(view) as FrameworkElement;
-            if (element != null)
+            if (element != null && !(bool)element.GetValue(ConventionsAppliedProperty))
             {
+                element.SetValue(ConventionsAppliedProperty, true);
                 foreach (FrameworkElement named in GetNamedElements(element))
                 {
                     BindElement(viewModel, named);
