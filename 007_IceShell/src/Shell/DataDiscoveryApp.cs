@@ -24,6 +24,9 @@ namespace IceShell.Apps.DataDiscovery
 
         public DataDiscoveryApp(string url)
         {
+            // Built in code, so without a XAML name scope: BaseApp registers and finds its header
+            // by name in this one.
+            NameScope.SetNameScope(this, new NameScope());
             this.url = url ?? BaseApp.SessionMgr.CurrentEddUrl;
             // The key Shell.Load looks an open app up by: the URL asked for, if any, after the name.
             key = string.IsNullOrEmpty(url) ? KEY : KEY + Shell.KeySeparator + url;

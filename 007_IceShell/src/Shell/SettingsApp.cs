@@ -27,6 +27,9 @@ namespace IceShell
 
         public SettingsApp()
         {
+            // Built in code, so without a XAML name scope: BaseApp registers and finds its header
+            // by name in this one.
+            NameScope.SetNameScope(this, new NameScope());
             LayoutRoot = new Grid();
             LayoutRoot.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             LayoutRoot.RowDefinitions.Add(new RowDefinition());
