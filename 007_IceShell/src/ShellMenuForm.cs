@@ -36,7 +36,9 @@ namespace IceShell
         /// </summary>
         private void ShellMenuForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            (shellControlHost.Child as Shell).CurrentShellApp.SaveLastState();
+            // An app is current once it has loaded (Shell.Show); a window closed before that, as
+            // after a cancelled logon, has no app state to save.
+            (shellControlHost.Child as Shell).CurrentShellApp?.SaveLastState();
             if (BaseApp.SessionMgr.MenuLauncher.RestartingMenu)
                 return;
             try
