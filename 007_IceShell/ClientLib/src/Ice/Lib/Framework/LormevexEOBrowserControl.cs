@@ -1,31 +1,26 @@
 using System;
-using System.Windows.Controls;
-using System.Windows.Forms.Integration;
+using System.Windows.Forms;
 
 using EO.WebBrowser;
 
 namespace Ice.Lib.Framework
 {
 	/// <summary>
-	/// The client's web browser control for WPF pages: the EO browser control hosted in WPF,
-	/// with its page events passed on.
+	/// The client's web browser control: the EO browser control in a Windows Forms control (WPF
+	/// pages host it in a WindowsFormsHost), with its page events passed on.
 	/// </summary>
-	public class LormevexEOBrowserControl : UserControl, IDisposable
+	public class LormevexEOBrowserControl : UserControl
 	{
-		private readonly WindowsFormsHost host = new WindowsFormsHost();
-
 		public LormevexEOBrowserControl()
 		{
-			this.EOBrowserControl = new EO.WinForm.WebControl();
-			this.host.Child = this.EOBrowserControl;
-			this.Content = this.host;
+			this.EOBrowserControl = new EO.WinForm.WebControl { Dock = DockStyle.Fill };
+			this.Controls.Add(this.EOBrowserControl);
 
 			var view = this.EOBrowserControl.WebView;
 			view.LoadCompleted += (sender, e) => this.LoadCompleted?.Invoke(this, e);
 			view.LoadFailed += (sender, e) => this.LoadFailed?.Invoke(this, e);
 			view.NeedClientCertificate += (sender, e) => this.NeedClientCertificate?.Invoke(this, e);
 			view.NewWindow += (sender, e) => this.NewWindowOpened?.Invoke(this, e);
-			this.EOBrowserControl.HandleDestroyed += (sender, e) => this.HandleDestroyed?.Invoke(this, e);
 		}
 
 		public event EventHandler<LoadCompletedEventArgs> LoadCompleted;
@@ -35,8 +30,6 @@ namespace Ice.Lib.Framework
 		public event EventHandler<NeedClientCertificateEventArgs> NeedClientCertificate;
 
 		public event EventHandler<NewWindowEventArgs> NewWindowOpened;
-
-		public event EventHandler HandleDestroyed;
 
 		/// <summary>
 		/// The browser control shown.
@@ -55,12 +48,6 @@ namespace Ice.Lib.Framework
 		{
 			get { return this.EOBrowserControl.WebView.Url; }
 			set { this.EOBrowserControl.WebView.LoadUrl(value); }
-		}
-
-		public void Dispose()
-		{
-			this.EOBrowserControl.WebView.Destroy();
-			this.host.Dispose();
 		}
 	}
 }

@@ -142,11 +142,12 @@ namespace Ice.Lib.Framework.Bridge
 		}
 
 		/// <summary>
-		/// Posts a message to the page.
+		/// Posts a message to the page; args (script: JSON or an object literal) reaches the page as
+		/// the object it builds.
 		/// </summary>
 		public void PostMessageToApp(string action, string args, string source)
 		{
-			var message = JsonConvert.SerializeObject(new { action, args, source, channelId = this.ChannelId });
+			var message = JsonConvert.SerializeObject(new { action, args = new JRaw(args ?? "null"), source, channelId = this.ChannelId });
 			this.webControl.EOBrowserControl.WebView.EvalScript("window.postMessage(" + message + ", '*');");
 		}
 
