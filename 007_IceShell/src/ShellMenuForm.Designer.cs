@@ -55,7 +55,6 @@ namespace IceShell
             this.Name = "ShellMenuForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ShellMenuForm_FormClosing);
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.ShellMenuForm_FormClosed);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ShellMenuForm_KeyDown);
             this.ResumeLayout(false);
 

@@ -32,9 +32,9 @@ namespace IceShell
 
         /// <summary>
         /// The shell's last state is saved even when the menu is restarting; settings and active
-        /// forms are skipped in that case.
+        /// forms are skipped in that case. Runs while the sessions are still logged on.
         /// </summary>
-        private void ShellMenuForm_FormClosed(object sender, FormClosedEventArgs e)
+        private void SaveOnExit()
         {
             // An app is current once it has loaded (Shell.Show); a window closed before that, as
             // after a cancelled logon, has no app state to save.
@@ -56,10 +56,11 @@ namespace IceShell
 
         private void ShellMenuForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing is cancelled when any session refuses to close.
-            e.Cancel = MenuForm.CloseAllSessions() == false;
             // Size and location are recorded even when the close is cancelled.
             BaseApp.SessionMgr.MenuPositioner.SetCurrentSizeAndLocation();
+            // Closing is cancelled when any session refuses to close; otherwise the shell saves
+            // before the sessions are logged off.
+            e.Cancel = MenuForm.CloseAllSessions(SaveOnExit) == false;
         }
 
         private void ShellMenuForm_KeyDown(object sender, KeyEventArgs e)

@@ -20,6 +20,11 @@ namespace Ice.Lib
 			{ "InvalidLogOn", "The user name or password is not valid." },
 			{ "UnableToLogOn", "Unable to log on." },
 			{ "ErrorCaption", "Error" },
+			{ "Warning", "Warning" },
+			{ "AreYouSure", "Are you sure?" },
+			{ "SureDeleteTile", "Do you want to delete this tile?" },
+			{ "SureDeleteTileGroup", "Do you want to delete this tile group and all its tiles?" },
+			{ "FavGroupMissing", "Some favorite folders have no tile on the home page. Do you want to add a Favorites group with their tiles?" },
 		};
 
 		/// <summary>

@@ -31,17 +31,19 @@ namespace Ice.Lib.UI
 		}
 
 		/// <summary>
-		/// Keeps the menu IDs of the user's history on the server, in chunks, as the history string.
+		/// Keeps the menu IDs of the user's history on the server, in chunks, as the history string
+		/// the shell reads back: each ID after a "\n".
 		/// </summary>
 		public static void SaveHistory(IEnumerable<string> menuIDs, Session session, string userID)
 		{
-			FormFunctions.SetChunkedStringByIDWithCompany(session, string.Empty, session.ProductCode, "MainMenuHistory", userID, string.Empty, string.Empty, string.Join("~", menuIDs));
+			FormFunctions.SetChunkedStringByIDWithCompany(session, string.Empty, session.ProductCode, "MainMenuHistory", userID, string.Empty, string.Empty, string.Concat(menuIDs.Select(id => "\n" + id)));
 		}
 
 		/// <summary>
-		/// Asks each open session whether it may close and logs off those that may; false when one may not.
+		/// Asks each open session whether it may close; when all may, runs beforeLogOff (what is saved
+		/// on exit) and logs them off; false when one may not.
 		/// </summary>
-		public static bool CloseAllSessions()
+		public static bool CloseAllSessions(Action beforeLogOff)
 		{
 			foreach (var session in SessionCollection.Current.ToList())
 			{
@@ -51,6 +53,7 @@ namespace Ice.Lib.UI
 				}
 			}
 
+			beforeLogOff();
 			foreach (var session in SessionCollection.Current.ToList())
 			{
 				Framework.Common.CloseAllForms(session, false);
