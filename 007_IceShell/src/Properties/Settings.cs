@@ -100,5 +100,21 @@ namespace IceShell.Properties
             get { return (bool)this["ShowActiveHomePage"]; }
             set { this["ShowActiveHomePage"] = value; }
         }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string ShellWindowBounds
+        {
+            get { return (string)this["ShellWindowBounds"]; }
+            set { this["ShellWindowBounds"] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string ShellWindowState
+        {
+            get { return (string)this["ShellWindowState"]; }
+            set { this["ShellWindowState"] = value; }
+        }
     }
 }
