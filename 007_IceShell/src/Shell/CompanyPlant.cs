@@ -31,9 +31,13 @@ namespace IceShell
             Unloaded += (s, e) => BaseApp.SessionMgr.CurrentCompanyPlantChanged -= SessionMgr_CurrentCompanyPlantChanged;
         }
 
+        /// <summary>
+        /// The event fires before the session manager stores the new company and site, so they are
+        /// shown once the change is done.
+        /// </summary>
         private void SessionMgr_CurrentCompanyPlantChanged(object sender, EventArgs e)
         {
-            Refresh();
+            Dispatcher.BeginInvoke(new Action(Refresh));
         }
 
         /// <summary>
