@@ -16,7 +16,7 @@ namespace IceShell.Apps
         /// The browser's picture; while the browser is hidden (the app is frozen) the picture shown
         /// in its place is used; null when there is neither.
         /// </summary>
-        public static RenderTargetBitmap CaptureBitmap(System.Windows.Controls.WebBrowser browser, System.Windows.Controls.Image imageContentPanel)
+        public static RenderTargetBitmap CaptureBitmap(FrameworkElement browser, System.Windows.Controls.Image imageContentPanel)
         {
             if (browser == null || !browser.IsVisible || browser.ActualWidth < 1 || browser.ActualHeight < 1)
             {

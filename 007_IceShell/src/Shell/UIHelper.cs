@@ -238,12 +238,12 @@ namespace IceShell
         }
 
         /// <summary>
-        /// Picture of a web view for the shell's overlays. The browser engine draws in its own
-        /// window, which cannot be rendered into a WPF bitmap, so there is no picture (null).
+        /// Picture of a web control for the shell's overlays: its area copied from the screen, as
+        /// for the other browser apps.
         /// </summary>
-        public static RenderTargetBitmap CaptureBrowserBitmap(EO.WebBrowser.WebView webView)
+        public static RenderTargetBitmap CaptureBrowserBitmap(FrameworkElement webControl)
         {
-            return null;
+            return Apps.BitmapCapturer.CaptureBitmap(webControl, null);
         }
 
         /// <summary>

@@ -309,7 +309,7 @@ namespace IceShell.Apps.HomePageWeb
         /// </summary>
         public override RenderTargetBitmap Snapshot
         {
-            get { return UIHelper.CaptureBrowserBitmap(this.WebControl.WebView); }
+            get { return UIHelper.CaptureBrowserBitmap(this.WebControl); }
         }
 
         /// <summary>
