@@ -93,5 +93,12 @@ namespace IceShell.Tests
 			Assert.Equal("Team", layout.LayoutID);
 			Assert.Equal(2, layout.HomePageData.HomeTile.Rows.Count);
 		}
+
+		[Fact]
+		public void WithoutACompanyOrSiteLogo_TheServerAnswersNone_SoTheShellFallsBackToTheThemesLogo()
+		{
+			// LayoutManager.GetCurrentCompanySiteLogo's call; SessionManager.LogoImage takes the theme's logo on null.
+			Assert.Null(this.layoutBO.CallBOMethod(bo => bo.GetCurrentCompanySiteLogo()));
+		}
 	}
 }

@@ -625,8 +625,8 @@ namespace AppServer
 			this.Open(nameof(GetCurrentCompanySiteLogo));
 			this.ReturnContext();
 
-			// No company or site logo was ever sent to the stand-in.
-			return new byte[0];
+			// No company or site logo was ever sent to the stand-in: there is none (null).
+			return null;
 		}
 
 		public void UpdateSecurityCodeForPublishedLayout(string layoutID, string securityCode, string homePageType, string homePageSubType)
