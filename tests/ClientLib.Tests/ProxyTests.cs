@@ -107,7 +107,7 @@ namespace ClientLib.Tests
 				var readHome = bo.GetHomePageForUser(Type, SubType, Personal, ref warning);
 				Assert.Equal("Sales", readHome.HomeTileGroup.FindByGroupID(1).Title);
 				Assert.Equal(1, readHome.HomeTile.FindByGroupIDTileID(1, 1).FavoriteFolderSeq);
-				Assert.Equal("logo.png", bo.GetUserOptionsForUser(Type, SubType, Personal).UserOptions.FindByCompanyID("EPIC06").AppLogoFile);
+				Assert.Equal("logo.png", bo.GetUserOptionsForUser(Type, SubType, Personal).UserOptions.Cast<UserOptionsDataSet.UserOptionsRow>().Single(r => r.CompanyID == "EPIC06").AppLogoFile);
 
 				bo.PublishLayout(Personal, "SALESLAYOUT", "", Type, SubType);
 				Assert.True(bo.IsLayoutPublished("SALESLAYOUT", Type, SubType));

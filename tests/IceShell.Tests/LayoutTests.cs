@@ -67,7 +67,7 @@ namespace IceShell.Tests
 			var group = homePage.HomeTileGroup.NewHomeTileGroupRow();
 			group.GroupID = HomePageDataManager.GetNextAutoincrementValueForHomeTileGroup(homePage.HomeTileGroup, "GroupID");
 			group.Title = "Work";
-			homePage.HomeTileGroup.AddHomeTileGroupRow(group);
+			homePage.HomeTileGroup.Rows.Add(group);
 			foreach (string path in new[] { "menu", "help" })
 			{
 				var tile = homePage.HomeTile.NewHomeTileRow();

@@ -41,11 +41,6 @@ namespace Ice.BO
 				return (HomeTileGroupRow)this.NewRow();
 			}
 
-			public void AddHomeTileGroupRow(HomeTileGroupRow row)
-			{
-				this.Rows.Add(row);
-			}
-
 			public HomeTileGroupRow FindByGroupID(int groupID)
 			{
 				return this.FindByKey(groupID);

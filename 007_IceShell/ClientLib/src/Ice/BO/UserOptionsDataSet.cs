@@ -46,11 +46,6 @@ namespace Ice.BO
 				this.Rows.Add(row);
 			}
 
-			public UserOptionsRow FindByCompanyID(string companyID)
-			{
-				return this.FindByKey(companyID);
-			}
-
 			public void RemoveUserOptionsRow(UserOptionsRow row)
 			{
 				this.Rows.Remove(row);

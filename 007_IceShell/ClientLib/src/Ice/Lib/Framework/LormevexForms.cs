@@ -69,26 +69,6 @@ namespace Ice.Lib.Framework
 				}
 			}
 		}
-
-		protected void OnShellNavigation(string key)
-		{
-			this.ShellNavigation?.Invoke(this, key);
-		}
-
-		protected void OnShowTooltip(ShellShowTooltipArgs args)
-		{
-			this.ShowTooltip?.Invoke(this, args);
-		}
-
-		/// <summary>
-		/// Asks the shell to start the form again from menuRow; true when it did.
-		/// </summary>
-		protected bool OnRestartForm(MenuDataSet.MenuRow menuRow)
-		{
-			var args = new RestartFormEventArgs(menuRow);
-			this.RestartForm?.Invoke(this, args);
-			return args.Handled;
-		}
 	}
 
 	/// <summary>
