@@ -28,11 +28,6 @@ namespace IceShell
         /// </summary>
         public static bool IsTouching { get; set; }
 
-        public static bool GetHandleKineticScrolling(DependencyObject obj)
-        {
-            return (bool)obj.GetValue(HandleKineticScrollingProperty);
-        }
-
         public static void SetHandleKineticScrolling(DependencyObject obj, bool value)
         {
             obj.SetValue(HandleKineticScrollingProperty, value);
