@@ -216,6 +216,9 @@ namespace Brironix.DMT.UI
             // been replaced with the new arguments.
             if (_worker.IsBusy == false)
             {
+                // On the thread pool (no UI thread) the handlers would run side by side, and a
+                // record limit's cancellation must come before the next row.
+                _worker.WaitForHandlers = _limit > 0 || System.Threading.SynchronizationContext.Current == null;
                 _worker.RunWorkerAsync();
             }
 

@@ -212,6 +212,56 @@ namespace DMT.Tests
                 }
             }
         }
+        [Fact]
+        public void ImportGoesOnWhileTheUIThreadHasNotYetRunItsProgressHandlers()
+        {
+            using (var server = new DMTServer())
+            {
+                var session = DMTServer.NewSession();
+                session.EndpointBinding = DMTServer.Binding;
+                Authenticator.Logon(session, false, "manager", "manager", "default");
+
+                var data = new System.Data.DataTable();
+                data.Columns.Add("Key1");
+                data.Rows.Add("R1");
+                data.Rows.Add("R2");
+                data.Rows.Add("R3");
+
+                // A UI thread that runs what is posted to it only now and then, as in a playlist's wait loop.
+                var ui = new HeldUIThread();
+                var importer = new Importer(typeof(Brironix.DMT.Lib.Imports.UD01Import), session, new DMTAppPropertiesDocument());
+                var context = System.Threading.SynchronizationContext.Current;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(ui);
+                try
+                {
+                    importer.Process(data, Path.Combine(DMTServer.NewFolder(), "ud01.csv"), true, true, false, true, true, true, true);
+                }
+                finally
+                {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+                }
+
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => server.Data.UD01.Count == 3, TimeSpan.FromSeconds(20)));
+
+                Action posted;
+                while (importer.IsRunning && ui.Posted.TryTake(out posted, TimeSpan.FromSeconds(20)))
+                {
+                    posted();
+                }
+
+                Assert.Equal("3/3", importer.Count);
+            }
+        }
+
+        private sealed class HeldUIThread : System.Threading.SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.BlockingCollection<Action> Posted = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                this.Posted.Add(() => d(state));
+            }
+        }
     }
 
     /// <summary>

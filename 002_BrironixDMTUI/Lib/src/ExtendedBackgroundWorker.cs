@@ -5,10 +5,9 @@ namespace Brironix.DMT.Lib
 {
     /// <summary>
     /// A background worker that reports progress and can be cancelled, paused and resumed.
-    /// A progress report returns only after its handlers have run, so the importer's count,
-    /// logs and record-limit cancellation are current before the import reads the next row,
-    /// and the completion handlers always run after the last report. While PausePending is set,
-    /// the import waits in ReportProgress until Resume is called.
+    /// A progress report goes to the starting thread's context and the work goes on, as with a
+    /// BackgroundWorker; with WaitForHandlers set it returns only after its handlers have run.
+    /// While PausePending is set, the import waits in ReportProgress until Resume is called.
     /// </summary>
     public class ExtendedBackgroundWorker : BackgroundWorker
     {
@@ -22,6 +21,13 @@ namespace Brironix.DMT.Lib
             this.WorkerReportsProgress = true;
             this.WorkerSupportsCancellation = true;
         }
+
+        /// <summary>
+        /// Set to have each progress report return only after its handlers have run, so that the
+        /// count, the logs and a cancellation they decide stand before the next row, and the
+        /// completion handlers run after the last report.
+        /// </summary>
+        public bool WaitForHandlers { get; set; }
 
         /// <summary>
         /// Set to hold the work at its next progress report; cleared to let it carry on.
@@ -68,8 +74,8 @@ namespace Brironix.DMT.Lib
             lock (_reportLock)
             {
                 // The handlers run on the starting thread's context (the dispatcher in the
-                // program, the thread pool otherwise); wait until they have.
-                while (_pendingReports > 0)
+                // program, the thread pool otherwise).
+                while (this.WaitForHandlers && _pendingReports > 0)
                 {
                     Monitor.Wait(_reportLock);
                 }
