@@ -110,6 +110,27 @@ namespace DMT.Tests
         }
 
         [Fact]
+        public void AzureADLogonSendsTheSignedInAccountsTokenAndTakesTheServersLicence()
+        {
+            using (var server = new DMTServer())
+            {
+                // The account that runs the tests signs in to Azure AD; the server knows it as the manager.
+                server.State.Users[Environment.UserName] = server.State.Users["manager"];
+                string client = DMTServer.NewFolder();
+                Directory.CreateDirectory(Path.Combine(client, "Config"));
+                File.WriteAllText(Path.Combine(client, "Config", "azure.sysconfig"),
+                    "<configuration><appSettings><AppServerURL value=\"" + server.Host.AppServerUrl + "\" /><EndpointBinding value=\"HttpsOffloadBinaryAzureChannel\" />" +
+                    "<AzureADDirectoryID value=\"directory\" /><AzureADWebAppID value=\"server\" /><AzureADNativeClientAppID value=\"dmt\" /></appSettings></configuration>");
+
+                var session = new DMTSession { BrironixClientDirectory = client };
+                Authenticator.Logon(session, "azure", true);
+
+                Assert.Equal("manager", session.UserID);
+                Assert.Equal(DMTServer.LicenseID, session.DMTLicenseType);
+            }
+        }
+
+        [Fact]
         public void ImportIsRefusedForASessionWithoutALicence()
         {
             using (var server = new DMTServer(licensed: false))

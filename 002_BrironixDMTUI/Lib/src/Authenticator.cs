@@ -8,6 +8,7 @@ using Ice.Contracts;
 using Ice.Proxy.Lib;
 using Brironix.DMT.Lib.Proxy;
 using Brironix.ServiceModel.Channels;
+using AzureAD;
 
 namespace Brironix.DMT.Lib
 {
@@ -42,27 +43,30 @@ namespace Brironix.DMT.Lib
                 throw new ArgumentException("A user name is required to log on.");
             }
 
-            SessionModData data = OpenSession(dmtSession, userName, password);
+            SessionModData data = OpenSession(dmtSession, userName, password, null);
             ReadLicence(dmtSession, data);
         }
 
         /// <summary>
         /// Logs on through Azure AD with the directory and application ids of the environment's
-        /// .sysconfig file.
+        /// .sysconfig file: Azure AD signs the user in, and each call sends its access token.
         /// </summary>
         public static void Logon(DMTSession dmtSession, string environmentName, bool azureAD)
         {
-            ReadEnvironment(dmtSession, environmentName);
+            XmlDocument document = ReadEnvironment(dmtSession, environmentName);
 
-            // Signing in to Azure AD needs its interactive authentication library, which is not
-            // part of this build; no token can be had.
-            throw new NotSupportedException("Azure AD sign-in is not available in this build. Use an environment with a user name or Windows binding.");
+            string directoryID = GetSetting(document, "AzureADDirectoryID");
+            string clientAppID = GetSetting(document, "AzureADNativeClientAppID");
+            string serverAppID = GetSetting(document, "AzureADWebAppID");
+            SessionModData data = OpenSession(dmtSession, null, null, refresh => SignInService.AcquireToken(directoryID, clientAppID, serverAppID, refresh));
+            ReadLicence(dmtSession, data);
         }
 
         /// <summary>
-        /// Reads the environment's server address and binding settings into the session.
+        /// Reads the environment's server address and binding settings into the session and
+        /// returns the environment's settings.
         /// </summary>
-        private static void ReadEnvironment(DMTSession dmtSession, string environmentName)
+        private static XmlDocument ReadEnvironment(DMTSession dmtSession, string environmentName)
         {
             string configFile = Path.Combine(Path.Combine(dmtSession.BrironixClientDirectory, "Config"), environmentName + ".sysconfig");
             if (!File.Exists(configFile))
@@ -90,6 +94,7 @@ namespace Brironix.DMT.Lib
 
             bool validate;
             dmtSession.ValidateWcfCertificate = bool.TryParse(GetSetting(document, "ValidateWcfCertificate"), out validate) && validate;
+            return document;
         }
 
         /// <summary>
@@ -108,13 +113,14 @@ namespace Brironix.DMT.Lib
         }
 
         /// <summary>
-        /// Opens the server session for the user and reads the session's company and
-        /// companies.
+        /// Opens the server session for the user, or for the user of the access token, and reads
+        /// the session's company and companies.
         /// </summary>
-        private static SessionModData OpenSession(DMTSession dmtSession, string userName, string password)
+        private static SessionModData OpenSession(DMTSession dmtSession, string userName, string password, Func<bool, string> getAccessToken)
         {
             dmtSession.UserID = userName;
             dmtSession.Password = password;
+            dmtSession.GetAccessTokenFunc = getAccessToken;
             dmtSession.SessionID = Guid.Empty;
 
             SessionModData data;

@@ -1,11 +1,14 @@
 // Stand-in for the application server (not available here): its session service. It logs on
-// the users it was seeded with and keeps the sessions in memory. It holds no licence: a session
+// the users it was seeded with, by name and password or by an Azure AD token (the Azure AD
+// stand-in tells whose it is), and keeps the sessions in memory. It holds no licence: a session
 // gets only one a test handed its user in-process, so as shipped a claimed licence is refused and
 // a logon that claims none gets a session without one.
 using System;
 using System.Linq;
 using System.ServiceModel;
 
+using AzureAD;
+using Brironix.Hosting;
 using Ice.Common;
 using Ice.Contracts;
 using Ice.Shared.Wcf;
@@ -24,10 +27,20 @@ namespace AppServer
 		{
 			var call = this.Receive(nameof(Login));
 
-			// The user name and password come with the channel's credentials.
+			// The user name and password come with the channel's credentials; an Azure AD token
+			// names its user in their place.
 			var credential = WcfHelper.GetHeader<UserNameCredentialHeader>(UserNameCredentialHeader.HeaderName, UserNameCredentialHeader.HeaderNamespace);
+			var token = WcfHelper.GetHeader<AzureADToken>(AzureADToken.HeaderName, AzureADToken.HeaderNamespace);
 			ServerUser user;
-			if (credential == null || string.IsNullOrEmpty(credential.UserName)
+			if (token != null)
+			{
+				string userID = SignInService.GetUserID(token.Token);
+				if (userID == null || !this.State.Users.TryGetValue(userID, out user))
+				{
+					throw Fault(new UnauthorizedAccessException("The Azure AD token names no user of this server."));
+				}
+			}
+			else if (credential == null || string.IsNullOrEmpty(credential.UserName)
 				|| !this.State.Users.TryGetValue(credential.UserName, out user)
 				|| !string.Equals(user.Password, credential.Password ?? string.Empty, StringComparison.Ordinal))
 			{
