@@ -92,11 +92,12 @@ namespace Ice.Lib.Actions
 
         /// <summary>
         /// Reads the server copy of every local configuration file into memory, found the way the
-        /// server configuration itself is found; files the server lacks under their own name are
-        /// skipped rather than replaced by the server's default.sysconfig.
+        /// server configuration itself is found; other files the server lacks under their own name
+        /// are skipped rather than replaced by the server's default.sysconfig.
         /// </summary>
         private static IList<ConfigurationUpdate> RetrieveServerConfigurations()
         {
+            string startedFileName = Path.GetFileName(Program.DetermineConfigurationFileName(Program.Settings.CommandArguments));
             List<ConfigurationUpdate> updates = new List<ConfigurationUpdate>();
             foreach (FileInfo configurationFile in GetLocalConfigurationFiles())
             {
@@ -107,7 +108,7 @@ namespace Ice.Lib.Actions
                 Stream serverStream;
                 string serverFileName;
                 if (retriever.GetServerConfigurationStream(out serverStream, out serverFileName) != ServerConfigurationStreamRetriever.RetrieveState.RetrievedConfig
-                    || !Path.GetFileName(serverFileName).Equals(configurationFile.Name, StringComparison.OrdinalIgnoreCase))
+                    || !(Path.GetFileName(serverFileName).Equals(configurationFile.Name, StringComparison.OrdinalIgnoreCase) || configurationFile.Name.Equals(startedFileName, StringComparison.OrdinalIgnoreCase)))
                 {
                     serverStream?.Dispose();
                     continue;
