@@ -183,15 +183,8 @@ namespace DMT.Tests
         {
             using (var server = new DMTServer())
             {
-                var session = DMTServer.NewSession();
-                session.EndpointBinding = DMTServer.Binding;
-                Authenticator.Logon(session, false, "manager", "manager", "default");
-
-                var data = new System.Data.DataTable();
-                data.Columns.Add("Key1");
-                data.Rows.Add("R1");
-                data.Rows.Add("R2");
-                data.Rows.Add("R3");
+                var session = LoggedOnSession();
+                var data = ThreeRows();
                 string source = Path.Combine(DMTServer.NewFolder(), "ud01.csv");
 
                 var type = typeof(Brironix.DMT.Lib.Imports.UD01Import);
@@ -233,20 +226,14 @@ namespace DMT.Tests
                 }
             }
         }
+
         [Fact]
         public void ImportGoesOnWhileTheUIThreadHasNotYetRunItsProgressHandlers()
         {
             using (var server = new DMTServer())
             {
-                var session = DMTServer.NewSession();
-                session.EndpointBinding = DMTServer.Binding;
-                Authenticator.Logon(session, false, "manager", "manager", "default");
-
-                var data = new System.Data.DataTable();
-                data.Columns.Add("Key1");
-                data.Rows.Add("R1");
-                data.Rows.Add("R2");
-                data.Rows.Add("R3");
+                var session = LoggedOnSession();
+                var data = ThreeRows();
 
                 // A UI thread that runs what is posted to it only now and then, as in a playlist's wait loop.
                 var ui = new HeldUIThread();
@@ -272,6 +259,27 @@ namespace DMT.Tests
 
                 Assert.Equal("3/3", importer.Count);
             }
+        }
+
+        /// <summary>
+        /// A session logged on to the stand-in as the manager, as the login screen does it.
+        /// </summary>
+        private static DMTSession LoggedOnSession()
+        {
+            var session = DMTServer.NewSession();
+            session.EndpointBinding = DMTServer.Binding;
+            Authenticator.Logon(session, false, "manager", "manager", "default");
+            return session;
+        }
+
+        private static System.Data.DataTable ThreeRows()
+        {
+            var data = new System.Data.DataTable();
+            data.Columns.Add("Key1");
+            data.Rows.Add("R1");
+            data.Rows.Add("R2");
+            data.Rows.Add("R3");
+            return data;
         }
 
         private sealed class HeldUIThread : System.Threading.SynchronizationContext
