@@ -106,8 +106,7 @@ namespace Brironix.DMT.UI
 
         public void ShowPlayBooks()
         {
-            this.Tabs.Tabs.Add(new PlayBookViewModel(this._windowManager, this._dmtSession, this._properties, this._arguments, this.MenuManager, this, this.Tabs));
-            this.Tabs.SelectedTab = this.Tabs.Tabs[this.Tabs.Tabs.Count - 1];
+            this._windowManager.ShowWindow(new PlayBookViewModel(this._windowManager, this._dmtSession, this._properties, this._arguments, this.MenuManager, this, this.Tabs));
         }
 
         public void ShowPreferences()

@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -12,7 +13,7 @@ namespace Brironix.DMT.UI
     /// The playbook tab is an ordered list of playlist CSV paths, each with a Wait flag. It can be
     /// loaded from, and saved to, a delimited file and run playlist by playlist.
     /// </summary>
-    public class PlayBookViewModel : ViewModelBase, ITabViewModel
+    public class PlayBookViewModel : ViewModelBase, ITabViewModel, Caliburn.Micro.IHaveDisplayName
     {
         private string _sourceFilePath;
         private DataTable _PlayBookData;
@@ -441,11 +442,11 @@ namespace Brironix.DMT.UI
         }
 
         /// <summary>
-        /// The fire-and-forget async void is needed for the Caliburn action. It runs rows in table
-        /// insertion order, not the view's sorted order. Missing playlist files are skipped
-        /// silently.
+        /// The Caliburn action returns its Task, so a playlist that fails ends the run without
+        /// ending the program. It runs rows in table insertion order, not the view's sorted order.
+        /// Missing playlist files are skipped silently.
         /// </summary>
-        public async void RunPlayBookAsync()
+        public async Task RunPlayBookAsync()
         {
             foreach (DataRow row in _PlayBookData.Rows)
             {

@@ -1,13 +1,11 @@
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 using Caliburn.Micro;
 
 namespace Brironix.DMT.UI
 {
     /// <summary>
     /// Base of the DMT's view models: change notification for bound properties, the window
-    /// manager that opens further windows, and closing the window or tab that shows the model.
+    /// manager that opens further windows, and closing the window that shows the model.
     /// </summary>
     public abstract class ViewModelBase : ViewAware
     {
@@ -24,8 +22,8 @@ namespace Brironix.DMT.UI
         }
 
         /// <summary>
-        /// Closes the window the window manager showed the model in, or the tab of the tab list
-        /// whose tab control holds the model's view.
+        /// Closes the window the window manager showed the model in. A model shown inside
+        /// another view (a tab) has no window of its own, and nothing is closed.
         /// </summary>
         protected void _close()
         {
@@ -33,16 +31,6 @@ namespace Brironix.DMT.UI
             if (window != null)
             {
                 window.Close();
-            }
-            else
-            {
-                DependencyObject parent = this.GetView() as DependencyObject;
-                while (parent != null && !(parent is TabControl))
-                {
-                    parent = VisualTreeHelper.GetParent(parent);
-                }
-
-                ((parent as TabControl)?.DataContext as TabsViewModel)?.CloseImport(this as ITabViewModel);
             }
         }
     }

@@ -151,7 +151,15 @@ namespace Caliburn.Micro
             var task = result as Task;
             if (task != null)
             {
-                await task;
+                // A failed Task action is logged, as a coroutine's error is, and the program goes on.
+                try
+                {
+                    await task;
+                }
+                catch (Exception ex)
+                {
+                    LogManager.GetLog(typeof(ActionInvoker)).Error(ex);
+                }
             }
         }
     }
