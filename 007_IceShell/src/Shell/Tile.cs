@@ -48,6 +48,9 @@ namespace IceShell.Apps.Home
 
         public Tile(HomePageApp homePageApp, HomePageDataSet.HomeTileRow tileRow)
         {
+            // Built in code, so without a XAML name scope: BaseTile registers its indicator by
+            // name in this one, not in the group's.
+            NameScope.SetNameScope(this, new NameScope());
             this.homePageApp = homePageApp;
             this.tileRow = tileRow;
             TileID = tileRow.TileID;
