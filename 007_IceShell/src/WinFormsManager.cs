@@ -462,6 +462,7 @@ namespace IceShell
                 {
                     winApp.SafeInvoke(()=>
                     {
+                        winApp.ShellApp.CurrentBar.Remove(winApp.Key, true);
                         //Remove loading form in the splash screen of ERP forms that failed to open.
                         winApp.ShellApp.RemoveLoadingForm(winApp.FormInfo.MenuID); 
                     },false);
