@@ -9,14 +9,12 @@ namespace IceShell.Apps.Search
     /// </summary>
     public class MenuInfoDialog : UserControl
     {
-        private readonly BaseDialog dialog = new BaseDialog { Visibility = Visibility.Hidden };
+        private readonly BaseDialog dialog = new BaseDialog();
         private readonly StackPanel details = new StackPanel { Margin = new Thickness(8) };
 
         public MenuInfoDialog()
         {
-            Visibility = Visibility.Hidden;
             dialog.Content = details;
-            dialog.DialogClosed += (s, e) => Visibility = Visibility.Hidden;
             Content = dialog;
             Canvas.SetZIndex(this, 10000);
         }
@@ -32,7 +30,6 @@ namespace IceShell.Apps.Search
             AddLine(menu.MenuType);
             AddLine(menu.GetMenuFormType().ToString());
             AddLine(menu.Path);
-            Visibility = Visibility.Visible;
             dialog.Open();
         }
 

@@ -28,6 +28,8 @@ namespace IceShell.Apps.Settings
         public ColorSettingsDialog()
         {
             InitializeComponent();
+            // Shown by its window without Open, so the dialog is made visible here.
+            Color.Visibility = System.Windows.Visibility.Visible;
 
             // Closing the inner BaseDialog is forwarded as this control's Closed event, which lets
             // a host window react.
