@@ -45,6 +45,7 @@ namespace IceShell.Apps.Home
         private readonly GestureTrackerManager gestureMgr;
         private IconTileView favoritesView;
         private WebBrowser browser;
+        private ScrollableList recentsList;
 
         public Tile(HomePageApp homePageApp, HomePageDataSet.HomeTileRow tileRow)
         {
@@ -76,6 +77,8 @@ namespace IceShell.Apps.Home
             gestureMgr = new GestureTrackerManager(this);
             gestureMgr.Tap += (gesture, e) => Click(e);
             gestureMgr.Hold += (gesture, e) => Activated = true;
+            Loaded += (s, e) => BaseApp.SessionMgr.HistoryItemsChanged += SessionMgr_HistoryItemsChanged;
+            Unloaded += (s, e) => BaseApp.SessionMgr.HistoryItemsChanged -= SessionMgr_HistoryItemsChanged;
         }
 
         /// <summary>
@@ -342,6 +345,7 @@ namespace IceShell.Apps.Home
                     {
                         var list = new ScrollableList(BaseApp.SessionMgr.HistoryItems, ListImageType.App, true, this, tileRow.IsColorNull() ? "FaveColor1" : tileRow.Color);
                         list.ItemClick += RecentItem_Click;
+                        recentsList = list;
                         contentArea.Children.Add(list);
                         return;
                     }
@@ -443,6 +447,14 @@ namespace IceShell.Apps.Home
             {
                 WinFormsManager.LaunchWinFormHostApp(homePageApp, menuRow, true);
             }
+        }
+
+        /// <summary>
+        /// A recently used tile shows the history as it changes.
+        /// </summary>
+        private void SessionMgr_HistoryItemsChanged(object sender, HistoryChangeEventArgs e)
+        {
+            recentsList?.BuildList(BaseApp.SessionMgr.HistoryItems);
         }
 
         private void Tile_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
