@@ -327,6 +327,7 @@ namespace IceShell
                     break;
                 case WinFormsManager.WinFormEventType.Closed:
                     WinFormInstance = null;
+                    (ShellApp?.CurrentHomeApp as Apps.HomePageWeb.IWebHomePage)?.NotifyFormClosed(FormData.MenuRow?.MenuID, FormData.MenuRow?.Arguments);
                     ShellApp?.CurrentBar.Remove(Key, true);
                     break;
             }
