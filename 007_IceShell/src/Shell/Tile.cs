@@ -164,6 +164,7 @@ namespace IceShell.Apps.Home
             contentArea.Children.Clear();
             favoritesView = null;
             browser = null;
+            recentsList = null;
             BuildContent();
             Group?.Redraw();
         }
