@@ -71,7 +71,8 @@ namespace Caliburn.Micro
 
         /// <summary>
         /// Returns the view itself when it is a window, else a new window holding it, sized to
-        /// its content; a dialog is owned by the active window and centred on it.
+        /// its content, owned by the active window (so it stays over it and closes with it); a
+        /// dialog is centred on it.
         /// </summary>
         protected virtual Window EnsureWindow(object model, object view, bool isDialog)
         {
@@ -87,9 +88,9 @@ namespace Caliburn.Micro
             }
 
             Window owner = InferOwnerOf(window);
+            window.Owner = owner;
             if (owner != null && isDialog)
             {
-                window.Owner = owner;
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
             else
