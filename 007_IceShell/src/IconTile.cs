@@ -30,7 +30,7 @@ namespace IceShell
 		#endregion
 		internal const string ListView = "ListView";
 		internal const string IconView = "IconView";
-		//event in Tap mode
+		//event in Tap mode or on a left click
 		public new event System.Windows.Input.InputEventHandler IconTileClick;
 		public event EventHandler ActivatedChanged;
 		//the current view of the tile: List/Icon
@@ -66,6 +66,7 @@ namespace IceShell
 			this._currentView = IconView;
 			_gestureMgr = new GestureTrackerManager(this);
 			_gestureMgr.Tap += new IceShell.Apps.Controls.Touch.GestureFinishedEventHandler(IconTile_Tap);
+			this.MouseLeftButtonUp += new MouseButtonEventHandler(IconTile_Click);
 		}
 		#region property
 		public string Title
@@ -174,7 +175,7 @@ namespace IceShell
 		#region IClickableObject Members
 
 		/// <summary>
-		/// A tap is forwarded to IconTileClick, and nothing happens when there are no subscribers.
+		/// A tap or a left click is forwarded to IconTileClick, and nothing happens when there are no subscribers.
 		/// </summary>
 		public void Click(InputEventArgs e)
 		{
@@ -213,6 +214,11 @@ namespace IceShell
 		}
 
 		void IconTile_Tap(object sender, InputEventArgs e)
+		{
+			Click(e);
+		}
+
+		void IconTile_Click(object sender, MouseButtonEventArgs e)
 		{
 			Click(e);
 		}
