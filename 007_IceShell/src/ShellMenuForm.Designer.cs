@@ -55,6 +55,7 @@ namespace IceShell
             this.Name = "ShellMenuForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ShellMenuForm_FormClosing);
+            this.KeyPreview = true;
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ShellMenuForm_KeyDown);
             this.ResumeLayout(false);
 
