@@ -438,7 +438,7 @@ namespace IceShell.Apps.MainMenu.TreeView
 
                 foreach (MenuViewModel m in menuHierachy)
                 {
-                    _contentsView.zoomBreadcrumb.AddBreadcrumb(m.MenuNodeInfo.MenuID, m.Text, m);
+                    _contentsView.zoomBreadcrumb.AddBreadcrumb(m.MenuNodeInfo.MenuID ?? m.Key, m.Text, m);
                 }
 
                 menu.Expanded = true;
@@ -564,7 +564,7 @@ namespace IceShell.Apps.MainMenu.TreeView
             MenuViewModel menu = brTag as MenuViewModel;
             menu.Selected = true;
 
-            this.NavigateTo(menu.MenuNodeInfo.Menu);
+            this.NavigateTo(menu.MenuNodeInfo.Menu ?? this.CurrentMenuRoot.MenuNodeInfo.Menu);
         }
 
         /// <summary>
