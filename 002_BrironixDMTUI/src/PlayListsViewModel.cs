@@ -507,11 +507,11 @@ namespace Brironix.DMT.UI
                     {
                         if (column.ToString() != "Index")
                         {
-                            rows[rowCounter] += column.ToString() + ",";
+                            rows[rowCounter] += column.ToString() + _properties.TextFileDelimiter;
                         }
                     }
 
-                    rows[rowCounter] = rows[rowCounter].TrimEnd(',');
+                    rows[rowCounter] = rows[rowCounter].TrimEnd(_properties.TextFileDelimiter);
                     rowCounter++;
                     break;
                 }
@@ -523,8 +523,7 @@ namespace Brironix.DMT.UI
                     {
                         if (column.ToString() != "Index")
                         {
-                            // Values are joined with the configured delimiter while the header
-                            // uses commas, and values are not quoted or escaped.
+                            // Values are not quoted or escaped.
                             rows[rowCounter] += string.Format("{0}{1}", ((DataRowView)view)[column.ToString()], _properties.TextFileDelimiter);
                         }
                     }
