@@ -138,6 +138,7 @@ namespace IceShell
 				{
 					item.IsSelected = item.Key == value;
 				}
+				refresh(_showSubset);
 			}
 		}
 
@@ -519,6 +520,11 @@ namespace IceShell
 		{
 			get { return _count; }
 			set { _count = value; }
+		}
+
+		public override string ToString()
+		{
+			return _key;
 		}
 	}
 }
