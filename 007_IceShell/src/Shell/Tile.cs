@@ -42,6 +42,7 @@ namespace IceShell.Apps.Home
         private readonly Grid layoutRoot = new Grid();
         private readonly Grid contentArea = new Grid();
         private readonly TextBlock titleText = new TextBlock();
+        private readonly ImageButton expandButton = new ImageButton { Width = 11, Height = 11, Margin = new Thickness(0, 0, 6, 6), HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom };
         private readonly GestureTrackerManager gestureMgr;
         private IconTileView favoritesView;
         private WebBrowser browser;
@@ -68,6 +69,9 @@ namespace IceShell.Apps.Home
             titleText.Text = TileTitle;
             Grid.SetRow(titleText, 1);
             layoutRoot.Children.Add(titleText);
+            Grid.SetRow(expandButton, 1);
+            expandButton.ButtonClick += ExpandButton_Click;
+            layoutRoot.Children.Add(expandButton);
             Content = layoutRoot;
 
             BuildContent();
@@ -122,6 +126,11 @@ namespace IceShell.Apps.Home
             get { return base.Activated; }
             set
             {
+                if (value && homePageApp.ActiveItem != null && homePageApp.ActiveItem != this)
+                {
+                    homePageApp.ActiveItem.Activated = false;
+                }
+
                 base.Activated = value;
                 homePageApp.ActiveItem = value ? this : null;
                 if (value)
@@ -232,9 +241,40 @@ namespace IceShell.Apps.Home
             IconTile icon = favoritesView.AddIcon(form);
             icon.IconTileClick += (s, e) =>
             {
-                WinFormsManager.LaunchWinFormHostApp(homePageApp, form.MenuRow, true);
+                FavoriteDataSet.FavItemsRow favRow = form.FavItemRow;
+                WinFormsManager.LaunchFavoriteApp(homePageApp, form.MenuRow, true, favRow?.CompanyID, null, favRow?.PlantID);
                 e.Handled = true;
             };
+            icon.MouseRightButtonUp += (s, e) => SelectIcon(icon, e);
+            new GestureTrackerManager(icon).Hold += (gesture, e) => SelectIcon(icon, e);
+        }
+
+        /// <summary>
+        /// Selects a program of a favourites tile, so the app bar offers to rename or remove it.
+        /// </summary>
+        private void SelectIcon(IconTile icon, InputEventArgs e)
+        {
+            if (homePageApp.ActiveItem != null && homePageApp.ActiveItem != icon)
+            {
+                homePageApp.ActiveItem.Activated = false;
+            }
+
+            icon.Activated = true;
+            homePageApp.ActiveItem = icon;
+            shellApp?.OpenAppBar();
+            shellApp?.AppBar.SetContextButtons(ShellAppBarContextButtonBuilder.BuildTileAppContextItems(homePageApp));
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Switches an expandable tile between its default and its largest size and stores that.
+        /// </summary>
+        private void ExpandButton_Click(object sender, InputEventArgs e)
+        {
+            homePageApp.Adapter.ChangeTileExpanded(Group.GroupID, TileID, !tileRow.ExpandedFlag);
+            expandButton.Image = tileRow.ExpandedFlag ? "TileCollapse-11.png" : "TileExpand-11.png";
+            Group.Redraw();
+            e.Handled = true;
         }
 
         /// <summary>
@@ -335,6 +375,8 @@ namespace IceShell.Apps.Home
 
         private void BuildContent()
         {
+            expandButton.Visibility = tileRow.DefaultWidth != tileRow.MaxWidth || tileRow.DefaultHeight != tileRow.MaxHeight ? Visibility.Visible : Visibility.Collapsed;
+            expandButton.Image = tileRow.ExpandedFlag ? "TileCollapse-11.png" : "TileExpand-11.png";
             string path = tileRow.IsPathNull() ? string.Empty : tileRow.Path;
             switch (tileRow.Type)
             {
