@@ -95,6 +95,38 @@ namespace IceShell.Tests
 		}
 
 		[Fact]
+		public void ADeletedTile_IsGoneWhenTheHomePageIsReadAgain()
+		{
+			var homePage = new HomePageDataSet();
+			var group = homePage.HomeTileGroup.NewHomeTileGroupRow();
+			group.Title = "Work";
+			homePage.HomeTileGroup.Rows.Add(group);
+			foreach (string path in new[] { "menu", "help" })
+			{
+				var tile = homePage.HomeTile.NewHomeTileRow();
+				tile.TileID = HomePageDataManager.GetNextHomeTileId(homePage.HomeTile);
+				tile.Type = TileType.General;
+				tile.Path = path;
+				homePage.HomeTile.AddHomeTileRow(tile);
+			}
+
+			this.layoutBO.CallBOMethod(bo => bo.UpdateHomePageForUser(this.type, this.subType, this.personal, homePage));
+
+			// HomePageAdapter.DeleteTile, then HomePageDataManager.Update: AcceptChanges, every row marked for update, sent.
+			homePage.HomeTile.FindByGroupIDTileID(group.GroupID, 1).Delete();
+			homePage.AcceptChanges();
+			foreach (HomePageDataSet.HomeTileRow row in homePage.HomeTile.Rows)
+			{
+				LayoutManager.SetUpdatedRowModOnRow(row);
+			}
+
+			this.layoutBO.CallBOMethod(bo => bo.UpdateHomePageForUser(this.type, this.subType, this.personal, homePage));
+			string warning = null;
+			var read = this.layoutBO.CallBOMethod(bo => bo.GetHomePageForUser(this.type, this.subType, this.personal, ref warning));
+			Assert.Equal(new[] { "menu" }, read.HomeTile.Cast<HomePageDataSet.HomeTileRow>().Select(t => t.Path));
+		}
+
+		[Fact]
 		public void WithoutACompanyOrSiteLogo_TheServerAnswersNone_SoTheShellFallsBackToTheThemesLogo()
 		{
 			// LayoutManager.GetCurrentCompanySiteLogo's call; SessionManager.LogoImage takes the theme's logo on null.

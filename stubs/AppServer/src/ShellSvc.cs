@@ -674,6 +674,7 @@ namespace AppServer
 			lock (this.Data)
 			{
 				var personal = this.Personal(session, homePageType, homePageSubType, personalLayoutID);
+				personal.HomePage.Clear();
 				Apply(personal.HomePage.HomeTileGroup, ds.HomeTileGroup);
 				Apply(personal.HomePage.HomeTile, ds.HomeTile);
 				personal.HomePage.AcceptChanges();
