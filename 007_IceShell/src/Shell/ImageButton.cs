@@ -19,7 +19,6 @@ namespace IceShell
         private readonly GestureTrackerManager gestureMgr;
         private string imageName;
         private string bgColorName = string.Empty;
-        private bool enabled = true;
         private string tooltipString;
 
         public ImageButton()
@@ -29,6 +28,7 @@ namespace IceShell
             Cursor = Cursors.Hand;
             Background = Brushes.Transparent;
             MouseLeftButtonUp += ImageButton_MouseLeftButtonUp;
+            IsEnabledChanged += ImageButton_IsEnabledChanged;
             gestureMgr = new GestureTrackerManager(this);
             gestureMgr.Tap += ImageButton_Tap;
         }
@@ -97,17 +97,12 @@ namespace IceShell
         }
 
         /// <summary>
-        /// A disabled button is dimmed and raises no ButtonClick.
+        /// The button's IsEnabled: a disabled button is dimmed and raises no ButtonClick.
         /// </summary>
         public bool Enabled
         {
-            get { return enabled; }
-            set
-            {
-                enabled = value;
-                Opacity = value ? 1.0 : 0.4;
-                Cursor = value ? Cursors.Hand : Cursors.Arrow;
-            }
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
         }
 
         public string TooltipString
@@ -173,6 +168,12 @@ namespace IceShell
             }
         }
 
+        private void ImageButton_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            Opacity = IsEnabled ? 1.0 : 0.4;
+            Cursor = IsEnabled ? Cursors.Hand : Cursors.Arrow;
+        }
+
         private void ImageButton_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             OnButtonClick(e);
@@ -185,7 +186,7 @@ namespace IceShell
 
         private void OnButtonClick(InputEventArgs e)
         {
-            if (enabled && IsEnabled)
+            if (IsEnabled)
             {
                 ButtonClick?.Invoke(this, e);
             }
