@@ -51,17 +51,17 @@ namespace IceShell
 
             page.Children.Add(Heading(Strings.SelectColorsForDarkBg));
             var darkPresets = new WrapPanel();
-            Palette1 = Preset(darkPresets, "Palette1");
-            Palette2 = Preset(darkPresets, "Palette2");
-            Palette3 = Preset(darkPresets, "Palette3");
-            Palette4 = Preset(darkPresets, "Palette4");
-            Palette5 = Preset(darkPresets, "Palette5");
+            Palette1 = Preset(darkPresets, "Palette1", 0);
+            Palette2 = Preset(darkPresets, "Palette2", 1);
+            Palette3 = Preset(darkPresets, "Palette3", 2);
+            Palette4 = Preset(darkPresets, "Palette4", 3);
+            Palette5 = Preset(darkPresets, "Palette5", 4);
             page.Children.Add(darkPresets);
 
             page.Children.Add(Heading(Strings.SelectColorsForLightBg));
             var lightPresets = new WrapPanel();
-            LightPalette1 = Preset(lightPresets, "LightPalette1");
-            LightPalette2 = Preset(lightPresets, "LightPalette2");
+            LightPalette1 = Preset(lightPresets, "LightPalette1", 5);
+            LightPalette2 = Preset(lightPresets, "LightPalette2", 6);
             page.Children.Add(lightPresets);
 
             var themeButtons = new WrapPanel();
@@ -156,9 +156,14 @@ namespace IceShell
             }
         }
 
-        private ColorPaletteControl Preset(Panel panel, string name)
+        /// <summary>
+        /// A preset shows the colours of the tile palette ("palettes") ThemeSelector builds its theme from.
+        /// </summary>
+        private ColorPaletteControl Preset(Panel panel, string name, int palette)
         {
-            var control = new ColorPaletteControl { Name = name, Margin = new Thickness(0, 4, 12, 4), Cursor = System.Windows.Input.Cursors.Hand };
+            var colors = ((ColorPaletteCollection)FindResource("palettes"))[palette].Colors;
+            var control = new ColorPaletteControl { Name = name, Margin = new Thickness(0, 4, 12, 4), Cursor = System.Windows.Input.Cursors.Hand,
+                Color1 = colors[0], Color2 = colors[1], Color3 = colors[2], Color4 = colors[3], Color5 = colors[4] };
             control.MouseLeftButtonUp += (s, e) =>
             {
                 if (themeSelector != null && themeSelector.SelectPredefinedTheme(control))

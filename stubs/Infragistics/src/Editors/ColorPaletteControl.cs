@@ -22,10 +22,10 @@ namespace Infragistics.Controls.Editors
 
         public ColorPaletteControl()
         {
-            var row = new UniformGrid { Rows = 1, Columns = 5 };
+            var row = new UniformGrid { Rows = 1, Columns = 5, HorizontalAlignment = HorizontalAlignment.Left };
             foreach (var property in new[] { Color1Property, Color2Property, Color3Property, Color4Property, Color5Property })
             {
-                var swatch = new Rectangle();
+                var swatch = new Rectangle { Width = 24, Height = 24 };
                 swatch.SetBinding(Shape.FillProperty, new Binding(property.Name) { Source = this });
                 row.Children.Add(swatch);
             }
