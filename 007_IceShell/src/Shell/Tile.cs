@@ -126,20 +126,14 @@ namespace IceShell.Apps.Home
             get { return base.Activated; }
             set
             {
-                if (value && homePageApp.ActiveItem != null && homePageApp.ActiveItem != this)
-                {
-                    homePageApp.ActiveItem.Activated = false;
-                }
-
                 base.Activated = value;
-                homePageApp.ActiveItem = value ? this : null;
                 if (value)
                 {
-                    shellApp?.OpenAppBar();
-                    shellApp?.AppBar.SetContextButtons(ShellAppBarContextButtonBuilder.BuildTileAppContextItems(homePageApp));
+                    Select(this);
                 }
                 else
                 {
+                    homePageApp.ActiveItem = null;
                     homePageApp.SetupContextItems();
                 }
             }
@@ -254,16 +248,25 @@ namespace IceShell.Apps.Home
         /// </summary>
         private void SelectIcon(IconTile icon, InputEventArgs e)
         {
-            if (homePageApp.ActiveItem != null && homePageApp.ActiveItem != icon)
+            icon.Activated = true;
+            Select(icon);
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Makes the item (this tile or one of its programs) the home page's one selected item,
+        /// deactivating the one selected before, and offers its edit and delete in the app bar.
+        /// </summary>
+        private void Select(BaseTile item)
+        {
+            if (homePageApp.ActiveItem != null && homePageApp.ActiveItem != item)
             {
                 homePageApp.ActiveItem.Activated = false;
             }
 
-            icon.Activated = true;
-            homePageApp.ActiveItem = icon;
+            homePageApp.ActiveItem = item;
             shellApp?.OpenAppBar();
             shellApp?.AppBar.SetContextButtons(ShellAppBarContextButtonBuilder.BuildTileAppContextItems(homePageApp));
-            e.Handled = true;
         }
 
         /// <summary>
@@ -272,7 +275,7 @@ namespace IceShell.Apps.Home
         private void ExpandButton_Click(object sender, InputEventArgs e)
         {
             homePageApp.Adapter.ChangeTileExpanded(Group.GroupID, TileID, !tileRow.ExpandedFlag);
-            expandButton.Image = tileRow.ExpandedFlag ? "TileCollapse-11.png" : "TileExpand-11.png";
+            ShowExpandButton();
             Group.Redraw();
             e.Handled = true;
         }
@@ -373,10 +376,19 @@ namespace IceShell.Apps.Home
             }
         }
 
-        private void BuildContent()
+        /// <summary>
+        /// Shows the expand button on an expandable tile (its largest size differs from its
+        /// default), with the image of the switch it offers.
+        /// </summary>
+        private void ShowExpandButton()
         {
             expandButton.Visibility = tileRow.DefaultWidth != tileRow.MaxWidth || tileRow.DefaultHeight != tileRow.MaxHeight ? Visibility.Visible : Visibility.Collapsed;
             expandButton.Image = tileRow.ExpandedFlag ? "TileCollapse-11.png" : "TileExpand-11.png";
+        }
+
+        private void BuildContent()
+        {
+            ShowExpandButton();
             string path = tileRow.IsPathNull() ? string.Empty : tileRow.Path;
             switch (tileRow.Type)
             {
