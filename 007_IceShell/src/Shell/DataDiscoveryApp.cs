@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
+using System.Windows.Media.Imaging;
 using IceShell.Resources;
 
 namespace IceShell.Apps.DataDiscovery
@@ -31,8 +32,11 @@ namespace IceShell.Apps.DataDiscovery
             // The key Shell.Load looks an open app up by: the URL asked for, if any, after the name.
             key = string.IsNullOrEmpty(url) ? KEY : KEY + Shell.KeySeparator + url;
 
+            // BaseApp_Loaded puts the header in row 0 of this grid; the page fills row 1 under it.
             var grid = new Grid();
             contentPanel.Children.Add(new WindowsFormsHost { Child = browser });
+            Grid.SetRow(contentPanel, 1);
+            Grid.SetRow(contentImage, 1);
             grid.Children.Add(contentPanel);
             grid.Children.Add(contentImage);
             Content = grid;
@@ -46,6 +50,11 @@ namespace IceShell.Apps.DataDiscovery
         public override string Title
         {
             get { return Strings.App_NewTile_DataDiscovery; }
+        }
+
+        public override RenderTargetBitmap Snapshot
+        {
+            get { return BrowserApp.CaptureBrowserBitmap(browser); }
         }
 
         public override bool HasChangeCompanyLink
