@@ -132,10 +132,13 @@ namespace Ice.Lib.Actions
             }
             catch (Exception ex)
             {
-                // Exceptions are swallowed and Complete is not raised here. A failure is visible
-                // only through FailureException. Raising completion is left to InnerRun via
-                // OnComplete.
+                // Exceptions are swallowed and recorded in FailureException. Complete is raised
+                // here if InnerRun did not already raise it via OnComplete.
                 FailureException = ex;
+                if (!Completed)
+                {
+                    OnComplete(EventArgs.Empty);
+                }
             }
         }
 
