@@ -106,7 +106,7 @@ namespace Ice.Lib.Actions
         }
         /// <summary>
         /// Example: with a config file of "a.sysconfig" and a launch type of "Test", this yields
-        /// "-ski -Config=a.sysconfig -Test".
+        /// -ski -Config="a.sysconfig" -Test.
         /// </summary>
         string BuildRestartCommandArguments()
         {
@@ -114,7 +114,7 @@ namespace Ice.Lib.Actions
             string restartCmdLine = "-ski";
             if(!string.IsNullOrEmpty(commandArgs.ConfigurationFileName))
             {
-                restartCmdLine += " -Config=" + commandArgs.ConfigurationFileName;
+                restartCmdLine += " -Config=\"" + commandArgs.ConfigurationFileName + "\"";
             }
             if(!string.IsNullOrEmpty(commandArgs.LaunchType))
             {
