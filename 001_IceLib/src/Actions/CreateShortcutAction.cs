@@ -47,7 +47,7 @@ namespace Ice.Lib.Actions
             string[] lines = {
                 "set WshShell = WScript.CreateObject(\"WScript.Shell\")",
                 "strDesktop = WshShell.SpecialFolders(\"Desktop\")",
-                "set oShellLink = WshShell.CreateShortcut(strDesktop & \"\\Shortcut to brironix.exe.lnk\")",
+                "set oShellLink = WshShell.CreateShortcut(\""+EscapeScriptString(_pathLink)+"\")",
                 "oShellLink.TargetPath = \""+EscapeScriptString(_targetPath)+"\"",
                 "oShellLink.WindowStyle = 1",
                 "oShellLink.WorkingDirectory = \""+EscapeScriptString(workingDirectory)+"\"",
