@@ -84,14 +84,14 @@ namespace Ice.Lib.Actions
 
         private static void ProcessFile(FileInfo fileInfo)
         {
-            // Path is empty, so LocalFileName refers to the working folder. The cast to int wraps
-            // for files of 2 GB or more.
+            // Path is empty, so the rules judge the file by name and size alone. The cast to int
+            // wraps for files of 2 GB or more.
             TransferFileInformation transferInfo = new TransferFileInformation(fileInfo.Name, string.Empty, (int) fileInfo.Length, fileInfo.LastWriteTimeUtc);
             bool gacFile = Program.Optimizer.ShouldGacFile(transferInfo);
             bool ngenFile = Program.Optimizer.ShouldNGenFile(transferInfo);
             if (ngenFile || gacFile)
             {
-                Program.Optimizer.AddAssembly(transferInfo.LocalFileName, ngenFile, gacFile);
+                Program.Optimizer.AddAssembly(fileInfo.FullName, ngenFile, gacFile);
             }
         }
 
