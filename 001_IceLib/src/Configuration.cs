@@ -814,7 +814,7 @@ namespace Ice.Lib
 
             try
             {
-                string serverPath = Path.Combine(defaultDeploymentServer, this.DeploymentPackage);
+                string serverPath = Path.Combine(defaultDeploymentServer, this.DeploymentPackage ?? string.Empty);
 
                 if (serverPath.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ||
                     serverPath.StartsWith("https://", StringComparison.OrdinalIgnoreCase) ||

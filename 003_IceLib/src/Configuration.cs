@@ -951,9 +951,9 @@ namespace Ice.Lib
 
         /// <summary>
         /// If only one server is configured, it is returned without being contacted. With both
-        /// configured, the primary wins only when a request for its package succeeds. Any
-        /// exception, such as a null package for non-Zip types or a malformed URI, falls back to
-        /// the alternate.
+        /// configured, the primary wins only when a request for its package succeeds; non-Zip
+        /// types have no package, so the primary path itself is probed. Any exception, such as a
+        /// malformed URI, falls back to the alternate.
         /// </summary>
         private string PickWorkingDeploymentServer(string defaultDeploymentServer, string altDeploymentServer)
         {
@@ -973,7 +973,7 @@ namespace Ice.Lib
             {
                 string defaultUrl = Path.Combine(
                     defaultDeploymentServer,
-                    DeploymentPackage);
+                    DeploymentPackage ?? String.Empty);
 
                 // fix the '/' characters for http, https, ftp and ftps
                 if (defaultUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || 
