@@ -139,9 +139,9 @@ namespace Ice.Lib
                 }
                 else
                 {
-                    // pos - 1 also drops the character just before " (StatusPending)". With pos 0
-                    // this would be -1 and throw.
-                    assemblyString = assembly.Substring(0, pos - 1);
+                    // Keeps everything before " (StatusPending)". With pos 0
+                    // this is an empty string.
+                    assemblyString = assembly.Substring(0, pos);
                     state = true;
                 }
 
