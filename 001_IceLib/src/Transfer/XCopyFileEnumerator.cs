@@ -143,7 +143,8 @@ namespace Ice.Lib.Transfer
 			string subPath = "";
 			// Walks up through the parents until it reaches the root. For example, root C:\S and
 			// current C:\S\a\b give "a\b".
-			for (DirectoryInfo currDirInfo = _currentDirectory; currDirInfo.FullName != _directory.FullName; currDirInfo = currDirInfo.Parent)
+			string rootName = _directory.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			for (DirectoryInfo currDirInfo = _currentDirectory; !string.Equals(currDirInfo.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), rootName, StringComparison.OrdinalIgnoreCase); currDirInfo = currDirInfo.Parent)
 			{
 				subPath = Path.Combine(currDirInfo.Name, subPath);
 			}
