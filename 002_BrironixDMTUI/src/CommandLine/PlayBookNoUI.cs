@@ -112,6 +112,15 @@ namespace Brironix.DMT.UI.CommandLine
             // Set before any task starts, because completions can arrive while the loop is still
             // queuing rows.
             this.totalPlayLists = this.playLists.Rows.Count;
+            if (this.totalPlayLists == 0)
+            {
+                if (this.PlayBookComplete != null)
+                {
+                    this.PlayBookComplete(this, new ImportCompleteEventArgs(null));
+                }
+
+                return;
+            }
 
             // begin import loop 
             foreach (DataRow playList in this.playLists.Rows)
@@ -163,7 +172,15 @@ namespace Brironix.DMT.UI.CommandLine
             // wait for all tasks at once before continuing after all playlists have completed
             foreach (var task in tasks)
             {
-                task.Wait();
+                try
+                {
+                    task.Wait();
+                }
+                catch (Exception ex)
+                {
+                    this.WriteLog("Exception occurred: " + ex.Message);
+                    this._playListComplete(this, new ImportCompleteEventArgs(null));
+                }
             }
         }
 
