@@ -28,6 +28,19 @@ namespace DMT.Tests
         }
 
         [Fact]
+        public void SplitKeepsALastRowWithoutLineBreak()
+        {
+            string folder = DMTServer.NewFolder();
+            string input = Path.Combine(folder, "parts.csv");
+            File.WriteAllText(input, "PartNum,Description\r\nP1,One\r\nP2,Two\r\nP3,Three");
+
+            SplitImportFile.DoSplit(input, 2);
+
+            Assert.Equal(new[] { "PartNum,Description", "P1,One", "P2,Two" }, File.ReadAllLines(Path.Combine(folder, "parts_1.csv")));
+            Assert.Equal(new[] { "PartNum,Description", "P3,Three" }, File.ReadAllLines(Path.Combine(folder, "parts_2.csv")));
+        }
+
+        [Fact]
         public void ImportWritesLogsAndReprocessFileAndFlagsTheBadRow()
         {
             using (var server = new DMTServer())
@@ -75,6 +88,20 @@ namespace DMT.Tests
                 Assert.Equal("From playlist", server.Data.UD01.Values.Single().Character01);
                 Assert.Contains("UD01 EPIC06 P1 Added", File.ReadAllText(Path.Combine(folder, "items.csv.CompleteLog.txt")));
                 Assert.False(File.Exists(Path.Combine(folder, "nightlyError.Log")));
+            }
+        }
+
+        [Fact]
+        public void PlayListWithOnlyAHeaderCompletes()
+        {
+            using (var server = new DMTServer())
+            {
+                string playList = Path.Combine(DMTServer.NewFolder(), "empty.csv");
+                File.WriteAllText(playList, "Import,Source,Add,Update,Delete,Wait\r\n");
+
+                NoUiImporter importer = DMTServer.RunNoUI("DMT.exe", "-NoUI", "-PlayList=" + playList, "-User=manager", "-Pass=manager");
+
+                Assert.False(importer.ErrorInput);
             }
         }
 

@@ -210,6 +210,15 @@ namespace Brironix.DMT.UI.CommandLine
             // Set before any task starts, because completions can arrive while the loop is still
             // queuing rows.
             this.totalImports = this.importsList.Rows.Count;
+            if (this.totalImports == 0)
+            {
+                if (this.PlayListComplete != null)
+                {
+                    this.PlayListComplete(this, new ImportCompleteEventArgs(null));
+                }
+
+                return;
+            }
 
             // begin import loop 
             foreach (DataRow playListRow in this.importsList.Rows)
@@ -248,6 +257,8 @@ namespace Brironix.DMT.UI.CommandLine
                     // operation.
                     var task = Task.Factory.StartNew(() =>
                     {
+                      try
+                      {
                         var singleImporter = new Importer(importMenuItem.Type, this.dmtSession, this.properties);
                         // The importer reports back through _importComplete, which counts one
                         // completion per row.
@@ -261,6 +272,12 @@ namespace Brironix.DMT.UI.CommandLine
                         // read the data from the import source
                         var inputData = this.ReadImportData(importFilePath, this.arguments["Converter"], this.properties.TextFileDelimiter);
                         singleImporter.Process(inputData, importFilePath, typeAdd, typeUpdate, typeDelete, writeCompleteLog, writeErrorLog, writeErrorInputFile, true);
+                      }
+                      catch (Exception ex)
+                      {
+                        this.WriteLog("Exception occurred: " + ex.Message);
+                        this._importComplete(this, new ImportCompleteEventArgs(null));
+                      }
                     });
 
                     // A Wait row blocks the loop until its import finishes. Imports queued earlier
