@@ -108,6 +108,8 @@ namespace Brironix.DMT.UI
             catch (Exception ex)
             {
                 MessageBox.Show("Exception Occurred" + Environment.NewLine + ex.Message, "DMT Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                this.exitCode = 3;
+                this.Exit();
             }
         }
 
