@@ -155,10 +155,10 @@ namespace Brironix.DMT.UI
                                 {
                                     if (!string.IsNullOrEmpty(line))
                                         line += ",";
-                                    // Values with commas are wrapped in quotes, but quotes and
-                                    // line breaks inside values are left as they are.
-                                    if (row[j].ToString().IndexOf(",") > -1)
-                                        line += "\"" + row[j].ToString() + "\"";
+                                    // Values with commas, quotes or line breaks are wrapped in
+                                    // quotes, and quotes inside values are doubled.
+                                    if (row[j].ToString().IndexOfAny(new[] { ',', '"', '\r', '\n' }) > -1)
+                                        line += "\"" + row[j].ToString().Replace("\"", "\"\"") + "\"";
                                     else
                                         line += row[j].ToString();
                                 }
@@ -178,9 +178,9 @@ namespace Brironix.DMT.UI
 
                     this._currentError = ex.Message;
                     _awaitingUserInput = true;
-                    // The worker spins until the UI thread answers the prompt; if the user
+                    // The worker waits until the UI thread answers the prompt; if the user
                     // cancels, the loop stops at the next item.
-                    Application.Current.Dispatcher.BeginInvoke(new Action(_confirmContinue));
+                    Application.Current.Dispatcher.Invoke(new Action(_confirmContinue));
 
                     do { } while (_awaitingUserInput);
                 }
