@@ -177,6 +177,11 @@ namespace Brironix.DMT.UI
 
                     DataTable data = this._loadData(this.arguments["Source"], this.arguments["Converter"], del);
 
+                    if (data == null)
+                    {
+                        throw new Exception(Brironix.DMT.UI.Resources.Strings.ErrorMessage_ErrorReadingFile + this.arguments["Source"]);
+                    }
+
                     if (data.Rows.Count < 1)
                     {
                         string logMessage = string.Format("No data in file '{0}' {1}", 0, Path.GetFileName(arguments["Source"]));
