@@ -31,7 +31,7 @@ namespace Brironix.DMT.UI
             // Only the first dropped file is used; the view model setter then loads or clears the
             // grid from it.
             string[] fileNames = (string[])e.Data.GetData(DataFormats.FileDrop);
-            if (fileNames.Count() >= 1)
+            if (fileNames != null && fileNames.Count() >= 1)
             {
                 (DataContext as PlayListsViewModel).SourceFilePath = fileNames[0];
             }
