@@ -89,11 +89,17 @@ namespace Brironix.DMT.UI
                 {
                     try
                     {
-                        // First pass only counts CR LF pairs so the rows per file can be worked
-                        // out before any output is written.
+                        // First pass only counts CR LF pairs, plus a final line without one, so
+                        // the rows per file can be worked out before any output is written.
                         while (sr.Peek() >= 0)
                         {
-                            if ((sr.Read() == 13 && sr.Peek() == 10))
+                            int ch = sr.Read();
+                            if ((ch == 13 && sr.Peek() == 10))
+                            {
+                                TotalLines++;
+                                sr.Read();
+                            }
+                            else if (sr.Peek() < 0)
                             {
                                 TotalLines++;
                             }
@@ -122,12 +128,19 @@ namespace Brironix.DMT.UI
                         while (sr.Peek() >= 0)
                         {
                             char c = (char)sr.Read();
+                            bool EndOfInput = false;
 
-                            // A final line with no CR LF ending is never written, since output
-                            // happens only when a pair is seen.
+                            // A final line with no CR LF ending is closed at the end of the input,
+                            // as if a pair followed it.
+                            if (sr.Peek() < 0)
+                            {
+                                sb.Append(c);
+                                c = '\r';
+                                EndOfInput = true;
+                            }
                             if (c == '\r')
                             {
-                                if (sr.Peek() == '\n')
+                                if (sr.Peek() == '\n' || EndOfInput)
                                 {
                                     sr.Read();
                                     if (!HeaderLineRead)
