@@ -142,11 +142,16 @@ namespace Brironix.DMT.UI
         }
 
         /// <summary>
-        /// Reports success whatever the outcome; an exception from the split would arrive in
-        /// e.Error, which is not inspected.
+        /// Reports an exception from the split, which arrives in e.Error, and leaves the dialog
+        /// open; otherwise reports success.
         /// </summary>
         void _Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show("ERROR: " + e.Error.Message, "File Split Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             System.Windows.MessageBox.Show("Files Created", "File Split Success", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
             this._close();
         }
