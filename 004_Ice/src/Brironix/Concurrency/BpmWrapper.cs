@@ -17,17 +17,23 @@ namespace Brironix.Concurrency
 	{
 		public ReadLock(ReaderWriterLockSlim theLock) : base(theLock)
 		{
-			// The return value of TryEnter is ignored. If a timed wait expires, the object is
-			// created without holding the lock, but Dispose still releases it.
 			theLock.TryEnterReadLock(Timeout.Infinite);
 		}
 		public ReadLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			theLock.TryEnterReadLock(msWait);
+			if (!theLock.TryEnterReadLock(msWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 		public ReadLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			theLock.TryEnterReadLock(tsWait);
+			if (!theLock.TryEnterReadLock(tsWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 
 #pragma warning disable 1591
@@ -64,11 +70,19 @@ namespace Brironix.Concurrency
 		}
 		public UpgradableReadLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			theLock.TryEnterUpgradeableReadLock(msWait);
+			if (!theLock.TryEnterUpgradeableReadLock(msWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 		public UpgradableReadLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			theLock.TryEnterUpgradeableReadLock(tsWait);
+			if (!theLock.TryEnterUpgradeableReadLock(tsWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 
 #pragma warning disable 1591
@@ -99,11 +113,19 @@ namespace Brironix.Concurrency
 		}
 		public WriteLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			theLock.TryEnterWriteLock(msWait);
+			if (!theLock.TryEnterWriteLock(msWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 		public WriteLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			theLock.TryEnterWriteLock(tsWait);
+			if (!theLock.TryEnterWriteLock(tsWait))
+			{
+				GC.SuppressFinalize(this);
+				throw new TimeoutException();
+			}
 		}
 
 #pragma warning disable 1591
