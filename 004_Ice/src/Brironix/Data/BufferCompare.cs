@@ -567,7 +567,7 @@ namespace Brironix.Data
                 return compareResult;
             }
             else
-                return true;
+                return false;
         }
         #endregion
 
