@@ -325,9 +325,9 @@ namespace Brironix.Data
 			rhs.CheckNotNull=il.DeclareLocal(typeof(bool));
 
 			CheckForDBNulls(il,miLeft,miRight);
-			// Both loads go through miRight.LoadAction; the left one passes miLeft.Variable and
+			// Each side loads through its own LoadAction; the left one passes miLeft.Variable and
 			// arg 0.
-			miRight.LoadAction(il,miLeft.Variable,OpCodes.Ldarg_0);
+			miLeft.LoadAction(il,miLeft.Variable,OpCodes.Ldarg_0);
             il.Emit(OpCodes.Callvirt,lhs.Accessor);
             il.Emit(OpCodes.Stloc,lhs.LocalVar);
 			miRight.LoadAction(il,miRight.Variable,OpCodes.Ldarg_1);
