@@ -308,9 +308,9 @@ namespace Brironix.ServiceModel.Channels
                 this.traceReturnValues = new List<TracePacketElement>();
             }
 
-            // Retries are reset at the start of each call; the counter is set by the failure
-            // handling in ShouldRethrowNonRetryableException.
-            this.RetryCount = 0;
+            // Retries are reset at the start of each call; the counter of attempts left starts at
+            // the configured retry count.
+            this.RetryCount = this.OperationRetryCount;
             this.osc = null;
         }
 
