@@ -119,9 +119,17 @@ namespace Brironix.ServiceModel.Trace
             XElement xeParams = new XElement("parameters");
             xeTopLevel.Add(xeParams);
 
-            // GetMethod throws AmbiguousMatchException for overloaded names. Parameters are listed
-            // only when the argument count matches.
-            var m = callingType.GetMethod(this.MethodName);
+            // An overloaded name matches no single method, so no parameters are listed for it.
+            // Parameters are listed only when the argument count matches.
+            System.Reflection.MethodInfo m;
+            try
+            {
+                m = callingType.GetMethod(this.MethodName);
+            }
+            catch (System.Reflection.AmbiguousMatchException)
+            {
+                m = null;
+            }
             if (m != null)
             {
                 var methodParams = m.GetParameters();
