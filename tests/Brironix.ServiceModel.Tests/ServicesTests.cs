@@ -16,6 +16,7 @@ namespace Brironix.ServiceModel.Tests
     using Brironix.Security.Cryptography.SHA;
     using Brironix.Security.DataMasking;
     using Brironix.ServiceModel.Hosting.Configuration;
+    using Brironix.ServiceModel.Trace;
     using Brironix.ServiceModel.Trace.ClientTracing;
     using Ice.Diagnostics;
     using Ice.Lib.Deployment;
@@ -183,6 +184,24 @@ namespace Brironix.ServiceModel.Tests
                 UserTracer.UITraceFileLocation = saved;
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void Trace_manager_writes_to_a_stream_enlisted_after_a_reset()
+        {
+            var trace = TraceManager.Current;
+            var second = new MemoryStream();
+            var run = Task.Run(() =>
+            {
+                trace.Flush();
+                trace.EnlistStream(new MemoryStream());
+                trace.ClearAndReset();
+                trace.EnlistStream(second);
+                trace.Write(new XmlTraceContributor(new XElement("mark", "after reset")));
+                trace.DischargeStream(second);
+            });
+            Assert.True(run.Wait(5000));
+            Assert.Contains("after reset", Encoding.UTF8.GetString(second.ToArray()));
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Brironix.ServiceModel.Trace
         /// </summary>
         private readonly AutoResetEvent flushTrigger = new AutoResetEvent(false);
         private readonly AutoResetEvent waitForFlush = new AutoResetEvent(false);
-        private readonly CancellationTokenSource cancelTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource cancelTokenSource = new CancellationTokenSource();
         private readonly XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
 
         private ConcurrentQueue<TraceContributor> traceQueue = new ConcurrentQueue<TraceContributor>();
@@ -87,7 +87,7 @@ namespace Brironix.ServiceModel.Trace
                 streams.Clear();
                 cancelToken = new CancellationToken();
                 TraceRunning = false;
-                traceQueue = null;
+                traceQueue = new ConcurrentQueue<TraceContributor>();
             }
         }
 
@@ -104,8 +104,7 @@ namespace Brironix.ServiceModel.Trace
                 if (streams.ContainsKey(streamCode))
                 {
                     // Draining first means entries queued before removal still reach this stream.
-                    flushTrigger.Set();                                 // Tell the thread to start emptying the queue if it already has not started.
-                    waitForFlush.WaitOne();                             // Awaken when the queue has been emptied
+                    DrainQueue();                                       // Awaken when the queue has been emptied
                     streams.TryRemove(streamCode, out stream);          // Remove the stream from our list of available streams
                     stream.Flush();                                     // Make sure you flush your results before throwing it away
                     // Only the local parameter is cleared; the caller's reference and the stream
@@ -138,8 +137,7 @@ namespace Brironix.ServiceModel.Trace
                     {
                         // Draining before adding keeps entries queued earlier from reaching the
                         // new stream.
-                        flushTrigger.Set();             // Cause anything in the queue to be flushed
-                        waitForFlush.WaitOne();         // Wait until that has been done
+                        DrainQueue();                   // Cause anything in the queue to be flushed and wait
                     }
 
                     streams.TryAdd(streamCode, stream);
@@ -159,8 +157,21 @@ namespace Brironix.ServiceModel.Trace
         /// </summary>
         public void Flush()
         {
-            flushTrigger.Set();
-            waitForFlush.WaitOne();         // Wait until that has been done
+            DrainQueue();                   // Wait until that has been done
+        }
+
+        private void DrainQueue()
+        {
+            if (backgroundTask == null || backgroundTask.IsCompleted)
+                return;
+            // A pass already under way can miss entries queued after it began, so the wait covers
+            // one more whole pass; a worker cancelled before it ran releases the wait by ending.
+            for (int pass = 0; pass < 2; pass++)
+            {
+                waitForFlush.Reset();
+                flushTrigger.Set();
+                WaitHandle.WaitAny(new[] { waitForFlush, ((IAsyncResult)backgroundTask).AsyncWaitHandle });
+            }
         }
 
         /// <summary>
@@ -210,21 +221,27 @@ namespace Brironix.ServiceModel.Trace
         {
             if (!TraceRunning)
             {
-                cancelToken = cancelTokenSource.Token;
-                backgroundTask = Task.Factory.StartNew(() =>
-                    {
-                        // Cancellation is checked only after a pass, so a cancelled worker still
-                        // runs one more drain when triggered before it exits.
-                        while (!cancelTokenSource.IsCancellationRequested)
+                if (backgroundTask == null || backgroundTask.IsCompleted || cancelTokenSource.IsCancellationRequested)
+                {
+                    if (cancelTokenSource.IsCancellationRequested)
+                        cancelTokenSource = new CancellationTokenSource();
+                    cancelToken = cancelTokenSource.Token;
+                    var token = cancelToken;
+                    backgroundTask = Task.Factory.StartNew(() =>
                         {
-                            flushTrigger.WaitOne();
-                            FlushQueues();
-                            // The pause comes before waitForFlush is set, so each pass holds its
-                            // waiter for at least about 20 ms.
-                            System.Threading.Thread.Sleep(20); // Don't burn out, we'll take a deep breath
-                            waitForFlush.Set();
-                        }
-                    }, cancelToken);
+                            // Cancellation is checked only after a pass, so a cancelled worker still
+                            // runs one more drain when triggered before it exits.
+                            while (!token.IsCancellationRequested)
+                            {
+                                flushTrigger.WaitOne();
+                                FlushQueues();
+                                // The pause comes before waitForFlush is set, so each pass holds its
+                                // waiter for at least about 20 ms.
+                                System.Threading.Thread.Sleep(20); // Don't burn out, we'll take a deep breath
+                                waitForFlush.Set();
+                            }
+                        }, cancelToken);
+                }
 
                 TraceRunning = true;
             }
