@@ -325,11 +325,10 @@ namespace Brironix.Telemetry
                 LormevexTelemetryContext c = this.GetTelemetryContext(eventArgs.SessionId);
                 // The client type is recorded and announced once per session; a later different
                 // value is ignored while one is stored.
-                if (string.IsNullOrWhiteSpace(c?.ClientType))
+                if (c != null && string.IsNullOrWhiteSpace(c.ClientType))
                 {
-                    // Looked up again here, so if the session is not registered this dereferences
-                    // null and throws.
-                    this.GetTelemetryContext(eventArgs.SessionId).ClientType = eventArgs.ClientType;
+                    // Only a cached, registered session records and announces its client type.
+                    c.ClientType = eventArgs.ClientType;
                     ClientTypeKnownTelemetryEventHandler handler = Volatile.Read(ref ClientTypeKnown);
                     if (handler != null)
                     {
@@ -574,15 +573,18 @@ namespace Brironix.Telemetry
                 {
                     // copying from already cached LormevexTelemetryContext
                     context.SessionStartTelemetrySent = existingContext.SessionStartTelemetrySent;
+                    if (existingContext.Registered == true)
+                    {
+                        context.Registered = true;
+                    }
 
                 }
                 else
                 {
                     context.SessionStartTelemetrySent = false;
                 }
-                // MemoryCache.Add does not replace an existing entry, so when a context is already
-                // cached the new one is not stored, though its flag was still set.
-                this.TelemetryContextBySession.Add(sessionId, context, TelemetryContextCachePolicy);
+                // MemoryCache.Set replaces an existing entry, so the new context is stored.
+                this.TelemetryContextBySession.Set(sessionId, context, TelemetryContextCachePolicy);
             }
         }
 
