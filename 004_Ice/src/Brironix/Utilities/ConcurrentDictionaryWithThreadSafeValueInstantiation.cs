@@ -294,7 +294,29 @@ namespace Brironix.Utilities
 
         IDictionaryEnumerator IDictionary.GetEnumerator()
         {
-            return ((IDictionary)innerDictionary).GetEnumerator();
+            return new DictionaryEnumerator(GetEnumerator());
+        }
+
+        private sealed class DictionaryEnumerator : IDictionaryEnumerator
+        {
+            private readonly IEnumerator<KeyValuePair<TKey, TValue>> inner;
+
+            internal DictionaryEnumerator(IEnumerator<KeyValuePair<TKey, TValue>> inner)
+            {
+                this.inner = inner;
+            }
+
+            public DictionaryEntry Entry => new DictionaryEntry(inner.Current.Key, inner.Current.Value);
+
+            public object Key => inner.Current.Key;
+
+            public object Value => inner.Current.Value;
+
+            public object Current => Entry;
+
+            public bool MoveNext() => inner.MoveNext();
+
+            public void Reset() => inner.Reset();
         }
 
         void IDictionary.Remove(object key)
