@@ -91,7 +91,7 @@ namespace Brironix.Utilities
         /// <returns>The deserialized object</returns>
         public static T Deserialize<T>(string json)
         {
-            return Deserialize<T>(System.Text.Encoding.Default.GetBytes(json));
+            return Deserialize<T>(System.Text.Encoding.UTF8.GetBytes(json));
         }
         /// <summary>
         /// Deserializes from a json string to a known instance
@@ -101,7 +101,7 @@ namespace Brironix.Utilities
         /// <returns>The deserialized object</returns>
         public static object Deserialize(Type type, string json)
         {
-            using (MemoryStream road = new MemoryStream(System.Text.Encoding.Default.GetBytes(json)))
+            using (MemoryStream road = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(json)))
             {
                 DataContractJsonSerializer deserializer = new DataContractJsonSerializer(type, settings);
                 return deserializer.ReadObject(road);
