@@ -267,6 +267,8 @@ namespace Brironix.Utilities
             int previousIndex = 0;
             // Matches are found left to right and never overlap, because the search resumes after
             // each match. Replacing "aa" with "b" in "aaa" gives "ba".
+            if (oldValue == string.Empty)
+                throw new ArgumentException("String cannot be of zero length.", "oldValue");
             int index = str.IndexOf(oldValue, comparison);
             while (index != -1)
             {
