@@ -220,7 +220,7 @@ namespace Ice.Common
 				try
 				{
 					// Failures here are swallowed, so an unresolvable type leaves m_type null.
-					m_type = Assembly.ReflectionOnlyLoad(m_exceptionQualifiedName).GetType(m_exceptionQualifiedName, false);
+					m_type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(m_exceptionQualifiedName, false)).FirstOrDefault(t => t != null);
 				}
 				catch{}
 			}
