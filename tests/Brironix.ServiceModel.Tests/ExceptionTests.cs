@@ -54,6 +54,16 @@ namespace Brironix.ServiceModel.Tests
         }
 
         [Fact]
+        public void Business_object_message_keeps_its_type_through_the_fault()
+        {
+            var bo = new BusinessObjectException(new BusinessObjectMessage("Check the price", "Part", "UnitPrice", Guid.Empty, BusinessObjectMessageType.Warning, "", ""));
+#pragma warning disable CS0618
+            var boBack = Assert.IsType<BusinessObjectException>(ExceptionFunctions.GetExceptionFromFault(ToFault(bo)));
+#pragma warning restore CS0618
+            Assert.Equal(BusinessObjectMessageType.Warning, Assert.Single(boBack.ExceptionMessageList).Type);
+        }
+
+        [Fact]
         public void Business_object_errors_are_set_on_the_dataset_row()
         {
             var ds = new DataSet();

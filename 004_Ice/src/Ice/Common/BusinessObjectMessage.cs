@@ -80,7 +80,7 @@ namespace Ice.Common
             {
                 RowId = rowid;
             }
-            m_Type = messageType;
+            Type = messageType;
         }
 
         public String Program
