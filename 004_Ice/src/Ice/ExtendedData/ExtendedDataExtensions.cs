@@ -386,7 +386,13 @@ namespace Ice.ExtendedData
                     return true;
                 }
 
-                return tempRevID.SequenceEqual((byte[])databaseRow[Ice.ExtendedData.ExtendedTable.SystemColumns.UD_SysRevID.ColumnName]);
+                byte[] databaseRevID = databaseRow[Ice.ExtendedData.ExtendedTable.SystemColumns.UD_SysRevID.ColumnName] as byte[];
+                if (databaseRevID == null)
+                {
+                    return true;
+                }
+
+                return tempRevID.SequenceEqual(databaseRevID);
             }
             return true;
         }
