@@ -384,7 +384,7 @@ namespace Ice.Extensions
 
                 // if we have a system code, remove it from the table name
                 int systemCodeLength = systemCode.Length;
-                if (tableName.Length > systemCodeLength)
+                if (systemCodeLength > 0 && tableName.Length > systemCodeLength)
                 {
                     // With code "A_B" and name "A_B_Ticket", this skips 3+1 characters and leaves
                     // "Ticket".
