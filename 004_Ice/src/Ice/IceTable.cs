@@ -307,6 +307,6 @@ namespace Ice
 		/// <summary>
 		/// Determines if this table has extension columns that is extra columns not accounted for in the code generated type as a Table Extension
 		/// </summary>
-		public bool HasExtendedColumns => this.columns.Count != IceColumnCollection.GetColumns(GetType()).Count;
+		public bool HasExtendedColumns => this.Columns.Count != IceColumnCollection.GetColumns(GetType()).Count;
 	}
 }
