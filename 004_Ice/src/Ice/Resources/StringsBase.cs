@@ -27,7 +27,7 @@ namespace Ice.Resources
         private static bool _loadedDefaultStringsManager = false;
         /// <summary>
         /// Set once the class's ResourceManager has been registered with the strings manager, so
-        /// registration happens only for the first string. It is not reset when
+        /// registration happens only once. It is not reset when
         /// ResourcesStringsManager is assigned again, so a manager set later is never registered.
         /// </summary>
         private static bool _registered = false;
@@ -55,6 +55,11 @@ namespace Ice.Resources
                 ResourceManager var = null;
                 if (_stringsManager != null)
                 {
+                    if (!_registered)
+                    {
+                        _registered = true;
+                        _stringsManager.Register(new ResourceManager(typeof(StrClass)), _programID);
+                    }
                     var = _stringsManager.GetResourceManager(_programID);
                 }
                 else
