@@ -168,7 +168,7 @@ namespace Ice.Utility
                     stringDoc = ToXDocument(row, removeEmptyNodes, addUDFields);
                 }
 
-                if (stringDoc == null)
+                if (stringDoc == null || stringDoc.Root == null)
                 {
                     continue;
                 }
