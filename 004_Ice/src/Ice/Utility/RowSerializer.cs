@@ -384,6 +384,7 @@ namespace Ice.Utility
             {
                 if (IceRow.GetBit(mask, c))
                 {
+                    columnValues[c] = null;
                     continue;
                 }
 
