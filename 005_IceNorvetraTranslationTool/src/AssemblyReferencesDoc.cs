@@ -522,12 +522,12 @@ namespace Ice.Norvetra.TranslationTool
                 // Removes the 7-character suffix, for example "OrderDataSet" becomes "Order".
                 if (dsName.EndsWith("DataSet"))
                     dsName = dsName.Substring(0, dsName.Length - 7);
-                // Each assignment starts again from assm, so only the last one, the UI prefix
-                // strip, decides boClass.
+                // Each assignment builds on the previous one, so every prefix strip applies to
+                // boClass.
                 string boClass = assm.Replace("Ice.Contracts.BO", "").Replace("Erp.Contracts.BO", "").Replace("Csf*.Contracts.BO", "");
-                boClass = assm.Replace("Ice.Contracts.Rpt", "").Replace("Erp.Contracts.Rpt", "").Replace("Csf*.Contracts.Rpt", "");
-                boClass = assm.Replace("Ice.Contracts.Proc", "").Replace("Erp.Contracts.Proc", "").Replace("Csf*.Contracts.Proc", "");
-                boClass = assm.Replace("Ice.UI", "").Replace("Erp.UI", "").Replace("Csf*.UI", "");
+                boClass = boClass.Replace("Ice.Contracts.Rpt", "").Replace("Erp.Contracts.Rpt", "").Replace("Csf*.Contracts.Rpt", "");
+                boClass = boClass.Replace("Ice.Contracts.Proc", "").Replace("Erp.Contracts.Proc", "").Replace("Csf*.Contracts.Proc", "");
+                boClass = boClass.Replace("Ice.UI", "").Replace("Erp.UI", "").Replace("Csf*.UI", "");
                 if (!items.Contains(boClass))
                 {
                     this.boClassList += comma + boClass;
