@@ -163,6 +163,10 @@ namespace Ice.Norvetra.TranslationTool
                 {
                     controlRefKey = metaClassName + "_" + controlType + "_" + controlName;
                 }
+                if (controlID != null)
+                {
+                    controlRefKey += "_ID_" + controlID;
+                }
 
                 // The cache is only used for top-level lookups; nested lookups with a child path
                 // are never cached.
