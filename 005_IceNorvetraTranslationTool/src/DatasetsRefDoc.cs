@@ -116,9 +116,12 @@ namespace Ice.Norvetra.TranslationTool {
                     ownerAssemblyName = type.Assembly.GetName().Name;
                 }
                 if (cInfo != null) {
-                    // A type without a parameterless constructor leaves instance null, and the
-                    // Tables loop below then throws.
+                    // A type without a parameterless constructor leaves instance null, and is
+                    // skipped before any node is written.
                     instance = (DataSet)cInfo.Invoke(null);
+                }
+                if (instance == null) {
+                    return;
                 }
 
             } catch (Exception) {
