@@ -552,8 +552,8 @@ namespace Ice.Norvetra.TranslationTool
 					if (itemFound.HasValue)
 					{
 						// Edges are keyed by the matched dialog entry, not by the called method.
-						// recurseBuildList starts from that same ClassIs.Function key.
-						string dialogRef = itemFound.Value.ClassIs + "." + itemFound.Value.Function;
+						// recurseBuildList starts from that same key.
+						string dialogRef = itemFound.Value.Function == "" || itemFound.Value.Function == ":all" ? itemFound.Value.ClassIs : itemFound.Value.ClassIs + "." + itemFound.Value.Function;
 						if (!IsSimpleMessageBox(dialogRef))
 						{ // only generate mapping for important dialogs
 							if (!allReferencesList.ContainsKey(dialogRef))
