@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using Ice.Norvetra;
 
@@ -56,7 +57,7 @@ namespace Ice.Norvetra.TranslationTool
                 // The child function elements
                 XmlNodeList nodes = unsupportedNode.SelectNodes("//CalledFrom[@assm='" + assmName + "' and @class='" + fullClassName + "']");
                 XmlNode parent;
-                foreach (XmlNode node in nodes)
+                foreach (XmlNode node in nodes.Cast<XmlNode>().ToList())
                 {
                     parent = node.ParentNode;
                     if (parent != null)
@@ -79,7 +80,7 @@ namespace Ice.Norvetra.TranslationTool
                 }
                 // Remove any childless class elements
                 nodes = unsupportedNode.SelectNodes("Object[not(*)]");
-                foreach (XmlNode node in nodes)
+                foreach (XmlNode node in nodes.Cast<XmlNode>().ToList())
                 {
                     XmlNode parentNode = node.ParentNode;
                     if (parentNode != null)
