@@ -179,7 +179,8 @@ namespace Ice.Norvetra.TranslationTool
                 foreach (Type inType in t.GetInterfaces()) {
                     // Only interfaces whose namespaces start with these prefixes are reported, and
                     // by short name. The "Csf*" prefix is compared literally, asterisk included.
-                    if (inType.FullName.StartsWith("Ice") || inType.FullName.StartsWith("Erp") || inType.FullName.StartsWith("Csf*")) {
+                    string inName = inType.FullName ?? (inType.Namespace + "." + inType.Name);
+                    if (inName.StartsWith("Ice") || inName.StartsWith("Erp") || inName.StartsWith("Csf*")) {
                         retVal.Add(inType.Name);
                     }
                 }
