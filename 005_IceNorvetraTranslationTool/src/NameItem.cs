@@ -533,6 +533,7 @@ namespace Ice.Norvetra.TranslationTool
             }
             string className = (string)Item;
             TypeInformation typeInfo;
+            string memberIdentifier = identifier;
             if (identifier.Length > 0)
             {
                 // The class name is prefixed so the lookup restarts at its first segment, e.g.
@@ -563,13 +564,15 @@ namespace Ice.Norvetra.TranslationTool
                     || className.StartsWith("System.Collections.Generic.KeyValuePair"))
                 {
                     className = "System.Collections.Hashtable";
-                    typeInfo = Resolve(identifier);
+                    IdentifierSplit retrySplit = new IdentifierSplit(className + "." + memberIdentifier);
+                    typeInfo = resolve(retrySplit.FirstPart, retrySplit.Identifier);
                 }
                 //Change List to ArrayList
                 else if (className.StartsWith("System.Collections.Generic.List"))
                 {
                     className = "System.Collections.ArrayList";
-                    typeInfo = Resolve(identifier);
+                    IdentifierSplit retrySplit = new IdentifierSplit(className + "." + memberIdentifier);
+                    typeInfo = resolve(retrySplit.FirstPart, retrySplit.Identifier);
                 }
             }
             return typeInfo;
