@@ -133,7 +133,7 @@ namespace Ice.Norvetra.TranslationTool
 
                                 //Just like mi is built earlier.
                                 if (isConstructor)
-                                    mi = classType.GetConstructor(typeArrayTest);
+                                    mi = classType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | (((ConstructorInfo)mConstructor).IsPublic ? BindingFlags.Default : BindingFlags.NonPublic), null, typeArrayTest, null);
                                 else
                                     mi = classType.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic, null, typeArrayTest, null);
 
@@ -263,7 +263,7 @@ namespace Ice.Norvetra.TranslationTool
                                 }
                                 //Just like mi is built earlier.
                                 if (isConstructor)
-                                    mi = classType.GetConstructor(typeArrayNew);
+                                    mi = classType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | (((ConstructorInfo)mConstructor).IsPublic ? BindingFlags.Default : BindingFlags.NonPublic), null, typeArrayNew, null);
                                 else
                                     mi = classType.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.Static | BindingFlags.NonPublic, null, typeArrayNew, null);
 
