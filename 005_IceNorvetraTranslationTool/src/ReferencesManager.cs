@@ -52,6 +52,7 @@ namespace Ice.Norvetra.TranslationTool
         {
             this.context = context;
             this.rules = rules;
+            currentClassName = null;
             refDoc.Refresh();
             isAdapterAssm = context.AssemblyName.StartsWith("Ice.Adapters.") || context.AssemblyName.StartsWith("Erp.Adapters.") || context.AssemblyName.StartsWith("Csf*.Adapters.");
         }
