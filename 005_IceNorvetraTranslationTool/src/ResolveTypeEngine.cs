@@ -371,10 +371,9 @@ namespace Ice.Norvetra.TranslationTool
 							var typeItem = (NameItem)namesHash[typeNode];
 							if (typeItem != null)
 							{
-								// This writes to the table directly with Hashtable.Add, so it does
-								// not mark the checkpoint as changed, and a parameter name already
-								// in the table throws.
-								this.NamesHash.Add(typeParamSource, typeItem);
+								// This goes through Add, so the checkpoint is marked as changed and
+								// a parameter name already in the table is replaced.
+								this.Add(typeParamSource, typeItem);
 							}
 						}
 					}
@@ -1096,7 +1095,7 @@ namespace Ice.Norvetra.TranslationTool
 			if (invocationExpression.ArgumentList.Count > 0 && invocationExpression.ArgumentList[0].Expression is LambdaExpression)
 			{
 				LambdaExpression lambdaExpression = (LambdaExpression)(invocationExpression.ArgumentList[0].Expression);
-				if (lambdaExpression.Params.Count > 0)
+				if (lambdaExpression.Params != null && lambdaExpression.Params.Count > 0)
 				{
 					string paramIdentifier = lambdaExpression.Params[0].Name;
 					// Trying to resolve: allAnnotations.Select(annotation => { return ((IList)customAnnotationData).Contains(
