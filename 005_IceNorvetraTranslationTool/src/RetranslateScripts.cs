@@ -349,7 +349,7 @@ namespace Ice.Norvetra.TranslationTool
 								{
 									TypeInformation.AssemblyAliases.Add(contractName, contractParts[1]);
 								}
-								Assembly assembly = Assembly.Load(Path.Combine(this.assemblyFolder, contractName));
+								Assembly assembly = Assembly.LoadFile(Path.Combine(this.assemblyFolder, contractName + ".dll"));
 								if (datasetRefDoc == null)
 									datasetRefDoc = new DatasetsRefDoc();
 								datasetRefDoc.Add(assembly.GetType(datasetName, false, true));
