@@ -307,11 +307,15 @@ namespace Ice.Norvetra.TranslationTool
 
             newLine(sb);
 
-            // An empty body emits nothing after the header, so the emitted while statement has no
-            // body.
+            // An empty body is emitted as an empty block after the header.
             if (whileStatement.Statements.Statements.Count > 0)
             {
                 whileStatement.Statements.AcceptVisitor(this, sb);
+            }
+            else
+            {
+                sb.Append("{}");
+                newLine(sb);
             }
             return null;
         }
