@@ -1,5 +1,6 @@
 using DDW;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -11,7 +12,7 @@ namespace Ice.Norvetra.TranslationTool
         public override object VisitRealPrimitive(RealPrimitive realPrimitive, object data)
         {
             StringBuilder sb = (StringBuilder)data;
-            sb.Append(realPrimitive.Value.ToString());
+            sb.Append(Convert.ToString(realPrimitive.Value, CultureInfo.InvariantCulture));
             return null;
         }
 
@@ -29,13 +30,13 @@ namespace Ice.Norvetra.TranslationTool
 
                     if (c == '"')
                     {
-                        sb.Append('"');
+                        sb.Append("\\\"");
                         continue;
                     }
 
                     if (c == '\\')
                     {
-                        sb.Append("\\");
+                        sb.Append("\\\\");
                         continue;
                     }
 
@@ -50,7 +51,7 @@ namespace Ice.Norvetra.TranslationTool
                     }
                 }
                 sb.Append("\"");
-                return sb.ToString();
+                return null;
             }
         
             // A null value writes nothing to the buffer.

@@ -64,6 +64,16 @@ namespace TranslationTool.Tests
             Assert.Contains("OrderDataSet", refMap);
         }
 
+        [Fact]
+        public void TranslateProjects_EscapesQuotesAndBackslashesInStringLiterals()
+        {
+            string vdir = MakeWebFolder();
+            string js = File.ReadAllText(Path.Combine(Translate(vdir, new List<string>()), "Erp.UI.SampleEntry.SampleForm.js"));
+
+            Assert.Contains("\"Saved to \\\"C:\\\\temp\\\"\"", js);
+            Assert.Contains("--tries", js);
+        }
+
         private class RebuildEntry
         {
             public string TargetAssembly { get; set; }

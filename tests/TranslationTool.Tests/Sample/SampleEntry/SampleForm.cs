@@ -41,5 +41,12 @@ namespace Erp.UI.App.SampleEntry
             row["Qty"] = int.Parse(this.txtQty.Text);
             this.orders.Order.Rows.Add(row);
         }
+
+        private void btnPath_Click(object sender, EventArgs e)
+        {
+            int tries = 3;
+            --tries;
+            this.lblTotal.Text = "Saved to \"C:\\temp\"";
+        }
     }
 }
