@@ -255,9 +255,9 @@ internal partial class ToJavascriptVisitor : AbstractVisitor
 						sb.Append(".set_Item(");
 						elementAccessExpression.Expressions[0].AcceptVisitor(this, sb);
 						sb.Append(",");
-						// For "+=", the current value is read back through get_Item and placed in
-						// front of the rendered right side.
-						if(assignmentExpression.Operator == TokenID.PlusAssign)
+						// For "+=" with no expanded right side, the current value is read back
+						// through get_Item and placed in front of the rendered right side.
+						if(assignmentExpression.Operator == TokenID.PlusAssign && rightSb.Length == 0)
 						{
 							elementAccessExpression.LeftSide.AcceptVisitor(this, sb);
 							sb.Append(".get_Item(");
@@ -578,10 +578,13 @@ internal partial class ToJavascriptVisitor : AbstractVisitor
 				}
 				else if(assignmentExpression.Operator == TokenID.PlusAssign && AssignmentExpression.isAppendExpression(assignmentExpression))
 				{
-					// Every "+" in the rendered expression is turned into "+=". For example, "s +
-					// t" becomes "s += t".
-					rightSb.Replace("+","+=");
-					sb.Append(rightSb);
+					// The operator between the target and the right side is written as "+=". For
+					// example, "s + t" becomes "s += t".
+					var appendSb = new StringBuilder();
+					left.AcceptVisitor(this, appendSb);
+					appendSb.Append(" += ");
+					assignmentExpression.RightSide.AcceptVisitor(this, appendSb);
+					sb.Append(appendSb);
 				}
 				else if(assignmentExpression.Operator == TokenID.ColonAssign)
 			{
