@@ -38,9 +38,10 @@ namespace Ice.Norvetra.TranslationTool
                     }
 
                     DDW.ExpressionNode newRightExpressionForIs = binaryOperatorExpression.Right;
+                    DDW.BinaryExpression rightRangeOperator = null;
                     if (binaryOperatorExpression.Right is DDW.BinaryExpression)
                     {
-                        DDW.BinaryExpression rightRangeOperator = (DDW.BinaryExpression)binaryOperatorExpression.Right;
+                        rightRangeOperator = (DDW.BinaryExpression)binaryOperatorExpression.Right;
 
                         // If the right side is also a chain, its leftmost operand is the type
                         // name, so that becomes the target of the rebuilt "is".
@@ -52,9 +53,19 @@ namespace Ice.Norvetra.TranslationTool
                         newRightExpressionForIs = rightRangeOperator.Left;
                     }
                     var isNewRightExpression = new DDW.BinaryExpression(TokenID._is_, leftRangeMiddle.Right, newRightExpressionForIs);
-                    leftRangeOperator.AcceptVisitor(this, sb);
-                    sb.Append(" " + DDW.BinaryExpression.stringMap[leftRangeMiddle.Op] + " ");
-                    isNewRightExpression.AcceptVisitor(this, sb);
+                    DDW.ExpressionNode leftRangeSubject = leftRangeMiddle.Right;
+                    leftRangeMiddle.Right = isNewRightExpression;
+                    if (rightRangeOperator != null)
+                    {
+                        rightRangeOperator.Left = leftRangeOperator;
+                        binaryOperatorExpression.Right.AcceptVisitor(this, sb);
+                        rightRangeOperator.Left = newRightExpressionForIs;
+                    }
+                    else
+                    {
+                        leftRangeOperator.AcceptVisitor(this, sb);
+                    }
+                    leftRangeMiddle.Right = leftRangeSubject;
 
                     return null;
                 }
