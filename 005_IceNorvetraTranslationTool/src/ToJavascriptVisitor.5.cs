@@ -278,11 +278,11 @@ namespace Ice.Norvetra.TranslationTool
 			else if(webObject=="LormevexSingleViewTransaction")
 				dataStr.Append("LormevexSingleViewTransaction.call(this, {doProcessing:true});");
 			else if(webObject=="UDSingleViewTransaction")
-				dataStr.Append("UDSingleViewTransaction.call(this, {doProcessing:true});");
+				dataStr.Append("UDSingleViewTransaction.call(this, Sender, {doProcessing:true});");
 			else if(webObject=="LormevexMultiViewTransaction")
 				dataStr.Append("LormevexMultiViewTransaction.call(this, {doProcessing:true});");
 			else if(webObject=="UDMultiViewTransaction")
-				dataStr.Append("UDMultiViewTransaction.call(this, {doProcessing:true});");
+				dataStr.Append("UDMultiViewTransaction.call(this, Sender, {doProcessing:true});");
 			else if(webObject=="LormevexProcedureTrans")
 				dataStr.Append("LormevexProcedureTrans.call(this, {doProcessing:true});");
 			else if(webObject=="UDSingleViewTransaction")
@@ -526,7 +526,7 @@ namespace Ice.Norvetra.TranslationTool
 			// can use them.
 			if(staticConstructor!=null)
 			{
-				dataStr.Append(context.CurrentClassFullName);
+				dataStr.Append(className2);
 				dataStr.Append(".staticConstructor();");
 				newLine(dataStr);
 			}
