@@ -79,6 +79,7 @@ namespace Ice.Norvetra.TranslationTool
                 NodeCollection<EnumNode> enumInitializers = (NodeCollection<EnumNode>)enumDeclaration.Value;
 
                 int counter = 0;
+                string lastValue = null;
                 string comma = "";
                 foreach (EnumNode e in enumInitializers)
                 {
@@ -87,12 +88,19 @@ namespace Ice.Norvetra.TranslationTool
                     e.AcceptVisitor(this, sb);
                     sb.Append("\":");
 
-                    // As in C#, members without a value are numbered from 0 in order; the counter
-                    // advances only for those members, so after an explicit value numbering does
-                    // not continue from it.
+                    // As in C#, members without a value are numbered from 0 in order; after an
+                    // explicit value numbering continues from that value plus one.
                     if (e.Value != null)
                     {
-                        e.Value.AcceptVisitor(this, sb);
+                        StringBuilder valueSb = new StringBuilder();
+                        e.Value.AcceptVisitor(this, valueSb);
+                        sb.Append(valueSb);
+                        lastValue = valueSb.ToString();
+                        counter = 1;
+                    }
+                    else if (lastValue != null)
+                    {
+                        sb.Append("(" + lastValue + ")+" + counter++);
                     }
                     else
                     {
@@ -359,6 +367,7 @@ namespace Ice.Norvetra.TranslationTool
                                         // For a member method the owner is the left side of the
                                         // member access, not this, e.g. obj.Run gives
                                         // MethodInvoker(<obj.Run>,obj).
+                                        _sb.Length = 0;
                                         member.Left.ToSource(_sb);
                                         sb.Append(",");
                                         sb.Append(_sb);
@@ -437,6 +446,13 @@ namespace Ice.Norvetra.TranslationTool
                 // semicolon.
                 if (rules.ShouldExcludeMethod(context.CurrentClassFullName, ctxMethodName))
                 {
+                    if (foreachIndent)
+                    {
+                        indent--;
+                        newLine(sb);
+                        sb.Append("}");
+                        newLine(sb);
+                    }
                     return null;
                 }
             }
@@ -696,13 +712,21 @@ namespace Ice.Norvetra.TranslationTool
             forEachSb.Append(";");
             // The instruction is inserted "first" in the next block and removed automatically once
             // written, so it is emitted exactly once per loop.
-            context.AddContextInstructions("first", "BlockStatement", forEachSb, true);
+            if (foreachStatement.Statements.Statements.Count > 0)
+            {
+                context.AddContextInstructions("first", "BlockStatement", forEachSb, true);
+            }
 
-            // An empty body visits no statement, so the queued assignment is never written and
-            // stays in the context instructions.
+            // An empty body visits no statement, so no assignment is queued and an empty block
+            // is written instead.
             if (foreachStatement.Statements.Statements.Count > 0)
             {
                 foreachStatement.Statements.AcceptVisitor(this, sb);
+            }
+            else
+            {
+                sb.Append("{}");
+                newLine(sb);
             }
             return null;
         }
