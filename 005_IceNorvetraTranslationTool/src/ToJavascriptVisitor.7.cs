@@ -340,7 +340,7 @@ namespace Ice.Norvetra.TranslationTool
 					{
 						// The out/ref text is matched back to its argument by comparing rendered
 						// source; only the first match is examined.
-						if (this.toSource(argNode.Expression) == op)
+						if (this.toSource(argNode.Expression) == (string)outp)
 						{
 							if (argNode.IsRef && !string.IsNullOrEmpty(argNode.Expression.TypeInfo.TypeName) && rules.Inheritance.IsTypeOf(argNode.Expression.TypeInfo.TypeName, "System.Data.DataSet", false))
 							{
