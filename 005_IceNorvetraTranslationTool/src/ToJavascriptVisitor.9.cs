@@ -926,8 +926,7 @@ namespace Ice.Norvetra.TranslationTool
 
 
             // A try with only a finally still needs a catch in JS for the generated shape; in
-            // DevDebug the error is logged and rethrown, otherwise it is swallowed by an empty
-            // catch.
+            // DevDebug the error is logged and rethrown, otherwise it is only rethrown.
             if (tryStatement.CatchBlocks.Count == 0 && tryStatement.FinallyBlock != null)
             {
                 if (this.context.CurrentBuildMode == BuildMode.DevDebug)
@@ -947,7 +946,7 @@ namespace Ice.Norvetra.TranslationTool
                 }
                 else
                 {
-                    sb.Append("catch(_err) {}");
+                    sb.Append("catch(_err) {throw _err;}");
                     this.newLine(sb);
                 }
             }
@@ -1000,6 +999,7 @@ namespace Ice.Norvetra.TranslationTool
                     foreach (CatchNode cNode in tryStatement.CatchBlocks)
                     {
                         icount++;
+                        addFinalThrow = false;
                         sb.Append(tmpControlElse);
                         if (cNode.ClassType != null)
                         {
@@ -1012,7 +1012,7 @@ namespace Ice.Norvetra.TranslationTool
                                 sb.Append("if(_err instanceof ");
                                 cNode.ClassType.AcceptVisitor(this, sb);
                                 sb.Append(")");
-                                // Once any instanceof test has been written, an error that matches
+                                // When the last clause has an instanceof test, an error that matches
                                 // no clause has to be rethrown, as C# would do.
                                 addFinalThrow = true;
                             }
@@ -1022,17 +1022,17 @@ namespace Ice.Norvetra.TranslationTool
                         {
                             // The C# exception variable is declared as an alias of _err at the top
                             // of the catch body.
+                            if (hasAsync)
+                            {
+                                this.context.AddContextInstructions("first", "BlockStatement", tmpSbBreakOutInsert, true);
+                                this.context.AddContextInstructions("last", "BlockStatement", sbFinally, true);
+                            }
                             if (cNode.Identifier != null) //var ex
                             {
                                 StringBuilder tmp = new StringBuilder();
                                 tmp.Append("var ");
                                 cNode.Identifier.AcceptVisitor(this, tmp);
                                 tmp.Append("=_err;");
-                                if (hasAsync)
-                                {
-                                    this.context.AddContextInstructions("first", "BlockStatement", tmpSbBreakOutInsert, true);
-                                    this.context.AddContextInstructions("last", "BlockStatement", sbFinally, true);
-                                }
                                 // Registered after the break-out line, so with the reverse
                                 // insertion it comes first and the exception variable exists
                                 // before the break-out check runs.
@@ -1054,10 +1054,9 @@ namespace Ice.Norvetra.TranslationTool
                         }
                         tmpControlElse = "else ";
                     }
-                    // The closing else-throw is written only when there is exactly one catch
-                    // clause; with more clauses, an error matching no clause falls through without
-                    // a rethrow.
-                    if (icount == 1)
+                    // The closing else-throw is written when the last catch clause has a test, so
+                    // an error matching no clause is rethrown.
+                    if (icount >= 1)
                     {
                         if (addFinalThrow == true)
                         {
