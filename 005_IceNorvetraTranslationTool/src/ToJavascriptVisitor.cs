@@ -45,7 +45,8 @@ namespace Ice.Norvetra.TranslationTool
             unaryStringMap.Add(TokenID.NotOp, "!");
             unaryStringMap.Add(TokenID.PlusOp, "+");
             unaryStringMap.Add(TokenID.PostIncrOp, "++");
-            // Both increment tokens map here; the Pre token yields "--".
+            // PostIncrOp and PreIncrOp are the parser's "++" and "--" tokens (PlusPlus and
+            // MinusMinus), so the Pre token yields "--".
             unaryStringMap.Add(TokenID.PreIncrOp, "--");
         }
 
@@ -1119,16 +1120,24 @@ namespace Ice.Norvetra.TranslationTool
             string prim = charPrimitive.Value.ToString();
             if (prim == "\"")
             {
-                // Only the double quote is escaped, because the value is wrapped in double quotes.
+                // The double quote is escaped, because the value is wrapped in double quotes.
                 prim = "\\\"";// escape the quote
             }
+            else if (prim == "\\")
+                prim = "\\\\";
+            else if (prim == "\n")
+                prim = "\\n";
+            else if (prim == "\r")
+                prim = "\\r";
+            else if (prim == "\t")
+                prim = "\\t";
             sb.Append("\"" + prim + "\"");
             return null;
         }
 
         public override object VisitDecimalPrimitive(DecimalPrimitive decimalPrimitive, object data)
         {
-            ((StringBuilder)data).Append(decimalPrimitive.Value.ToString() + " ");
+            ((StringBuilder)data).Append(decimalPrimitive.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
             return null;
         }
 
