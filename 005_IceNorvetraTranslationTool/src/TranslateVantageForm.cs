@@ -235,6 +235,11 @@ namespace Ice.Norvetra.TranslationTool
                 path = Path.Combine(path, "TranslatorLog.xml");
                 // An old log that cannot be deleted is left in place. The log writer truncates the
                 // file when it opens it anyway.
+                if (this.twOut != null)
+                {
+                    this.twOut.Close();
+                    this.twOut = null;
+                }
                 if (File.Exists(path))
                 {
                     try
@@ -280,7 +285,7 @@ namespace Ice.Norvetra.TranslationTool
             // The exclusion file is named in app settings and resolved next to the executing
             // assembly. If the file is absent, or it has no "Name" column, nothing is excluded.
             string fileName = ConfigurationManager.AppSettings.Get("NotSupportedList");
-            fileName = Path.Combine(path, fileName);
+            fileName = string.IsNullOrEmpty(fileName) ? fileName : Path.Combine(path, fileName);
             DataSet set = new DataSet();
             if (!string.IsNullOrEmpty(fileName) && File.Exists(fileName))
             {
@@ -307,6 +312,9 @@ namespace Ice.Norvetra.TranslationTool
                 }
             }
             catch (DirectoryNotFoundException)
+            {
+            }
+            catch (ArgumentException)
             {
             }
             // GetFiles here is not wrapped in a try block, so a subfolder that cannot be read
