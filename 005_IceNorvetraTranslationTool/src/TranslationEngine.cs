@@ -364,7 +364,7 @@ namespace Ice.Norvetra.TranslationTool
                         string typeStr = var.Substring(0, idx).TrimEnd();
                         string keyStr = var.Replace(typeStr + " ", "");
                         AddNewLine(sb);
-                        sb.AppendFormat("{4}.csm.TransAdaptersHT.Add('{0}', {4}.csm.GetAdapter({1}.oTrans,'{2}','{3}'));", keyStr, className, typeStr, keyStr.Replace("oTrans_", ""), refString);
+                        sb.AppendFormat("{4}.csm.TransAdaptersHT.Add('{0}', {4}.csm.GetAdapter({4}.oTrans,'{2}','{3}'));", keyStr, className, typeStr, keyStr.Replace("oTrans_", ""), refString);
                     }
                 }
             }
@@ -541,6 +541,7 @@ namespace Ice.Norvetra.TranslationTool
 
 								if (((idx+1) < foreignKeyDVs.Count) && (((string[])foreignKeyDVs[idx+1])[0] == "Ice.Lib.Framework.SubTableDataView"))
 								{
+									pvExt.Append(",");
 									idx += 1;
 								}
 								else
