@@ -75,7 +75,7 @@ namespace Ice.Norvetra.TranslationTool
         /// </summary>
         public bool DoesFunctionExist(string objName, string fnName, bool staticFlg, bool extendedAssm)
         {
-            if (document == null || fnName == null)
+            if (document == null || objName == null || fnName == null)
             {
                 return true;
             }
