@@ -38,9 +38,8 @@ namespace Ice.Lib
 		/// Initialize arguments using the given command line arguments.
 		/// </summary>
 		/// <param name="args">
-		/// The command line arguments that were passed to this process
-		/// by the operating system runtime.  Thus, args[0] is assumed
-		/// to be the executable image file name.
+		/// The command line arguments that were passed to this process,
+		/// without the executable image file name, as Main receives them.
 		/// </param>
 		public CommandArguments(params string[] args)
 		{
@@ -78,7 +77,7 @@ namespace Ice.Lib
 			{
 				if (CommandArguments.current == null)
 				{
-					CommandArguments.current = new CommandArguments(Environment.GetCommandLineArgs());
+					CommandArguments.current = new CommandArguments(Environment.GetCommandLineArgs().Skip(1).ToArray());
 				}
 				return CommandArguments.current;
 			}
@@ -111,9 +110,8 @@ namespace Ice.Lib
 			{
 				// Remove older argument if we had one.
 				this.RemoveArgumentsWithHandler(HandleMultiplePartConfigArgument);
-				// This also removes every unrecognised bare token, such as the executable path,
-				// because they resolve to the same single-part handler.
-				this.RemoveArgumentsWithHandler(HandleSinglePartConfigArgument);
+				// A bare token that supplied the current name is removed as well.
+				this.arguments.Remove(this.configurationFileName);
 
 				// Add it back after we've cleaned up the old argument.
 				if (!string.IsNullOrEmpty(value))
@@ -283,7 +281,7 @@ namespace Ice.Lib
 		{
 			// Matching compares only the first three characters after leading '/' or '-', so
 			// "/Configuration" and "-con" both match "Config".
-			return this.arguments.Where(arg => IsMatchingArgument(argument, arg)).FirstOrDefault();
+			return this.arguments.Where(arg => IsMatchingArgument(argument.Trim().TrimStart(CommandArguments.IgnoreCommandLineCharacters), arg.Split('=')[0])).FirstOrDefault();
 		}
 
 		/// <summary>
@@ -402,9 +400,8 @@ namespace Ice.Lib
 				}
 			}
 
-			// Any token matching no key is treated as a possible configuration file name; this
-			// includes args[0], the executable path, which the handler accepts unless it starts
-			// with '/' or '-'.
+			// Any token matching no key is treated as a possible configuration file name, which
+			// the handler accepts unless it starts with '/' or '-'.
 			return HandleSinglePartConfigArgument;
 		}
 
