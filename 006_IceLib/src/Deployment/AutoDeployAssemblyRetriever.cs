@@ -245,6 +245,18 @@ namespace Ice.Lib.Deployment
             RetrieverState.BeginRetrieve();
             try
             {
+                // we could have waited while someone else was deploying this assembly.  check again.
+                assemblyState = RetrieverState.Manifests.GetAssemblyState(CustomizationName, assemblyIdentifier);
+                if (assemblyState == AutoDeployAssemblyState.NotInDeployment)
+                {
+                    return null;
+                }
+
+                if (assemblyState == AutoDeployAssemblyState.Deployed)
+                {
+                    return GetDeployedAssemblyOrThrowException(this.RetrieverState.DeploymentPath, assemblyIdentifier);
+                }
+
                 // if we're running from one of the non-deployable files, get the path and create the appropriate assembly from there
                 var assembly = MinimalInstallFiles.LoadAssembly(RetrieverState.DeploymentPath, assemblyIdentifier);
                 if (assembly == null)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Ice.Lib.Utilities;
 
 namespace Ice.Lib.Deployment
@@ -54,6 +55,9 @@ namespace Ice.Lib.Deployment
         /// </summary>
         public void BeginRetrieve()
         {
+            // One thread retrieves at a time; the lock is reentrant, so nested retrieves on that
+            // thread go on.
+            Monitor.Enter(this);
             retrieveDepth++;
             if (retrieveDepth == 1)
             {
@@ -72,9 +76,16 @@ namespace Ice.Lib.Deployment
                     "BeginRetrieve must be called before EndRetrieve.");
             }
             retrieveDepth--;
-            if (retrieveDepth == 0)
+            try
             {
-                EndLastRetrieve();
+                if (retrieveDepth == 0)
+                {
+                    EndLastRetrieve();
+                }
+            }
+            finally
+            {
+                Monitor.Exit(this);
             }
         }
 
