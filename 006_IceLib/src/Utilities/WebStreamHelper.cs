@@ -47,7 +47,7 @@ namespace Ice.Lib.Utilities
 		{
 			CopyFile(
 				toFileName,
-				fileName => new WebClient().DownloadFile(Uri, fileName));
+				fileName => new WebClient { Credentials = this.Credentials }.DownloadFile(Uri, fileName));
 		}
 
 		public override bool IsAccessViolationException(Exception exception)
