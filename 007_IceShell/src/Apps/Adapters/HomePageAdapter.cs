@@ -396,10 +396,18 @@ namespace IceShell.Apps.Adapters
                 homePageData = HomePageData;
 
             // Remove all tile groups. This will drop the tiles within them
-            while (homePageData.HomeTileGroup.Rows.Count > 0)
+            List<int> groupIDs = new List<int>();
+            foreach (DataRow existingGroup in homePageData.HomeTileGroup.Rows)
             {
-                // First Tile Group
-                DeleteTileGroup(Convert.ToInt32(homePageData.HomeTileGroup.Rows[0]["GroupID"]));
+                if (existingGroup.RowState != DataRowState.Deleted)
+                    groupIDs.Add(Convert.ToInt32(existingGroup["GroupID"]));
+            }
+            foreach (int groupID in groupIDs)
+            {
+                // Each tile group still present in the home page data
+                HomePageDataSet.HomeTileGroupRow currentGroup = HomePageData.HomeTileGroup.FindByGroupID(groupID);
+                if (currentGroup != null && currentGroup.RowState != DataRowState.Deleted)
+                    DeleteTileGroup(groupID);
             }
 
             HomePageDataSet.HomeTileGroupRow groupRow;
