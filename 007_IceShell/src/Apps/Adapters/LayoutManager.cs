@@ -308,9 +308,9 @@ namespace IceShell.Apps.Adapters
 
 		private bool ConvertImagePaths(HomePageDataSet importedHomePage, UserOptionsDataSet importedUserOptions)
 		{
-			// Because of short-circuit evaluation, user options are converted only when the home
-			// page had no images to convert.
-			return this.HomePageLayoutManager.ConvertImagesFromPathToBlob(importedHomePage) || this.UserOptionsManager.ConvertImageFromPathToBlob(importedUserOptions);
+			// Both the home page and the user options are always converted; the result is true
+			// when either had images to convert.
+			return this.HomePageLayoutManager.ConvertImagesFromPathToBlob(importedHomePage) | this.UserOptionsManager.ConvertImageFromPathToBlob(importedUserOptions);
 		}
 
 		internal void ExportLayout(string layoutFileName, bool resetFavorites)
