@@ -354,10 +354,12 @@ namespace IceShell.Apps.Controls {
 
         /// <summary>
         /// Non-clickable lists pass the click to the owning tile; theTile is only set by the full
-        /// constructor, so this needs that constructor.
+        /// constructor, so with the other constructors the click is only marked handled.
         /// </summary>
         private void UnClickableItem_Click(object sender, InputEventArgs e) {
-            this.theTile.Click(e);
+            if (this.theTile != null) {
+                this.theTile.Click(e);
+            }
             e.Handled = true;
         }
         /// <summary>
