@@ -55,7 +55,7 @@ namespace IceShell.Apps.Controls.Touch
             // We handle delta events for determining when to give up control the the parent scrollviewer.
             // We handle PreviewTouch events for handling maniplation with the manipulation processor.
             // The extra event handler for touch preview up is used to manage process.
-            _manipulationProcessor = new ManipulationProcessor2D(Manipulations2D.TranslateX);
+            _manipulationProcessor = new ManipulationProcessor2D(Manipulations2D.TranslateX | Manipulations2D.TranslateY | Manipulations2D.Scale);
             _manipulationProcessor.Delta += ManipulationProcessor_Delta;
 
             // The panning mode is captured once at attach time and is restored on every touch up
@@ -169,14 +169,14 @@ namespace IceShell.Apps.Controls.Touch
                 // measured from +Y.
                 if (e.Cumulative.TranslationX < 0)
                 {
-                    if (180 - angle < SensitivityAngle)
+                    if (180 - angle < SensitivityAngle || angle <= SensitivityAngle)
                     {
                         GiveControlToParentScrollViewer();
                     }
                 }
-                else if (e.Cumulative.TranslationX > 0)
+                else
                 {
-                    if (angle <= SensitivityAngle)
+                    if (angle <= SensitivityAngle || 180 - angle < SensitivityAngle)
                     {
                         GiveControlToParentScrollViewer();
                     }
