@@ -52,6 +52,7 @@ namespace IceShell.Apps.Home
 		private readonly WebView eoWebView;
 		private readonly WebBridgeCommunicator webBridgeCommunicator;
 		private SessionManager sessionMgr;
+		private Ice.Core.Session subscribedSession;
 
 		private Ice.Core.Session currentSession => sessionMgr.SessionCache.CurrentSession; // need to get current session; the session instance changes with change of user
 
@@ -333,12 +334,18 @@ namespace IceShell.Apps.Home
 			sessionMgr.SessionValuesChanged += SessionMgr_SessionValuesChanged;
 			sessionMgr.NewDiscoveryViewIdAvailable += SessionMgr_NewDiscoveryViewIdAvailable;
 			sessionMgr.SessionCache.CurrentSessionChanged += SessionCache_CurrentSessionChanged;
-			sessionMgr.SessionCache.CurrentSession.SessionChanged += CurrentSession_SessionChanged;
+			subscribedSession = sessionMgr.SessionCache.CurrentSession;
+			subscribedSession.SessionChanged += CurrentSession_SessionChanged;
 		}
 
 		private void SessionCache_CurrentSessionChanged(object sender, Ice.Lib.UI.SessionChangedEventArgs args)
 		{
 			AppCommunicator.UpdateProvidersForNewSession(webBridgeCommunicator, args.NewSession);
+			if (subscribedSession != null)
+				subscribedSession.SessionChanged -= CurrentSession_SessionChanged;
+			subscribedSession = args.NewSession;
+			if (subscribedSession != null)
+				subscribedSession.SessionChanged += CurrentSession_SessionChanged;
 		}
 
 		private void CurrentSession_SessionChanged(object sender, Ice.Core.Session.SessionChangedItem changedItem)
@@ -358,7 +365,9 @@ namespace IceShell.Apps.Home
 				sessionMgr.SessionValuesChanged -= SessionMgr_SessionValuesChanged;
 				sessionMgr.NewDiscoveryViewIdAvailable -= SessionMgr_NewDiscoveryViewIdAvailable;
 				sessionMgr.SessionCache.CurrentSessionChanged -= SessionCache_CurrentSessionChanged;
-				sessionMgr.SessionCache.CurrentSession.SessionChanged -= CurrentSession_SessionChanged;
+				if (subscribedSession != null)
+					subscribedSession.SessionChanged -= CurrentSession_SessionChanged;
+				subscribedSession = null;
 			}
 		}
 
@@ -393,7 +402,12 @@ namespace IceShell.Apps.Home
 		private void WebControl_NewWindowOpened(object sender, NewWindowEventArgs e)
 		{
 			//Open new browser window outside the application
-			Process.Start(e.TargetUrl);
+			Uri targetUri;
+			if (Uri.TryCreate(e.TargetUrl, UriKind.Absolute, out targetUri) &&
+				(targetUri.Scheme == Uri.UriSchemeHttp || targetUri.Scheme == Uri.UriSchemeHttps))
+			{
+				Process.Start(targetUri.AbsoluteUri);
+			}
 		}
 
 		private void PostMessageToHomePage(string action, string args)
