@@ -646,6 +646,8 @@ namespace IceShell.Apps.Home
             LinkRadio.IsChecked = true;
             BaqRadio.Visibility = Visibility.Visible;
             BaqRadioTextBlock.Visibility = Visibility.Visible;
+            MetricRadio.Visibility = Visibility.Visible;
+            MetricRadioTextBlock.Visibility = Visibility.Visible;
             FavoritesRadio.Visibility = Visibility.Visible;
             FavoritesRadioTextBlock.Visibility = Visibility.Visible;
             GeneralRadio.Visibility = Visibility.Visible;
@@ -756,6 +758,17 @@ namespace IceShell.Apps.Home
 
             NewGroupTitleTextBox.Text = "";
             VisualStateManager.GoToState(this, "HideNewGroupVisualState", false);
+
+            // When no permitted group ended up checked, the first enabled radio is checked so
+            // selectedGroupID refers to a group the user may use.
+            if (!GroupRadioSet.Children.OfType<RadioButton>().Any(r => r.IsChecked == true))
+            {
+                var firstAllowed = GroupRadioSet.Children.OfType<RadioButton>().FirstOrDefault(r => r.IsEnabled);
+                if (firstAllowed != null)
+                {
+                    firstAllowed.IsChecked = true;
+                }
+            }
         }
 
         /// <summary>
@@ -1074,7 +1087,7 @@ namespace IceShell.Apps.Home
                         if (CompanySel.Visibility == Visibility.Visible)
                         {
                             var compPlantData = (CompanyPlantData)CompanyCombo.SelectedItem;
-                            if (compPlantData.Company != null && compPlantData.Company.CompanyID != BaseApp.SessionMgr.CurrentCompanyID)
+                            if (compPlantData != null && compPlantData.Company != null && compPlantData.Company.CompanyID != BaseApp.SessionMgr.CurrentCompanyID)
                             {
                                 // Check if menuid exists on other session company
                                 string otherCompanyID = compPlantData.Company.CompanyID;
