@@ -205,8 +205,7 @@ namespace IceShell.Apps.Home
                         }
                         if (tileDone)
                         {
-                            // Checks only the top row of each extra column. The cells below it are
-                            // added without a check.
+                            // Checks every row of each extra column that the tile would cover.
                             for (int d = 1; d <= (currSize.UnitsAcross - 1); d++)
                             {
                                 if (this.takenTiles.Contains((d + c).ToString() + "|" + r.ToString()))
@@ -221,7 +220,16 @@ namespace IceShell.Apps.Home
                                 theseTakenTiles.Add((d + c).ToString() + "|" + r.ToString());
                                 for (int i = 1; i <= (tileHeight - 1); i++)
                                 {
+                                    if (this.takenTiles.Contains((d + c).ToString() + "|" + (r + i).ToString()))
+                                    {
+                                        tileDone = false;
+                                        break;
+                                    }
                                     theseTakenTiles.Add((d + c).ToString() + "|" + (r + i).ToString());
+                                }
+                                if (!tileDone)
+                                {
+                                    break;
                                 }
                             }
                         }
@@ -231,6 +239,7 @@ namespace IceShell.Apps.Home
                     if (!tileDone && r > 0 && currSize.UnitsDown == 1)
                     {
                         int newCol;
+                        theseTakenTiles.Clear();
                         tileDone = this.addTileHorizontallyToRight(tile, theseTakenTiles, r, out newCol);
                         if (tileDone)
                         {
