@@ -183,7 +183,12 @@ namespace IceShell.Apps.HomePageWeb
         {
             if (!string.IsNullOrEmpty(e.TargetUrl))
             {
-                Process.Start(e.TargetUrl);
+                Uri targetUri;
+                if (Uri.TryCreate(e.TargetUrl, UriKind.Absolute, out targetUri) &&
+                    (targetUri.Scheme == Uri.UriSchemeHttp || targetUri.Scheme == Uri.UriSchemeHttps))
+                {
+                    Process.Start(targetUri.AbsoluteUri);
+                }
             }
             else
             {
