@@ -244,7 +244,7 @@ namespace IceShell.Apps.Layout
 							itemRow.ItemSeq = newItemSeq;
 						}
 						itemRow.UserID = userId;
-						folderRow.SysRowID = Guid.Empty;
+						itemRow.SysRowID = Guid.Empty;
 						itemRow.RowMod = "A";
 						deleteFaves.FavItems.ImportRow(itemRow);
 
