@@ -26,8 +26,8 @@ namespace IceShell.Apps.MainMenu.Dialogs
         /// </summary>
         private int selectedFolderSeq = -1;
         /// <summary>
-        /// Null until first read, then fixed for the life of the dialog even if Open runs again
-        /// with another menu.
+        /// Null until first read, then fixed until Open runs again, which clears it for the new
+        /// menu.
         /// </summary>
         private bool? showCompanyContext;
 
@@ -44,7 +44,7 @@ namespace IceShell.Apps.MainMenu.Dialogs
         {
             get
             {
-                // Computed once: hidden when the user has a single company/site, when the menu row
+                // Computed once per Open: hidden when the user has a single company/site, when the menu row
                 // is unknown, or when the menu belongs to a company other than the current one.
                 if (showCompanyContext.HasValue)
                     return (bool)showCompanyContext;
@@ -83,6 +83,7 @@ namespace IceShell.Apps.MainMenu.Dialogs
             this.adapter = this.homeApp == null ? new HomePageAdapter() : this.homeApp.Adapter;
 			this.menuID = menuID;
             this.menuRow = BaseApp.SessionMgr.MenuDataManager.GetByMenuID(this.menuID);
+            this.showCompanyContext = null;
             resetAll();
             dialog.Open();
         }
@@ -146,10 +147,11 @@ namespace IceShell.Apps.MainMenu.Dialogs
                 // Preselects the entry that GetCompanyPlantData returns when given null company
                 // and null plant.
                 CompanyCombo.SelectedItem = BaseApp.SessionMgr.MenuDataManager.GetCompanyPlantData(null, null);
+                CompanySel.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
-                // Once collapsed, nothing here makes the selector visible again.
+                // Collapsed here; the branch above shows the selector again on a later Open.
                 CompanySel.Visibility = System.Windows.Visibility.Collapsed;
             }
         }
@@ -193,7 +195,7 @@ namespace IceShell.Apps.MainMenu.Dialogs
             if (ShowCompanyContext)
             {
                 CompanyPlantData cd = CompanyCombo.SelectedItem as CompanyPlantData;
-                if (cd.Company != null)
+                if (cd != null && cd.Company != null)
                 {
                     company = cd.Company.CompanyID;
                     server = cd.Company.AppserverUrl;
