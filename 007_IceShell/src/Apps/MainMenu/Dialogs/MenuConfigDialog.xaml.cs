@@ -37,7 +37,7 @@ namespace IceShell.Apps.MainMenu.Dialogs
         void dialog_DialogClosed(object sender, System.EventArgs e)
         {
             //if we aren't saving then reset back to what it was on Open
-            if ((BaseApp.SessionMgr.MenuTreeZoomLevel != _selectedLevel.ZoomValue) && _treeNavigator != null)
+            if (_selectedLevel != null && (BaseApp.SessionMgr.MenuTreeZoomLevel != _selectedLevel.ZoomValue) && _treeNavigator != null)
             {
                 _treeNavigator.GotoZoomState(BaseApp.SessionMgr.MenuTreeZoomLevel);
             }
