@@ -24,11 +24,11 @@ namespace IceShell
         /// </summary>
         static FrameworkPropertyMetadata meta = new FrameworkPropertyMetadata(500, 
             FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure 
-            | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault);
+            | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnDialogSizeChanged);
         public static readonly DependencyProperty DialogHeightProperty = DependencyProperty.Register("DialogHeightProperty", typeof(int), typeof(BaseDialog), meta);
         static FrameworkPropertyMetadata meta2 = new FrameworkPropertyMetadata(500, 
             FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsParentMeasure 
-            | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault);
+            | FrameworkPropertyMetadataOptions.AffectsParentArrange | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnDialogSizeChanged);
         public static readonly DependencyProperty DialogWidthProperty = DependencyProperty.Register("DialogWidthProperty", typeof(int), typeof(BaseDialog), meta2);
         public static readonly DependencyProperty DialogBackgroundProperty = DependencyProperty.Register("DialogBackgroundProperty", typeof(Brush), typeof(BaseDialog));
         public static readonly DependencyProperty DialogOverlayBorderProperty = DependencyProperty.Register("DialogOverlayBorder", typeof(Brush), typeof(BaseDialog));
@@ -50,7 +50,7 @@ namespace IceShell
             // throws.
             dialogBorder = Template.FindName("DialogBorder", this) as Border;
             // Sizes set before the template is applied are copied here; later changes go through
-            // the property setters.
+            // OnDialogSizeChanged.
             if (DialogWidth > 0 && DialogHeight > 0)
             {
                 dialogBorder.Width = DialogWidth;
@@ -103,6 +103,23 @@ namespace IceShell
             }
         }
 
+        private static void OnDialogSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            BaseDialog dialog = d as BaseDialog;
+            if (dialog == null || dialog.dialogBorder == null)
+            {
+                return;
+            }
+            if (e.Property == DialogHeightProperty)
+            {
+                dialog.dialogBorder.Height = dialog.DialogHeight;
+            }
+            else
+            {
+                dialog.dialogBorder.Width = dialog.DialogWidth;
+            }
+        }
+
         public string Title
         {
             get { return (string)GetValue(TitleProperty); }
@@ -148,9 +165,9 @@ namespace IceShell
             set
             {
                 SetValue(CanCloseProperty, value);
-                if (!value && imageX != null)
+                if (imageX != null)
                 {
-                    imageX.Visibility = Visibility.Hidden;
+                    imageX.Visibility = value ? Visibility.Visible : Visibility.Hidden;
                 }
             }
         }
