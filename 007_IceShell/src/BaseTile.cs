@@ -75,7 +75,7 @@ namespace IceShell
                 // RegisterName throws if "ActiveCheck" is already registered in this namescope,
                 // which is another reason the _isDrawn guard must stay.
                 this.RegisterName("ActiveCheck", activeCheckCanvas);
-                activeCheckCanvas.Visibility = _activates ? Visibility.Collapsed : Visibility.Collapsed;
+                activeCheckCanvas.Visibility = isActivated ? Visibility.Visible : Visibility.Collapsed;
                 activeCheckCanvas.VerticalAlignment = VerticalAlignment.Top;
                 activeCheckCanvas.HorizontalAlignment = HorizontalAlignment.Right;
                 // The 30 by 30 canvas matches the triangle's points, so resizing one needs the
@@ -142,7 +142,7 @@ namespace IceShell
             set
             {                
                 // Before the indicator is drawn the canvas is null, so only the flag is stored and
-                // the canvas stays collapsed until set again.
+                // it is applied when the canvas is drawn.
                 if (_activates && activeCheckCanvas != null)
                 {
                     if (value)
