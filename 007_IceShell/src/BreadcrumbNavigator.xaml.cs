@@ -85,8 +85,8 @@ namespace IceShell
 
         public void AddBreadcrumb(BreadcrumbItem brItem)
         {
-            // This check is by reference, so a different item with an existing ID is still added.
-            if (_brItemsList.Contains(brItem))
+            // An item already in the list, or a different item with an existing ID, is skipped.
+            if (_brItemsList.Contains(brItem) || _brItemsList.Any(b => b.ID == brItem.ID))
                 return;
             
             if (BreadcrumbsList.Count > 0)
