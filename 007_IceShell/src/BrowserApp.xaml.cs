@@ -149,6 +149,8 @@ namespace IceShell
             // height makes the Bitmap constructor throw.
             int width = System.Convert.ToInt32(browser.Width);
             int height = System.Convert.ToInt32(browser.Height);
+            if (width <= 0 || height <= 0)
+                return null;
 
             // Capture the screenshot, then draw it into the form.
             System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(width, height);
