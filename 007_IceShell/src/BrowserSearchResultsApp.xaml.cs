@@ -88,8 +88,8 @@ namespace IceShell
         {
             _beforeSearch();
 
-            // An unknown provider key makes the search do nothing, but _beforeSearch has already
-            // disabled the UI and nothing restores it until some page load completes.
+            // An unknown provider key makes the search do nothing, so the UI disabled by
+            // _beforeSearch is restored straight away.
             if (SearchManager.GetSearchProviders().ContainsKey(ActiveSearchManager.Key))
             {
                 SearchProvider searchProvider = SearchManager.GetSearchProviders()[ActiveSearchManager.Key];
@@ -105,6 +105,10 @@ namespace IceShell
                 // "a%20b".
                 string url = searchProvider.Url.Replace("{searchTerms}", Uri.EscapeDataString(searchText));
                 browser.Navigate(new Uri(url));
+            }
+            else
+            {
+                _afterSearch();
             }
         }
 
@@ -135,8 +139,8 @@ namespace IceShell
         }
 
         /// <summary>
-        /// Reverses _beforeSearch; it is called only from LoadCompleted, so a failed navigation
-        /// that never completes leaves the UI disabled.
+        /// Reverses _beforeSearch; it is called from LoadCompleted and when no provider is found,
+        /// so a failed navigation that never completes leaves the UI disabled.
         /// </summary>
         private void _afterSearch()
         {
