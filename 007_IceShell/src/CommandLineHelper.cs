@@ -7,7 +7,7 @@ namespace IceShell
     public class CommandLineHelper
     {
 
-        [DllImport("kernel32.dll", EntryPoint = "CreateProcess")]
+        [DllImport("kernel32.dll", EntryPoint = "CreateProcess", SetLastError = true)]
         private static extern bool CreateProcess(string lpApplicationName, string lpCommandLine, IntPtr lpProcessAttributes, IntPtr lpThreadAttributes, bool bInheritHandles, uint dwCreationFlags, IntPtr lpEnvironment, string lpCurrentDirectory, ref STARTUPINFO lpStartupInfo, out PROCESS_INFORMATION lpProcessInformation);
 
         [DllImport("shell32.dll", SetLastError = true)]
@@ -95,7 +95,8 @@ namespace IceShell
 
             // With a null application name, the first token of the command line names the program,
             // and the child gets this process's environment and current directory.
-            CreateProcess(null, commandLine, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref startupInfo, out procInfo);
+            if (!CreateProcess(null, commandLine, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref startupInfo, out procInfo))
+                throw new Win32Exception();
         }
 
 
