@@ -116,7 +116,7 @@ namespace IceShell
 			get
 			{ return _filterEnabled; }
 			set
-			{_filterEnabled = false; }
+			{_filterEnabled = value; }
 		}
 
 		public string SelectedFilterKey
@@ -146,9 +146,12 @@ namespace IceShell
 		void SessionMgr_CurrentSessionChanged(object sender, EventArgs e)
 		{
 			_totalCnt = 0;
-			// A new session re-runs the menu setup, rebuilding the three filter entries and
+			// For the menu search, a new session re-runs the menu setup, rebuilding the three filter entries and
 			// hooking Filter onto the menu items view again.
-			InitMenuSearch();
+			if (_key == "menu")
+			{
+				InitMenuSearch();
+			}
 		}
 		#endregion
 
