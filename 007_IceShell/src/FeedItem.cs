@@ -54,7 +54,7 @@ namespace IceShell
         const string urlRegexPattern = "(^|[ \\t\\r\\n])((ftp|http|https|gopher|mailto|news|nntp|telnet|wais|file|prospero|aim|webcal):(([A-Za-z0-9$_.+!*(),;/?:@&~=-])|%[A-Fa-f0-9]{2}){2,}(#([a-zA-Z0-9][a-zA-Z0-9$_.+!*(),;/?:@&~=%-]*))?([A-Za-z0-9$_+!*();/?:~-]))";
         Regex urlRegex = new Regex(urlRegexPattern);
         Regex tagRegex = new Regex(@"(^|\s)#(\w+)", RegexOptions.Multiline | RegexOptions.IgnoreCase);
-        Regex personRegex = new Regex(@"(^|\s)(@(([\w.-@]+)|\[([\w\s.-]+)\]))", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+        Regex personRegex = new Regex(@"(^|\s)(@(([\w.@-]+)|\[([\w\s.-]+)\]))", RegexOptions.Multiline | RegexOptions.IgnoreCase);
         Regex groupRegexNumber = new Regex(@"(^|\s)&#9654;\s*(\w+)", RegexOptions.Multiline | RegexOptions.IgnoreCase);
         Regex groupRegexCharacter = new Regex(@"(^|\s)▶\s*(\w+)", RegexOptions.Multiline | RegexOptions.IgnoreCase);
         Regex insertLinkRegexNumber = new Regex(@"&#9651;[\b]*(.*?)&#8596;(.*?)&#9651;[\b]*", RegexOptions.Multiline | RegexOptions.IgnoreCase);
@@ -133,7 +133,7 @@ namespace IceShell
                             sb.Append(", ");
                         }
 
-                        sb.AppendFormat("{0} = {1}", alias, markedupValue);
+                        sb.AppendFormat("{0} = {1}", SecurityElement.Escape(alias), SecurityElement.Escape(el.Value).Replace("&lt;b&gt;", "</Run><Run FontWeight='SemiBold'>").Replace("&lt;/b&gt;", "</Run><Run>"));
 
                         if (el.Name == "ESE_Subject")
                         {
@@ -242,7 +242,7 @@ namespace IceShell
 
                     DataTags = GetSharedDataTags();
 
-                    if (content != null)
+                    if (content != null && activityVal == "")
                     {
                         // Inserted-link markers must become markdown links before Tagify, so their
                         // URLs are not wrapped a second time as web links.
@@ -304,17 +304,17 @@ namespace IceShell
         }
 
         /// <summary>
-        /// Builds the e-mail share text, then escapes the whole mailto string, including the link
-        /// part that was already escaped once.
+        /// Builds the e-mail share text; the time stamp is escaped here, and the link comes
+        /// already escaped from GetConversationLink.
         /// </summary>
         private string GetConversationMessage(SocialHelper helper)
         {
-            StringBuilder sb = new StringBuilder("mailto: &subject = Activity Stream Conversation & body =");
+            StringBuilder sb = new StringBuilder("mailto:?subject=Activity%20Stream%20Conversation&body=");
             string timeStamp = Strings.App_Home_ShareConversation(this.PostedBy, FormatDate(this.UtcDate));
 
-            sb.Append(timeStamp);
+            sb.Append(Uri.EscapeDataString(timeStamp));
             sb.Append(GetConversationLink(helper));
-            return Uri.EscapeDataString(sb.ToString());
+            return sb.ToString();
         }
 
         private string GetConversationLink(SocialHelper helper)
