@@ -38,8 +38,8 @@ namespace IceShell
 
 		/// <summary>
 		/// Switching to ListView swaps in the IconTileList template and turns Activates off.
-		/// Switching back only turns Activates on and never restores the template, so a tile that
-		/// has been in list view keeps the list template.
+		/// Switching back turns Activates on and clears the list template, so the tile renders
+		/// with its icon content again.
 		/// </summary>
 		public string View
 		{
@@ -55,7 +55,10 @@ namespace IceShell
 					this.SetResourceReference(TemplateProperty,"IconTileList");
 				}
 				else
+				{
 					this.Activates = true;
+					this.ClearValue(TemplateProperty);
+				}
 		    }
 		}
         
