@@ -447,9 +447,14 @@ namespace IceShell
 					// Not from the session data table
 					newRow.CompanyID = string.IsNullOrEmpty(companyID) ? string.Empty : companyID;
 					newRow.PlantID = string.IsNullOrEmpty(plant) ? string.Empty : plant;
-					// The AppServerURL is stored only when the current server differs from the
-					// initial one, so shortcuts on the initial server stay server-neutral.
-					if (!_sessionManager.SessionCache.CurrentSession.AppServer.Equals(_sessionManager.SessionCache.InitialSession.AppServer, StringComparison.OrdinalIgnoreCase))
+					// A given server other than the current one is kept. Otherwise the AppServerURL
+					// is stored only when the current server differs from the initial one, so
+					// shortcuts on the initial server stay server-neutral.
+					if (!string.IsNullOrEmpty(appserver) && !appserver.Equals(_sessionManager.SessionCache.CurrentSession.AppServer, StringComparison.OrdinalIgnoreCase))
+					{
+						newRow.AppServerURL = appserver;
+					}
+					else if (!_sessionManager.SessionCache.CurrentSession.AppServer.Equals(_sessionManager.SessionCache.InitialSession.AppServer, StringComparison.OrdinalIgnoreCase))
 					{
 						newRow.AppServerURL = _sessionManager.SessionCache.CurrentSession.AppServer;
 					}
@@ -527,7 +532,7 @@ namespace IceShell
 
 		/// <summary>
 		/// A move is an add to the new folder and then a removal, so the item gets a new ItemSeq.
-		/// Returns -1 if the source item is not found.
+		/// Returns -1 if the source item or its menu is not found.
 		/// </summary>
 		public int MoveFavoriteItem(int oldFolderSeq, int oldItemSeq, int newFolderSeq)
 		{
@@ -535,6 +540,10 @@ namespace IceShell
 			if (itemRow != null)
 			{
 				Menu menu = BaseApp.SessionMgr.MenuDataManager.GetByMenuID(itemRow.MenuName);
+				if (menu == null)
+				{
+					return -1;
+				}
 				int newItemSeq = AddFavoriteMenuItem(menu, newFolderSeq, itemRow.CompanyID, itemRow.AppServerURL, itemRow.PlantID);
 				RemoveFavoriteItem(oldFolderSeq, oldItemSeq);
 				return newItemSeq;
