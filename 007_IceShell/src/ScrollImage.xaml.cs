@@ -16,7 +16,7 @@ namespace IceShell
             "ScrollViewer",
             typeof(ScrollViewer),
             typeof(ScrollImage),
-            new FrameworkPropertyMetadata());
+            new FrameworkPropertyMetadata((ScrollViewer)null, new PropertyChangedCallback(PropertyChanged)));
 
         public static readonly DependencyProperty ScrollUpProperty =
             DependencyProperty.RegisterAttached(
@@ -74,9 +74,8 @@ namespace IceShell
             set 
             {
                 SetValue(ScrollViewerProperty, value);
-                // The pager is rebuilt whenever the scroller is assigned. Click needs it, so
-                // ScrollViewer must be set through this property, not directly on the dependency
-                // property.
+                // The pager is rebuilt whenever the scroller is assigned. Click needs it; values
+                // set directly on the dependency property rebuild it in PropertyChanged.
                 scrollPage = new AnimatedScroll(value, 0.1, 50);
             }
         }
@@ -181,6 +180,13 @@ namespace IceShell
 
                 case "ScrollRight":
                     owner._scrollDirection = Horizontal;
+                    break;
+
+                case "ScrollViewer":
+                    if (owner != null)
+                    {
+                        owner.scrollPage = new AnimatedScroll(e.NewValue as ScrollViewer, 0.1, 50);
+                    }
                     break;
             }
         }
