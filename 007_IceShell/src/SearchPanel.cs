@@ -480,7 +480,7 @@ namespace IceShell
 		if (activeSearchManager != null && !activeSearchManager.ResultsApp.AutoFilter)
 		{
 			//Execute the search
-			if (currentSearchItem.IsFormSearch)
+			if (currentSearchItem != null && currentSearchItem.IsFormSearch)
 			{
 				//forms use the strong bridge to the forms session and not the ice utils session so we need a awinapp to save the search
 				if (currentSearchItem.WinApp != null && currentSearchItem.WinApp is WinFormApp)
