@@ -226,9 +226,17 @@ namespace IceShell
                 this.Cursor = Cursors.Arrow;
             }));
             
-            // Subscribed on every load, so loading the screen again adds another handler.
+            // Subscribed on every load and removed on unload, so only one handler is ever attached.
+            SessionMgr.CurrentSessionChanged -= SessionMgr_CurrentSessionChanged;
             SessionMgr.CurrentSessionChanged += SessionMgr_CurrentSessionChanged;
+            this.Unloaded -= SearchResultsApp_Unloaded;
+            this.Unloaded += SearchResultsApp_Unloaded;
 
+        }
+
+        private void SearchResultsApp_Unloaded(object sender, RoutedEventArgs e)
+        {
+            SessionMgr.CurrentSessionChanged -= SessionMgr_CurrentSessionChanged;
         }
 
         /// <summary>
