@@ -201,16 +201,17 @@ namespace IceShell
 			get => _currentCompany;
       set
       {
-        // The event fires before _currentCompany is updated, so handlers that read
-        // CurrentCompanyID still see the previous company. Assigning the same company and plant
+        // The event fires after _currentCompany is updated, so handlers that read
+        // CurrentCompanyID see the new company. Assigning the same company and plant
         // raises nothing.
-        if (_currentCompany == null ||
+        bool changed = _currentCompany == null ||
             _currentCompany.CompanyID != value.CompanyID ||
-            _currentCompany.PlantID != value.PlantID)
+            _currentCompany.PlantID != value.PlantID;
+        _currentCompany = value;
+        if (changed)
         {
           CurrentCompanyPlantChanged?.Invoke(this, EventArgs.Empty);
         }
-        _currentCompany = value;
       }
 		}
 
@@ -1604,6 +1605,7 @@ namespace IceShell
         catch (Exception ex)
         {
           ExceptionBox.Show(ex);
+          return;
         }
       }
 

@@ -32,8 +32,8 @@ namespace IceShell
         }
 
         /// <summary>
-        /// The event fires before the session manager stores the new company and site, so they are
-        /// shown once the change is done.
+        /// The event fires before the menu data marks the new company and site as current, so they
+        /// are shown once the change is done.
         /// </summary>
         private void SessionMgr_CurrentCompanyPlantChanged(object sender, EventArgs e)
         {
