@@ -114,8 +114,7 @@ namespace IceShell
                 this.ContextButtons.Children.Add(button);
                 this.contextButtons.Add(button.Key, button);
 
-                // Handlers are not detached in Reset, so reusing a button instance in a later call
-                // adds another handler.
+                // Reset detaches this handler, so a button instance can be reused in a later call.
                 button.ButtonClick += new System.Windows.Input.InputEventHandler(buttonClicked);
             }
         }
@@ -128,6 +127,7 @@ namespace IceShell
             foreach (KeyValuePair<string, ImageButton> kvp in this.contextButtons)
             {
                 ImageButton button = kvp.Value;
+                button.ButtonClick -= new System.Windows.Input.InputEventHandler(buttonClicked);
                 this.ContextButtons.Children.Remove(button);
             }
 
