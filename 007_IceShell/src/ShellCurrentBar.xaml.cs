@@ -371,9 +371,10 @@ namespace IceShell
             if (tile != null)
             {
                 tile.Hidden = true;
-                // Throws when CurrentTile is null. The selection moves only for a hidden Windows
+                // Nothing moves when CurrentTile is null. The selection moves only for a hidden Windows
                 // app that is also the current tile.
-                if ((this.CurrentTile.AppInstance.Key == tile.AppInstance.Key) &&
+                if ((this.CurrentTile != null) &&
+                    (this.CurrentTile.AppInstance.Key == tile.AppInstance.Key) &&
                     (tile.AppInstance.IsWinApp) &&
                     (this.ShellApp != null) &&
                     (this.ShellApp.CurrentShellApp != null))
