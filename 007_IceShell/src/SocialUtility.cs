@@ -34,9 +34,11 @@ namespace IceShell
         {
             // Create new stream and save the image
             MemoryStream ms = new MemoryStream();
-            // Saving in the image's own RawFormat keeps its original encoding; the stream is
-            // rewound so the decoder reads from the start.
-            image.Save(ms, image.RawFormat);
+            // Saving in the image's own RawFormat keeps its original encoding (PNG for in-memory
+            // bitmaps, which have no encoder); the stream is rewound so the decoder reads from the start.
+            image.Save(ms, image.RawFormat.Guid == System.Drawing.Imaging.ImageFormat.MemoryBmp.Guid
+                ? System.Drawing.Imaging.ImageFormat.Png
+                : image.RawFormat);
             ms.Seek(0, SeekOrigin.Begin);
 
             // Create new bitmap from the returned byte array
