@@ -100,6 +100,7 @@ namespace IceShell
             // The snapshot goes through PNG in memory because WPF's BitmapImage loads from a
             // stream, not from a GDI+ bitmap.
             bitmapForCamera.Save(memoryStream, ImageFormat.Png);
+            bitmapForCamera.Dispose();
             // The stream must be rewound after writing, or the decoder would start reading at the
             // end and find no data.
             memoryStream.Seek (0, SeekOrigin.Begin);
