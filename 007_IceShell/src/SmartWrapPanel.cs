@@ -18,8 +18,8 @@ namespace IceShell
 		/// NaN means unset; a set value makes MeasureOverride report at least this height instead
 		/// of the available height.
 		/// </summary>
-		public static readonly DependencyProperty DesiredHeightProperty = DependencyProperty.Register("DesiredHeight", typeof(double), (Type) typeof(SmartWrapPanel), (PropertyMetadata) new FrameworkPropertyMetadata((object) double.NaN, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
-		public static readonly DependencyProperty DesiredWidthProperty = DependencyProperty.Register("DesiredWidth", typeof(double), (Type) typeof(SmartWrapPanel), (PropertyMetadata) new FrameworkPropertyMetadata((object) double.NaN, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
+		public static readonly DependencyProperty DesiredHeightProperty = DependencyProperty.Register("DesiredHeight", typeof(double), typeof(SmartWrapPanel), new FrameworkPropertyMetadata(double.NaN, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
+		public static readonly DependencyProperty DesiredWidthProperty = DependencyProperty.Register("DesiredWidth", typeof(double), typeof(SmartWrapPanel), new FrameworkPropertyMetadata(double.NaN, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
 
 		public event EventHandler PanelClicked;
 
@@ -27,7 +27,7 @@ namespace IceShell
 		{
 			get
 			{
-				return TimeSpan.FromMilliseconds((double) (UIHelper.ShowMenuAnimation ? 500 : 0));
+				return TimeSpan.FromMilliseconds(UIHelper.ShowMenuAnimation ? 500 : 0);
 			}
 		}
 
@@ -40,7 +40,7 @@ namespace IceShell
 			}
 			set
 			{
-				this.SetValue(SmartWrapPanel.DesiredHeightProperty, (object) value);
+				this.SetValue(SmartWrapPanel.DesiredHeightProperty, value);
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace IceShell
 			}
 			set
 			{
-				this.SetValue(SmartWrapPanel.DesiredWidthProperty, (object) value);
+				this.SetValue(SmartWrapPanel.DesiredWidthProperty, value);
 			}
 		}
 
@@ -65,26 +65,26 @@ namespace IceShell
 		protected override Size MeasureOverride(Size originalSize)
 		{
 			double finalHeight = originalSize.Height;
-			bool flag1 = false;
-			bool flag2 = false;
+			bool hasDesiredHeight = false;
+			bool hasDesiredWidth = false;
 			if (!double.IsNaN(this.DesiredHeight))
 			{
 				finalHeight = this.DesiredHeight;
-				flag1 = true;
+				hasDesiredHeight = true;
 			}
 			double finalWidth = originalSize.Width;
 			if (!double.IsNaN(this.DesiredWidth))
 			{
 				finalWidth = this.DesiredWidth;
-				flag2 = true;
+				hasDesiredWidth = true;
 			}
-			foreach (UIElement child in (UIElementCollection) this.Children)
+			foreach (UIElement child in this.Children)
 			{
 				child.Measure(originalSize);
 				Size desiredSize = child.DesiredSize;
-				if ((!double.IsInfinity(desiredSize.Height) && !double.IsNaN(desiredSize.Height)) & flag1)
+				if ((!double.IsInfinity(desiredSize.Height) && !double.IsNaN(desiredSize.Height)) & hasDesiredHeight)
 					finalHeight = Math.Max(child.DesiredSize.Height, finalHeight);
-				if ((!double.IsInfinity(desiredSize.Width) && !double.IsNaN(desiredSize.Width)) & flag2)
+				if ((!double.IsInfinity(desiredSize.Width) && !double.IsNaN(desiredSize.Width)) & hasDesiredWidth)
 					finalWidth = Math.Max(child.DesiredSize.Width, finalWidth);
 				if (this.Orientation == Orientation.Vertical)
 				{
@@ -108,7 +108,7 @@ namespace IceShell
 			// ActualHeight; their real position comes from the transform below.
 			base.ArrangeOverride(finalSize);
 			Size size = new Size(0.0, 0.0);
-			foreach (UIElement child in (UIElementCollection) this.Children)
+			foreach (UIElement child in this.Children)
 			{
 				TranslateTransform renderTransform = child.RenderTransform as TranslateTransform;
 				if (renderTransform == null)
@@ -117,7 +117,7 @@ namespace IceShell
 					// transform here.
 					child.RenderTransformOrigin = new Point(0.0, 0.0);
 					renderTransform = new TranslateTransform();
-					child.RenderTransform = (Transform) renderTransform;
+					child.RenderTransform = renderTransform;
 				}
 				double actualWidth = ((FrameworkElement) child).ActualWidth;
 				double actualHeight = ((FrameworkElement) child).ActualHeight;
@@ -125,8 +125,8 @@ namespace IceShell
 				// SnapshotAndReplace starts from the current animated offset, so a re-arrange
 				// mid-slide continues smoothly. With animation off the zero duration jumps
 				// straight to the target.
-				renderTransform.BeginAnimation(TranslateTransform.XProperty, (AnimationTimeline) new DoubleAnimation(size.Width, AnimationLength), HandoffBehavior.SnapshotAndReplace);
-				renderTransform.BeginAnimation(TranslateTransform.YProperty, (AnimationTimeline) new DoubleAnimation(size.Height, AnimationLength), HandoffBehavior.SnapshotAndReplace);
+				renderTransform.BeginAnimation(TranslateTransform.XProperty, new DoubleAnimation(size.Width, AnimationLength), HandoffBehavior.SnapshotAndReplace);
+				renderTransform.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation(size.Height, AnimationLength), HandoffBehavior.SnapshotAndReplace);
 				if (this.Orientation == Orientation.Horizontal)
 				{
 					// Horizontal wraps once the row would reach the measured width. Vertical wraps
@@ -159,7 +159,7 @@ namespace IceShell
 			EventHandler panelClicked = this.PanelClicked;
 			if (panelClicked == null)
 				return;
-			panelClicked((object) null, (EventArgs) e);
+			panelClicked(null, e);
 		}
 
 		public bool IsDraggable()
