@@ -87,22 +87,22 @@ namespace IceShell
 
 		private string GetAppServerFromCurrentSession()
 		{
-			string text = string.Empty;
+			string appServer = string.Empty;
 			if (SessionExists)
 			{
-				text = sessionRetriever.AppServer;
+				appServer = sessionRetriever.AppServer;
 			}
-			return text;
+			return appServer;
 		}
 
 		public string GetExternalIdentity()
 		{
-			string text = string.Empty;
+			string externalIdentity = string.Empty;
 			if (SessionExists)
 			{
-				text = sessionRetriever.ExternalIdentity;
+				externalIdentity = sessionRetriever.ExternalIdentity;
 			}
-			return text;
+			return externalIdentity;
 		}
 
 		/// <summary>

@@ -113,22 +113,22 @@ namespace Ice.Lib.Utilities
         {
             if (this.showProgress)
             {
-                int num;
+                int contentHeight;
                 if (this.maximum >= 0)
                 {
-                    num = this.lblCurrentAction.Height + this.prgProgress.Height;
+                    contentHeight = this.lblCurrentAction.Height + this.prgProgress.Height;
                 }
                 else
                 {
-                    num = this.lblCurrentAction.Height + this.lblProgress.Height;
+                    contentHeight = this.lblCurrentAction.Height + this.lblProgress.Height;
                 }
                 // GrowAndShrink fits the content exactly, while other modes never shrink below the
                 // current height. Example: a 17-high label over the 23-high bar gives 40.
                 if (this.AutoSizeMode == System.Windows.Forms.AutoSizeMode.GrowAndShrink)
                 {
-                    return num;
+                    return contentHeight;
                 }
-                return Math.Max(num, this.Height);
+                return Math.Max(contentHeight, this.Height);
             }
             if (this.AutoSizeMode == System.Windows.Forms.AutoSizeMode.GrowAndShrink)
             {
