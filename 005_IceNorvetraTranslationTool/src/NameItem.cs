@@ -246,7 +246,7 @@ namespace Ice.Norvetra.TranslationTool
                 case System.Reflection.MemberTypes.Constructor:
                     // Casting a ConstructorInfo to FieldInfo throws InvalidCastException, so
                     // constructor members cannot be resolved through this path.
-                    miType = ((FieldInfo)(object)mi).DeclaringType;
+                    miType = ((FieldInfo)mi).DeclaringType;
                     break;
                 case System.Reflection.MemberTypes.Event:
                     miType = ((EventInfo)mi).EventHandlerType;

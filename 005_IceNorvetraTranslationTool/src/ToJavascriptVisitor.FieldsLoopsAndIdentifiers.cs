@@ -2,7 +2,6 @@ using DDW;
 using DDW.Collections;
 using DDW.SymTab;
 
-using DDW.Collections;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -77,10 +77,9 @@ namespace Brironix.Utilities
 
             numEntries = 1;
 
-            string str = srcString;
-            for (int i = 0; i < str.Length; i++)
+            for (int i = 0; i < srcString.Length; i++)
             {
-                if (str[i] == delimiter)
+                if (srcString[i] == delimiter)
                     numEntries++;
             }
             return numEntries;
