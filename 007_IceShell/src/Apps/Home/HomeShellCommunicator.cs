@@ -548,7 +548,7 @@ namespace IceShell.Apps.Home
             int toFolderSeqMgr = Convert.ToInt32(arguments[1]);
             int itemSeq = Convert.ToInt32(arguments[2]);
 
-            int newItemSeq = sessionMgr.MenuDataManager.MoveFavoriteItem(fromFolderSeqMgr, toFolderSeqMgr, itemSeq);
+            int newItemSeq = sessionMgr.MenuDataManager.MoveFavoriteItem(fromFolderSeqMgr, itemSeq, toFolderSeqMgr);
             return "{\"itemSeq\":" + newItemSeq.ToString() + "}";
         }
 
