@@ -25,7 +25,6 @@ namespace Brironix.DMT.UI
         private DMTSession _dmtSession;
         private IList<ImportMenuItem> _menuCollection;
         private BackgroundWorker _backgroundWorker;
-        private bool _awaitingUserInput;
         private string _currentError;
         public string CurrentDataset { get; set; }
         public int ProgressPercentage { get; set; }
@@ -177,12 +176,9 @@ namespace Brironix.DMT.UI
                         continue;
 
                     this._currentError = ex.Message;
-                    _awaitingUserInput = true;
                     // The worker waits until the UI thread answers the prompt; if the user
                     // cancels, the loop stops at the next item.
                     Application.Current.Dispatcher.Invoke(new Action(_confirmContinue));
-
-                    do { } while (_awaitingUserInput);
                 }
             }
         }
@@ -192,7 +188,6 @@ namespace Brironix.DMT.UI
             if (MessageBox.Show("Do you want to continue?\n" + this._currentError, "Continue Processing", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 _cancel();
             _currentError = "";
-            _awaitingUserInput = false;
         }
 
         private void _cancel()
