@@ -20,6 +20,17 @@ namespace Brironix.Concurrency
         }
 
         /// <summary>
+        /// A timed wait that ran out leaves the lock not held, which the caller learns by the exception.
+        /// </summary>
+        protected static void ThrowIfNotEntered(bool entered)
+        {
+            if (!entered)
+            {
+                throw new TimeoutException();
+            }
+        }
+
+        /// <summary>
         /// Held checks apply to the current thread, so an unheld lock is skipped instead of
         /// throwing; only one recursion level is exited.
         /// </summary>

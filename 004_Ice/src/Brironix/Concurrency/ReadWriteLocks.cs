@@ -21,19 +21,11 @@ namespace Brironix.Concurrency
 		}
 		public ReadLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			if (!theLock.TryEnterReadLock(msWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterReadLock(msWait));
 		}
 		public ReadLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			if (!theLock.TryEnterReadLock(tsWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterReadLock(tsWait));
 		}
 
 #pragma warning disable 1591
@@ -70,19 +62,11 @@ namespace Brironix.Concurrency
 		}
 		public UpgradableReadLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			if (!theLock.TryEnterUpgradeableReadLock(msWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterUpgradeableReadLock(msWait));
 		}
 		public UpgradableReadLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			if (!theLock.TryEnterUpgradeableReadLock(tsWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterUpgradeableReadLock(tsWait));
 		}
 
 #pragma warning disable 1591
@@ -113,19 +97,11 @@ namespace Brironix.Concurrency
 		}
 		public WriteLock(ReaderWriterLockSlim theLock, int msWait) : base(theLock)
 		{
-			if (!theLock.TryEnterWriteLock(msWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterWriteLock(msWait));
 		}
 		public WriteLock(ReaderWriterLockSlim theLock, TimeSpan tsWait) : base(theLock)
 		{
-			if (!theLock.TryEnterWriteLock(tsWait))
-			{
-				GC.SuppressFinalize(this);
-				throw new TimeoutException();
-			}
+			ThrowIfNotEntered(theLock.TryEnterWriteLock(tsWait));
 		}
 
 #pragma warning disable 1591
