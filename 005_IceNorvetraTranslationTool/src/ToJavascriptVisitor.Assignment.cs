@@ -255,15 +255,6 @@ internal partial class ToJavascriptVisitor : AbstractVisitor
 						sb.Append(".set_Item(");
 						elementAccessExpression.Expressions[0].AcceptVisitor(this, sb);
 						sb.Append(",");
-						// For "+=" with no expanded right side, the current value is read back
-						// through get_Item and placed in front of the rendered right side.
-						if(assignmentExpression.Operator == TokenID.PlusAssign && rightSb.Length == 0)
-						{
-							elementAccessExpression.LeftSide.AcceptVisitor(this, sb);
-							sb.Append(".get_Item(");
-							elementAccessExpression.Expressions[0].AcceptVisitor(this, sb);
-							sb.Append(")+");
-						}
 						if(rightSb.Length > 0)
 							sb.Append(rightSb);
 						else
