@@ -38,6 +38,20 @@ namespace IceShell
         public static bool IsDialogOpen { get; set; }
 
         /// <summary>
+        /// Opens an http or https address in the system browser, outside the shell; any other
+        /// address (a file, a script, a malformed one) is not opened.
+        /// </summary>
+        public static void OpenWebAddressExternally(string address)
+        {
+            Uri addressUri;
+            if (Uri.TryCreate(address, UriKind.Absolute, out addressUri) &&
+                (addressUri.Scheme == Uri.UriSchemeHttp || addressUri.Scheme == Uri.UriSchemeHttps))
+            {
+                System.Diagnostics.Process.Start(addressUri.AbsoluteUri);
+            }
+        }
+
+        /// <summary>
         /// Whether menus animate; follows the user's setting.
         /// </summary>
         public static bool ShowMenuAnimation

@@ -402,12 +402,7 @@ namespace IceShell.Apps.Home
 		private void WebControl_NewWindowOpened(object sender, NewWindowEventArgs e)
 		{
 			//Open new browser window outside the application
-			Uri targetUri;
-			if (Uri.TryCreate(e.TargetUrl, UriKind.Absolute, out targetUri) &&
-				(targetUri.Scheme == Uri.UriSchemeHttp || targetUri.Scheme == Uri.UriSchemeHttps))
-			{
-				Process.Start(targetUri.AbsoluteUri);
-			}
+			UIHelper.OpenWebAddressExternally(e.TargetUrl);
 		}
 
 		private void PostMessageToHomePage(string action, string args)

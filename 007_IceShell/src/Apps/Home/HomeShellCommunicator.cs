@@ -247,12 +247,7 @@ namespace IceShell.Apps.Home
 
             if (openExternally)
             {
-                Uri browserUri;
-                if (Uri.TryCreate(browserPath, UriKind.Absolute, out browserUri) &&
-                    (browserUri.Scheme == Uri.UriSchemeHttp || browserUri.Scheme == Uri.UriSchemeHttps))
-                {
-                    Process.Start(browserUri.AbsoluteUri);
-                }
+                UIHelper.OpenWebAddressExternally(browserPath);
             }
             else
             {

@@ -183,12 +183,7 @@ namespace IceShell.Apps.HomePageWeb
         {
             if (!string.IsNullOrEmpty(e.TargetUrl))
             {
-                Uri targetUri;
-                if (Uri.TryCreate(e.TargetUrl, UriKind.Absolute, out targetUri) &&
-                    (targetUri.Scheme == Uri.UriSchemeHttp || targetUri.Scheme == Uri.UriSchemeHttps))
-                {
-                    Process.Start(targetUri.AbsoluteUri);
-                }
+                UIHelper.OpenWebAddressExternally(e.TargetUrl);
             }
             else
             {
