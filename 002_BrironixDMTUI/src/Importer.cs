@@ -408,8 +408,8 @@ namespace Brironix.DMT.UI
                     ProgressChanged(this, e);
                 }
 
-                // UserState must be a ProgressState. Any other value throws here, and the empty
-                // catch below then skips error counting and logging for that report.
+                // UserState must be a ProgressState. Any other value throws here, and the catch
+                // below reports the failure instead of counting and logging that report.
                 ProgressState state = (ProgressState)e.UserState;
 
                 string fullErrorMessage = string.Empty;
@@ -436,8 +436,12 @@ namespace Brironix.DMT.UI
                     _worker.CancelAsync();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                if (this.ErrorOccurred != null)
+                {
+                    this.ErrorOccurred(this, new ImportErrorEventArgs(ex.Message));
+                }
             }
         }
 
@@ -572,10 +576,10 @@ namespace Brironix.DMT.UI
                             // part.
                             val = val.Replace(" 00:00:00", "");
                         }
-                        // Values with a comma, quote, apostrophe or line break are wrapped in
-                        // quotes, and inner quotes are doubled. For example, say "hi" becomes "say
-                        // ""hi""". The comma test applies whatever the delimiter is.
-                        if (val.Contains(",") || val.Contains("\n") || val.Contains("\"") || val.Contains("'") || val.Contains("\r"))
+                        // Values with the delimiter, a comma, quote, apostrophe or line break are
+                        // wrapped in quotes, and inner quotes are doubled. For example, say "hi"
+                        // becomes "say ""hi""".
+                        if (val.IndexOf(delimiter) >= 0 || val.Contains(",") || val.Contains("\n") || val.Contains("\"") || val.Contains("'") || val.Contains("\r"))
                         {
                             if (val.Contains("\""))
                             {

@@ -131,8 +131,6 @@ namespace Brironix.DMT.UI
                             _row["Index"] = previousRowIndex;
                             previousRow["Index"] = currentRowIndex;
 
-                            // Index is a string column, so sorting is by text and "10" sorts
-                            // before "2". Order breaks once there are more than ten rows.
                             this.PlayBookView.Sort = "Index";
                             OnPropertyChanged("Index");
                             return;
@@ -309,10 +307,9 @@ namespace Brironix.DMT.UI
         {
             // clear and configured the buffers
             _PlayBookData = new DataTable();
-            // Index is kept as text and is parsed wherever it is compared. See the sorting note in
-            // MoveUp.
+            // Index is a number, so the view sorts row 10 after row 9.
             _PlayBookData.Columns.Add("Wait", Type.GetType("System.Boolean"));
-            _PlayBookData.Columns.Add("Index", Type.GetType("System.String"));
+            _PlayBookData.Columns.Add("Index", Type.GetType("System.Int32"));
             _PlayBookData.Columns.Add("PlayList", Type.GetType("System.String"));
             
             PlayBookView = new DataView(_PlayBookData);
@@ -421,19 +418,21 @@ namespace Brironix.DMT.UI
 
                 try
                 {
-                    // ASCII encoding turns any non-ASCII character in a path into "?".
-                    File.WriteAllLines(path, lines, Encoding.ASCII);
+                    File.WriteAllLines(path, lines, Encoding.UTF8);
                 }
                 catch (IOException ex)
                 {
                     MessageBox.Show("Error: Ensure the file is not in use by another program.\n " + ex.Message, "File Save Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Error : " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
 
-                // Adopting the new path triggers a reload from the file just written.
+                // Adopting the new path triggers a reload from the file just written; a failed
+                // save keeps the rows and leaves the path unset.
                 if (string.IsNullOrEmpty(SourceFilePath))
                 {
                     SourceFilePath = path;
@@ -443,12 +442,12 @@ namespace Brironix.DMT.UI
 
         /// <summary>
         /// The Caliburn action returns its Task, so a playlist that fails ends the run without
-        /// ending the program. It runs rows in table insertion order, not the view's sorted order.
-        /// Missing playlist files are skipped silently.
+        /// ending the program. It runs rows in the view's order, so the Up and Down moves hold and
+        /// deleted rows are left out. Missing playlist files are skipped silently.
         /// </summary>
         public async Task RunPlayBookAsync()
         {
-            foreach (DataRow row in _PlayBookData.Rows)
+            foreach (DataRow row in PlayBookView.ToTable().Rows)
             {
                 if (PlayBookCancelled)
                 {

@@ -164,6 +164,20 @@ namespace Brironix.DMT.UI
 
 
                     AddRow(Import, Source, Add, Update, Delete, Wait);
+
+                    // The file's run options stay with the row, where LoadImports and
+                    // RunImportsAsync read them, and are saved back with it.
+                    foreach (string option in new[] { "NoCompleteLog", "NoErrorLog", "NoErrorInput", "AbortOnError" })
+                    {
+                        if (row.Table.Columns.Contains(option))
+                        {
+                            if (!_dt.Columns.Contains(option))
+                            {
+                                _dt.Columns.Add(option, System.Type.GetType("System.String"));
+                            }
+                            _dt.Rows[_dt.Rows.Count - 1][option] = row[option];
+                        }
+                    }
                 }
             }
             catch (ArgumentException ex)
@@ -186,10 +200,9 @@ namespace Brironix.DMT.UI
         }
         private void ClearCommandData()
         {
-            // Index is text, so its order is by string: "10" sorts before "2" once there are ten
-            // or more rows.
+            // Index is a number, so the view sorts row 10 after row 9.
             _dt = new DataTable();
-            _dt.Columns.Add("Index", System.Type.GetType("System.String"));
+            _dt.Columns.Add("Index", System.Type.GetType("System.Int32"));
             _dt.Columns.Add("Import", System.Type.GetType("System.String"));
             _dt.Columns.Add("Source", System.Type.GetType("System.String"));
             _dt.Columns.Add("Add", System.Type.GetType("System.Boolean"));
@@ -268,8 +281,8 @@ namespace Brironix.DMT.UI
         {
             ValidateCommandData();
 
-            //Open import screens
-            foreach (DataRow row in _dt.Rows)
+            //Open import screens, in the view's order and without deleted rows
+            foreach (DataRow row in PlayListView.ToTable().Rows)
             {
                 string importName = row["Import"].ToString();
                 string importFilePath = row["Source"].ToString();
@@ -347,7 +360,7 @@ namespace Brironix.DMT.UI
             ValidateCommandData();
             //Open import screens
             List<ImportViewModel> importsTracker = new List<ImportViewModel>();
-            foreach (DataRow row in _dt.Rows)
+            foreach (DataRow row in PlayListView.ToTable().Rows)
             {
                 if (!PlayListCancelled)
                 {
@@ -418,12 +431,11 @@ namespace Brironix.DMT.UI
             }
             List<ImportViewModel> completedImports = new List<ImportViewModel>();
             // When shouldNextPlaylistWait is set, this polls every three seconds until every
-            // import has an EndTime. It counts against all rows, including rows skipped after a
-            // cancel.
+            // tracked import has an EndTime, or the playlist is cancelled.
             if (shouldNextPlaylistWait)
             {
                 int completedCounter = 0;
-                while (completedCounter < _dt.Rows.Count)
+                while (importsTracker.Count > 0 && !PlayListCancelled)
                 {
                     foreach (ImportViewModel importTrack in importsTracker)
                     {
@@ -536,19 +548,20 @@ namespace Brironix.DMT.UI
 
                 try
                 {
-                    // ASCII encoding turns any non-ASCII character into '?'.
-                    File.WriteAllLines(filePath, rows, Encoding.ASCII);
+                    File.WriteAllLines(filePath, rows, Encoding.UTF8);
                 }
                 catch (IOException exSave)
                 {
                     MessageBox.Show("Error: Ensure the file is not in use by another program.\n " + exSave.Message, "File Save Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Error : " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
                 }
                 // A newly chosen path is assigned last, and the setter then reloads the grid from
-                // the file just saved.
+                // the file just saved; a failed save keeps the rows and leaves the path unset.
                 if (string.IsNullOrEmpty(SourceFilePath))
                 {
                     SourceFilePath = filePath;

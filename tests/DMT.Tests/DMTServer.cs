@@ -76,8 +76,13 @@ namespace DMT.Tests
         /// </summary>
         public static NoUiImporter RunNoUI(params string[] args)
         {
+            return RunNoUI(new DMTAppPropertiesDocument(), args);
+        }
+
+        public static NoUiImporter RunNoUI(DMTAppPropertiesDocument properties, params string[] args)
+        {
             var arguments = new Arguments(args);
-            var importer = new NoUiImporter(arguments, new DMTAppPropertiesDocument(), NewSession());
+            var importer = new NoUiImporter(arguments, properties, NewSession());
             using (var done = new ManualResetEventSlim())
             {
                 importer.ImportComplete += (s, e) => done.Set();

@@ -73,6 +73,20 @@ namespace DMT.Tests
         }
 
         [Fact]
+        public void ReprocessFileQuotesAValueHoldingTheDelimiter()
+        {
+            using (var server = new DMTServer())
+            {
+                string source = Path.Combine(DMTServer.NewFolder(), "ud01.csv");
+                File.WriteAllText(source, "Key1;Character01\r\n;\"Bad; row\"\r\n");
+
+                DMTServer.RunNoUI(new DMTAppPropertiesDocument { TextFileDelimiter = ';' }, "DMT.exe", "-NoUI", "-Import=UD01", "-Source=" + source, "-Add", "-User=manager", "-Pass=manager");
+
+                Assert.Equal(new[] { "Key1;Character01", ";\"Bad; row\"" }, File.ReadAllLines(source + ".Errors.Reprocess.csv"));
+            }
+        }
+
+        [Fact]
         public void PlayListRunsItsImports()
         {
             using (var server = new DMTServer())
