@@ -117,6 +117,12 @@ namespace Brironix.Tests
             Assert.NotNull(onDemand.GetType("OnDemand.Launch"));
             Assert.True(File.Exists(Path.Combine(site.Install, "OnDemand.dll")));
             Assert.Equal(AutoDeployAssemblyState.Deployed, new CompositeManifest(site.Install).GetAssemblyState(null, "OnDemand.dll"));
+
+            // An update that changes nothing leaves the recorded states as they were.
+            var manifest = new AutoDeployManifest(site.Install);
+            manifest.BeginUpdate();
+            manifest.EndUpdate();
+            Assert.Equal(AutoDeployAssemblyState.Deployed, new CompositeManifest(site.Install).GetAssemblyState(null, "OnDemand.dll"));
          }
       }
 

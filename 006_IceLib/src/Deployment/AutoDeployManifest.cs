@@ -293,10 +293,11 @@ namespace Ice.Lib.Deployment
             if (this.Changed)
             {
                 this.WriteManifest();
+                // This cuts off any bytes past the new end, so a manifest shorter than the
+                // previous one leaves no tail of the old XML behind. An unchanged manifest is
+                // left as it is.
+                this.writeStream.SetLength(this.writeStream.Position);
             }
-            // After a write, this cuts off any bytes past the new end, so a manifest shorter than
-            // the previous one leaves no tail of the old XML behind.
-            this.writeStream.SetLength(this.writeStream.Position);
             this.writeStream.Close();
             this.writeStream = null;
 
