@@ -46,7 +46,7 @@ namespace IceShell
             this.WinApp = null;
 
             _gestureMgr = new GestureTrackerManager(this);
-            _gestureMgr.Swipe += new GestureFinishedEventHandler(SearchListItem_Tap);
+            _gestureMgr.Tap += new GestureFinishedEventHandler(SearchListItem_Tap);
             this.initForeground();
         }
 
@@ -65,7 +65,7 @@ namespace IceShell
             this.Image = Menu.GetMenuImage32ResourceName(formInfo.GetMenuFormType());
 
             _gestureMgr = new GestureTrackerManager(this);
-            _gestureMgr.Swipe += new GestureFinishedEventHandler(SearchListItem_Tap);
+            _gestureMgr.Tap += new GestureFinishedEventHandler(SearchListItem_Tap);
             this.initForeground();
         }
 

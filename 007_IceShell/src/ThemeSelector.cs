@@ -45,6 +45,8 @@ namespace IceShell
         internal void SelectCurrentTheme(ColorTheme lastColorPalette)
         {
             SetCurrentTheme(lastColorPalette);
+            // Drops the cached list so ColorItems rebuilds it from this theme on its next read.
+            _colorItems = null;
 
             SetPaletteControlsToCurrentTheme();
         }
@@ -56,9 +58,8 @@ namespace IceShell
             if (ThemePresets.TryGetValue(newPalette.Name, out ColorTheme theme) == false)
                 return false;
 
-            // Unlike SetCurrentTheme, this stores the preset instance itself, so later edits to
-            // CurrentTheme change the stored preset for the rest of this selector's life.
-            CurrentTheme = theme;
+            // A copy, so that edits on the settings page leave the stored preset as it was.
+            SetCurrentTheme(theme);
             // Drops the cached list so ColorItems rebuilds it from the newly selected theme on its
             // next read.
             _colorItems = null;
@@ -85,8 +86,7 @@ namespace IceShell
         }
 
         /// <summary>
-        /// Built lazily from CurrentTheme and cached. SelectCurrentTheme does not clear the cache,
-        /// so after it this still holds the items of the previous theme.
+        /// Built lazily from CurrentTheme and cached until another theme is selected.
         /// </summary>
         public ObservableCollection<ColorItem> ColorItems
         {

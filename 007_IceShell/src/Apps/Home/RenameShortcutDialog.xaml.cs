@@ -98,10 +98,10 @@ namespace IceShell.Apps.Home
         {
             var menu = iconTile.Tag as Menu;
 
-            if (menu != null)
+            // A Menu tag without a favourite row has no shortcut to edit, and the dialog just closes.
+            if (menu != null && menu.FavItemRow != null)
             {
-                // The folder and item sequence identify which favourite is edited; this assumes a
-                // Menu tag always has a FavItemRow.
+                // The folder and item sequence identify which favourite is edited.
                 int seq1 = menu.FavItemRow.FolderSeq;
                 int seq2 = menu.FavItemRow.ItemSeq;
                 string companyID = null;

@@ -143,9 +143,15 @@ namespace IceShell.Apps.MainMenu.TreeView
             if (_currentCompanyMenu == null || key != _currentCompanyMenu.Key)
             {
                 // SingleOrDefault throws if two companies share a key that differs only in case,
-                // and returns null if the session company is not listed.
+                // and returns null if the session company is not listed. Then there is no node to
+                // hold the root menu, and nothing is set.
                 MenuViewModel menuSelected  = this._rootMenu.Where(r => r.Key.Equals(this._getCompanyKey(appserverURL, companyID), StringComparison.InvariantCultureIgnoreCase)).SingleOrDefault();
                 this._currentCompanyMenu = menuSelected;
+                if (this._currentCompanyMenu == null)
+                {
+                    this._currentPlantMenu = null;
+                    return;
+                }
                 this._loadPlantNodes(appserverURL, companyID, this._currentCompanyMenu);
             }
 
@@ -183,7 +189,7 @@ namespace IceShell.Apps.MainMenu.TreeView
         {
             // Both flags are taken before the root menu is rebuilt, so they describe the context
             // as it was before the session changed.
-            bool isCompanyContext = this._currentCompanyMenu.Key.Equals(this._getCompanyKey(_sessionMgr.SessionCache.CurrentSession.AppServer, _sessionMgr.SessionCache.CurrentSession.CompanyID), StringComparison.OrdinalIgnoreCase);
+            bool isCompanyContext = this._currentCompanyMenu != null && this._currentCompanyMenu.Key.Equals(this._getCompanyKey(_sessionMgr.SessionCache.CurrentSession.AppServer, _sessionMgr.SessionCache.CurrentSession.CompanyID), StringComparison.OrdinalIgnoreCase);
             bool isPlantContext = this._currentPlantMenu != null && this._currentPlantMenu.Key.Equals(this._getPlantKey(_sessionMgr.SessionCache.CurrentSession.AppServer, _sessionMgr.SessionCache.CurrentSession.CompanyID, _sessionMgr.SessionCache.CurrentSession.PlantID), StringComparison.OrdinalIgnoreCase);
 
             // Nothing is rebuilt when the tree already matches the session's company and plant.
@@ -193,6 +199,10 @@ namespace IceShell.Apps.MainMenu.TreeView
             }
 
             this._setCompanyAndPlantRootMenu();
+            if (this._currentCompanyMenu == null)
+            {
+                return;
+            }
 
             if (!isPlantContext && this._currentPlantMenu != null)
             {
