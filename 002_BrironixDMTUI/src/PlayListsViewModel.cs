@@ -434,7 +434,6 @@ namespace Brironix.DMT.UI
             // tracked import has an EndTime, or the playlist is cancelled.
             if (shouldNextPlaylistWait)
             {
-                int completedCounter = 0;
                 while (importsTracker.Count > 0 && !PlayListCancelled)
                 {
                     foreach (ImportViewModel importTrack in importsTracker)
@@ -442,7 +441,6 @@ namespace Brironix.DMT.UI
                         if (importTrack == null ||
                             !string.IsNullOrEmpty(importTrack.EndTime))
                         {
-                            completedCounter++;
                             completedImports.Add(importTrack);
                         }
                     }

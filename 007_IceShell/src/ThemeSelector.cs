@@ -40,13 +40,13 @@ namespace IceShell
             // Works on a copy so that edits on the settings page do not change the theme object
             // the caller passed in until it is applied.
             CurrentTheme = currentTheme.Copy();
+            // Drops the cached list so ColorItems rebuilds it from this theme on its next read.
+            _colorItems = null;
         }
 
         internal void SelectCurrentTheme(ColorTheme lastColorPalette)
         {
             SetCurrentTheme(lastColorPalette);
-            // Drops the cached list so ColorItems rebuilds it from this theme on its next read.
-            _colorItems = null;
 
             SetPaletteControlsToCurrentTheme();
         }
@@ -60,9 +60,6 @@ namespace IceShell
 
             // A copy, so that edits on the settings page leave the stored preset as it was.
             SetCurrentTheme(theme);
-            // Drops the cached list so ColorItems rebuilds it from the newly selected theme on its
-            // next read.
-            _colorItems = null;
             SetPaletteControlsToCurrentTheme();
             return true;
         }
